@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Documents;
+
+namespace WelteTra.Components.FontPropertyEdit
+{
+    public static class TextPointerExtensions
+    {
+        /// <summary>
+        /// Returns null for a null document or negative arguments. A document with no Paragraph
+        /// returns ContentStart whatever the indices are. A lineIndex past the last paragraph
+        /// throws.
+        /// </summary>
+        public static TextPointer GetTextPointerAtChartOffset(this FlowDocument flowDocument, int lineIndex, int chartOffset)
+        {
+            if (flowDocument == null || chartOffset < 0 || lineIndex<0)
+            {
+                return null;
+            }
+            int OriginalCount = chartOffset;
+            List<Paragraph> paragraphs = flowDocument.Blocks.OfType<Paragraph>().ToList();
+            if (paragraphs != null && paragraphs.Count > 0)
+            {
+                if (lineIndex > paragraphs.Count - 1)
+                {
+                    throw new ArgumentOutOfRangeException("lineIndex");
+                }
+                TextPointer PointAtStartLine = paragraphs[lineIndex].ContentStart;
+                while (OriginalCount > 0 && PointAtStartLine != null)
+                {
+                    // Only text symbols use up the offset, so element tags inside the paragraph
+                    // are stepped over for free. An offset past the paragraph end carries on into
+                    // following content, or ends as null at the document end.
+                    if (PointAtStartLine.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
+                    {
+                        OriginalCount--;
+                    }
+                    PointAtStartLine = PointAtStartLine.GetPositionAtOffset(1, LogicalDirection.Forward);
+                }
+                return PointAtStartLine;
+            }
+            else
+            {
+                return flowDocument.ContentStart;
+            }
+        }
+    }
+}
