@@ -5,7 +5,8 @@ using WelteTra.Views;
 using MovieMaker.Common.Base;
 using MovieMaker.Communication.ITF;
 using MovieMaker.DependencyInjection;
-using MovieMaker.HtmlService;
+using WelteTra.Components.FontPropertyEdit;
+using WelteTra.Primitives.MarkupConverter;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.LogFactory.ITF;
 using MovieMaker.Plugin;
@@ -20,7 +21,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using static MovieMaker.Models.Model.EnumType;
 
 namespace WelteTra.AppStart
 {
@@ -81,7 +81,7 @@ namespace WelteTra.AppStart
         {
             this.serviceCollection = serviceCollection;
             ServiceCollectionServiceExtensions.AddSingleton<IHtmlToXamlConverter>(serviceCollection, new HtmlToXamlConverter());
-            ServiceCollectionServiceExtensions.AddSingleton<ISkinManger>(serviceCollection, new SkinManger(_Logger));
+            ServiceCollectionServiceExtensions.AddSingleton<ISkinManger>(serviceCollection, new SkinManger.SkinManger(_Logger));
             ServiceCollectionServiceExtensions.AddSingleton(serviceCollection, new DialogService() as IDialogService);
             IShowModalBox showModalBox = new ShowModalBoxImpl(_Logger);
             ServiceCollectionServiceExtensions.AddSingleton<IShowModalBox>(serviceCollection, showModalBox);
@@ -91,7 +91,7 @@ namespace WelteTra.AppStart
             // even when registration runs on a worker thread.
             Application.Current.Dispatcher.Invoke(() => {
                 ServiceCollectionServiceExtensions.AddSingleton(serviceCollection, new PluginController(_Logger) as IPluginController);
-                ServiceCollectionServiceExtensions.AddSingleton<IPreviewEditOperate>(serviceCollection, new DiagramCanvasManagement() as IPreviewEditOperate);
+                ServiceCollectionServiceExtensions.AddSingleton<IPreviewEditOperate>(serviceCollection, WelteTra.Modules.PlayerMainModel.DiagramCanvasManagement.Get_Instance as IPreviewEditOperate);
                 _ProjectPluginController = new PluginController(_Logger);
             });
         }

@@ -11,16 +11,11 @@ using System;
 using System.Linq;
 using System.Windows.Controls;
 using MovieMaker.Themes;
-using MovieMaker.UICommon.FrameworkElements;
 using System.IO;
 using MovieMaker.Infrastructure.Interfaces;
-using MovieMaker.Models.Common.Enums;
 using MovieMaker.MaterialModule.Models;
 using MovieMaker.StoryTimeline.TimeLine;
 using MovieMaker.Models.Interfaces;
-using MovieMaker.Models.Common;
-using MovieMaker.RegistModule.Registers.RegistButtonVM;
-using MovieMaker.Models.Common.Const;
 
 namespace WelteTra.DropCenter
 {

@@ -12,10 +12,8 @@ using MovieMaker.Common.Utls;
 using MovieMaker.DependencyInjection;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.LogFactory.ITF;
-using MovieMaker.Models.Common.Enums;
 using MovieMaker.StoryTimeline.TimeLine;
 using MovieMaker.UICommon.Dialog;
-using MovieMaker.UICommon.FrameworkElements;
 using Application = System.Windows.Application;
 
 namespace WelteTra.DropCenter

@@ -11,5 +11,10 @@ namespace WelteTra.Infrastructure
         Exit,
         LeftMenu,
         RightMenu,
+        Builtin,
+        Item,
+        Item2,
+        System,
+        SubSystemMenu,
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows;
-using MovieMaker.Infrastructure.Commands;
 using MovieMaker.Infrastructure.Enums;
 using MovieMaker.Infrastructure.Interfaces;
 
@@ -100,7 +99,7 @@ namespace WelteTra.Services
         /// <summary>
         /// Order matters: the first item added is executed and checked by the shell.
         /// </summary>
-        public void SetNavigationMetadata(params MenuCommand[] shellMenuItems)
+        public void SetNavigationMetadata(params object[] shellMenuItems)
         {
             foreach (var item in shellMenuItems)
             {

@@ -5,7 +5,6 @@ using MovieMaker.LogFactory;
 using MovieMaker.LogFactory.ITF;
 using MovieMaker.MVVM;
 using System.Windows;
-using MovieMaker.Infrastructure;
 using MovieMaker.Communication;
 using MovieMaker.Communication.ITF;
 using MovieMaker.DependencyInjection;

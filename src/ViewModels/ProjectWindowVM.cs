@@ -1,6 +1,7 @@
 using WelteTra.Properties;
 
 using WelteTra.Utils;
+using WelteTra.DialogViews;
 
 using MovieMaker.Bll.Services;
 
@@ -12,11 +13,9 @@ using MovieMaker.GAService.ITF;
 
 using MovieMaker.GAService.Models;
 
-using MovieMaker.Infrastructure;
 
 using MovieMaker.Infrastructure.Interfaces;
 
-using MovieMaker.Infrastructure.Models;
 
 using MovieMaker.LogFactory;
 
@@ -36,11 +35,9 @@ using MovieMaker.Models.Model.RatioModel;
 
 using MovieMaker.MVVM;
 
-using MovieMaker.SplitTrimModule.Helpers;
 
 using MovieMaker.StoryTimeline;
 
-using MovieMaker.StoryTimeline.Helpers;
 
 using MovieMaker.TemplateModule;
 
@@ -238,7 +235,7 @@ namespace WelteTra.ViewModels
             // closes.
             _ProjectFile = string.Empty;
             Messenger.Default.Send<string>(string.Empty, MessageTokenType.CloseProjectWindow);
-            TemplateMainWindow templateMain = new TemplateMainWindow(false);
+            var templateMain = new WelteTra.Modules.TemplateModule.TemplateMainWindow(false);
             _ShowModalBox.ShowModalBoxAsync(templateMain);
         }
 

@@ -5,7 +5,6 @@ using MovieMaker.Bridge;
 using MovieMaker.Bridge.Models;
 using MovieMaker.Common.Utls;
 using MovieMaker.DependencyInjection;
-using MovieMaker.Infrastructure;
 using MovieMaker.LogFactory.ITF;
 using MovieMaker.Models;
 using MovieMaker.Models.Base;

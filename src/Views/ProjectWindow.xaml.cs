@@ -18,7 +18,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using static MovieMaker.Models.Model.EnumType;
+using MovieMaker.Models.Model.EnumType;
 
 namespace WelteTra.Views
 {

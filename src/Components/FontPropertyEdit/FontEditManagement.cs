@@ -14,7 +14,6 @@ namespace WelteTra.Components.FontPropertyEdit
     using System.Collections;
     using System.Collections.ObjectModel;
     using WelteTra.Primitives.MarkupConverter;
-    using WelteTra.Primitives.Utilities;
     using MovieMaker.Common.Base;
     using MovieMaker.Common.Log4Net;
     using MovieMaker.Common.Utls;

@@ -1,4 +1,3 @@
-using WelteTra.Modules.AnimationModule.Models;
 using MovieMaker.Infrastructure.Enums;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.Models;

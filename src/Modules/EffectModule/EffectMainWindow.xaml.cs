@@ -1,4 +1,3 @@
-using WelteTra.Modules.EffectModule.Models;
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Log4Net;
 using MovieMaker.Infrastructure.Entities;

@@ -1,6 +1,7 @@
 using MovieMaker.Common.Base;
 using MovieMaker.Infrastructure.Attributes;
-using MovieMaker.Infrastructure.Commands;
+using MovieMaker.LogFactory.ITF;
+using WelteTra.Infrastructure;
 using MovieMaker.Infrastructure.Entities;
 using MovieMaker.Infrastructure.Enums;
 using MovieMaker.Infrastructure.Interfaces;

@@ -2,19 +2,15 @@
 
 using MovieMaker.Common;
 using MovieMaker.Common.Base;
-using MovieMaker.Common.Dialog;
 using MovieMaker.Common.Utls;
-using MovieMaker.Infrastructure;
 using MovieMaker.Infrastructure.Attributes;
 using MovieMaker.Infrastructure.Entities;
 using MovieMaker.Infrastructure.Interfaces;
-using MovieMaker.Infrastructure.Commands;
-using MovieMaker.Infrastructure.Controllers;
+using MovieMaker.LogFactory.ITF;
+using WelteTra.Infrastructure;
 using MovieMaker.Models;
 using MovieMaker.Models.Base;
-using MovieMaker.Bll.Base.DatabaseLogics;
 using WelteTra.Modules.PanAndZoomModule.ViewModels;
-using MovieMaker.Infrastructure.Extensions;
 
 #endregion
 

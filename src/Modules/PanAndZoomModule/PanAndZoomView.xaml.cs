@@ -9,7 +9,6 @@ using MVVMLight.Messaging;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Markup;
-using MovieMaker.Bll.Base.DatabaseLogics;
 using MovieMaker.Bll.Services;
 using MovieMaker.ElementsManager;
 using MovieMaker.Models;

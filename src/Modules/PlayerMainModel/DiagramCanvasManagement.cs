@@ -26,7 +26,7 @@ namespace WelteTra.Modules.PlayerMainModel
     /// <summary>
     /// 在此管理画布，会自动使用防腐层
     /// </summary>
-    class DiagramCanvasManagement
+    class DiagramCanvasManagement : MovieMaker.PropertyEditModule.IPreviewEditOperate
     {
         /// <summary>
         /// Created on first read of Get_Instance and never replaced, so every PlayerMainVM binds to

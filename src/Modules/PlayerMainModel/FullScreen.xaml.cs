@@ -14,14 +14,11 @@ using System.Runtime.CompilerServices;
 using MovieMaker.Models;
 using MovieMaker.Bll;
 using MovieMaker.Bll.Factoty;
-using MovieMaker.Main;
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Log4Net;
 using MovieMaker.Models.Model;
 using MovieMaker.Models.Model.EnumType;
-using WelteTra.Modules.DeviceMange;
 using MovieMaker.Models.Model.FullScreen;
-using MovieMaker.MVVM.Message;
 using GalaSoft.MvvmLight.Messaging;
 using System.Threading;
 

@@ -2,7 +2,6 @@ using System;
 
 using MovieMaker.Infrastructure.Attributes;
 using MovieMaker.Infrastructure.Interfaces;
-using MovieMaker.Main;
 
 namespace WelteTra.Modules.PlayerMainModel
 {

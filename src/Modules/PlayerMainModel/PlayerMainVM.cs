@@ -23,7 +23,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using WelteTra.Components;
 using MovieMaker.StoryTimeline;
-using MovieMaker.StoryTimeline.Extensions;
 using MovieMaker.Models.Interfaces;
 using MovieMaker.Common.Utls;
 using WelteTra.ViewModels;

@@ -1,12 +1,8 @@
-using WelteTra.Lib.Common.Base;
-using WelteTra.Modules.PropertyModule;
 using MovieMaker.Infrastructure.Attributes;
-using MovieMaker.Infrastructure.Commands;
 using MovieMaker.Infrastructure.Entities;
 using MovieMaker.Infrastructure.Events;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.Models.Base;
-using MovieMaker.Resources.MedioRes;
 using System;
 
 namespace WelteTra.Modules.PreviewModule

@@ -7,16 +7,12 @@ using MovieMaker.Bll.Services.ElementManager;
 using MovieMaker.Common;
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Log4Net;
-using MovieMaker.Common.Util;
 using MovieMaker.Infrastructure.Enums;
 using MovieMaker.Models;
 using MovieMaker.Models.Base;
-using MovieMaker.Models.Event;
 using MovieMaker.Models.Ext;
 using MovieMaker.Models.Interfaces;
-using MovieMaker.Models.Interfaces.ViewModel;
 using MovieMaker.Models.JsonModels;
-using MovieMaker.Models.Message;
 using MovieMaker.Models.Model;
 using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.PropertyEffects;
@@ -745,7 +741,7 @@ namespace WelteTra.Modules.PropertyEffectModule
             // with its result.
             if (PlayManager != null && PlayManager.Status == PlayStatus.Play)
                 PlayManager.Pause();
-            var result = CoreServices.MovieMakerClient.DefaultContext.SendCommand(json);
+            var result = MovieMaker.Bll.CoreServices.MovieMakerClient.DefaultContext.SendCommand(json);
             var msg = string.Format("execute clip property command:{0},result:{1}", json, result);
             SingletonBase<SolreVioLoger>.Instance.Log(LogType.All, msg, null);
         }

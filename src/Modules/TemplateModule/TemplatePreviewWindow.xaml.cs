@@ -1,5 +1,4 @@
 using MovieMaker.Models.Base;
-using MovieMaker.Models.ExtendHelper;
 using MovieMaker.Models.Interfaces;
 using MovieMaker.Models.Model.Templates;
 using WelteTra.CustomControls;

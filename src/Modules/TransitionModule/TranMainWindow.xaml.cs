@@ -10,7 +10,6 @@ using System.Windows;
 using MovieMaker.Models.Interfaces;
 using MovieMaker.Common.Log4Net;
 using MVVMLight.Messaging;
-using WelteTra.Modules.TransitionModule.Models;
 using WelteTra.Modules.TransitionModule.ViewModels;
 using MovieMaker.Infrastructure.Interfaces;
 

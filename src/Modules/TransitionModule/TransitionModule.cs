@@ -7,10 +7,8 @@ using MovieMaker.Models.Model;
 using MovieMaker.Common.Base;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.Infrastructure.Attributes;
-using MovieMaker.Infrastructure.Commands;
-using MovieMaker.Models.Model.SymData;
-using WelteTra.CommonTool;
-using MovieMaker.Models.Manage;
+using MovieMaker.LogFactory.ITF;
+using WelteTra.Infrastructure;
 
 namespace WelteTra.Modules.TransitionModule
 {
@@ -48,7 +46,7 @@ namespace WelteTra.Modules.TransitionModule
                 MenuDelegateCommand = new CommandBase(ShowModuleExecute_EventHandler, CanShowModuleExecute_EventHandler),
                 MenuCommandInfo = new MenuInfo(90, 90, "子系统", null, "TransitionMainWindowStyle_MenuStyle", m_view.ModuleName)
                 {
-                    MenuType = MovieMaker.Infrastructure.Entities.TopMenuType.Item2,
+                    MenuType = TopMenuType.Item2,
                 }
             };
             m_navService.SetNavigationMetadata(new MenuCommand[] { cmd });

@@ -10,7 +10,6 @@ using MovieMaker.Common.Base;
 using WelteTra.AppStart;
 using MVVMLight.Messaging;
 using MovieMaker.StoryTimeline;
-using MovieMaker.StoryTimeline.Extensions;
 using MovieMaker.Bll.Services;
 using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Infrastructure.Enums;

@@ -1,4 +1,3 @@
-using WelteTra.Modules.AnimationModule.Models;
 using MovieMaker.Bll.Services;
 using MovieMaker.Common.Utls;
 using MovieMaker.Models;
@@ -7,7 +6,6 @@ using MovieMaker.Models.Interfaces;
 using MovieMaker.Models.JsonModels;
 using MovieMaker.Models.Model.EnumType;
 using MovieMaker.StoryTimeline;
-using MovieMaker.StoryTimeline.Extensions;
 using MovieMaker.StoryTimeline.TimeLine;
 using MVVMLight.Messaging;
 using System.Collections.Generic;

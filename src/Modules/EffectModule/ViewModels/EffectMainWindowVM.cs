@@ -1,4 +1,3 @@
-using WelteTra.Modules.EffectModule.Models;
 using MovieMaker.Bll.Services;
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Log4Net;
@@ -12,7 +11,6 @@ using MovieMaker.Models.JsonModels;
 using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.StoryTimeline;
-using MovieMaker.StoryTimeline.Extensions;
 using MovieMaker.StoryTimeline.TimeLine;
 using MVVMLight.Messaging;
 using System;

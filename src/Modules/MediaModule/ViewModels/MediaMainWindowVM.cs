@@ -18,12 +18,12 @@ using MovieMaker.Bll.Interfaces;
 using MovieMaker.Bll.Services;
 using MovieMaker.Models.Model;
 using MVVMLight.Messaging;
-using WelteTra.Modules.MediaModule.Models;
 using MovieMaker.ElementsManager;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Infrastructure.Enums;
 using WelteTra.DialogViews;
 using MovieMaker.Infrastructure.Entities;
+using MovieMaker.LogFactory.ITF;
 
 namespace WelteTra.Modules.MediaModule.ViewModels
 {

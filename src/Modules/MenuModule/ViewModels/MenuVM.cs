@@ -28,7 +28,7 @@ using MovieMaker.UICommon.Dialog;
 
 namespace WelteTra.Modules.MenuModule.ViewModels
 {
-    public class MenuVM : ViewModelBase
+    public class MenuVM : MovieMaker.MVVM.ViewModelBase
     {
         private readonly IDialogService m_dialogService;
         private IUserOperateData m_userOperateData;

@@ -1,9 +1,7 @@
 namespace WelteTra.Modules.TemplateModule.ViewModels
 {
-    using WelteTra.Commons;
     using WelteTra.DialogViews;
     using WelteTra.DistributionModule.Windows;
-    using WelteTra.Modules.TemplateModule.Models;
     using WelteTra.Views;
     using WelteTra.Components.LoadingWait;
     using MovieMaker.Bll.CoreServices;
@@ -18,7 +16,6 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
     using MovieMaker.ElementsManager;
     using MovieMaker.Infrastructure.Entities;
     using MovieMaker.Infrastructure.Enums;
-    using MovieMaker.Infrastructure.Utility;
     using MovieMaker.Models;
     using MovieMaker.Models.Base;
     using MovieMaker.Models.Interfaces;

@@ -1,0 +1,40 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace MovieMaker.PropertyEditModule
+{
+    /// <summary>
+    /// The clip property editor panel: rotate, flip, contrast/saturation/brightness, 3D LUT,
+    /// reset, undo and OK. Everything is bound by name to its DataContext, the editor's view model,
+    /// which the program sets when a clip is chosen for editing.
+    /// </summary>
+    public partial class PropertyEditMainView : UserControl
+    {
+        public PropertyEditMainView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The view model stores a slider position without sending it; its DoBsc applies the three
+        /// positions. It runs after the binding has written the new value back, and only for a
+        /// change the user made, not for values the view model pushes.
+        /// </summary>
+        private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            var slider = (Slider)sender;
+            if (!slider.IsMouseCaptureWithin && !slider.IsKeyboardFocusWithin)
+            {
+                return;
+            }
+            object viewModel = DataContext;
+            var doBsc = viewModel?.GetType().GetMethod("DoBsc", Type.EmptyTypes);
+            if (doBsc != null)
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => doBsc.Invoke(viewModel, null)));
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace MovieMaker.UICommon
+{
+    public partial class LoadingControl : UserControl
+    {
+        public LoadingControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

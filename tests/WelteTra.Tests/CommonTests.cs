@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using MovieMaker.Common.Base;
+using MovieMaker.Common.Factory;
+using MovieMaker.Common.Log4Net;
+using MovieMaker.Common.Model;
+using MovieMaker.Common.Utls;
+using MovieMaker.DependencyInjection;
+using MVVMLight.Messaging;
+using Xunit;
+
+namespace WelteTra.Tests
+{
+    public class CommonTests
+    {
+        private class Counted : SingletonBase<Counted>
+        {
+            public static int Created;
+
+            private Counted()
+            {
+                Interlocked.Increment(ref Created);
+                Thread.Sleep(50);
+            }
+        }
+
+        public interface IRegisteredService
+        {
+        }
+
+        public interface IMissingService
+        {
+        }
+
+        private class RegisteredService : IRegisteredService
+        {
+        }
+
+        private enum TestToken
+        {
+            Ping
+        }
+
+        [Fact]
+        public void SingletonBase_builds_one_instance_through_the_private_ctor_across_threads()
+        {
+            var instances = Enumerable.Range(0, 8).Select(_ => Task.Run(() => Counted.Instance)).Select(t => t.Result).ToList();
+
+            Assert.All(instances, i => Assert.Same(instances[0], i));
+            Assert.Equal(1, Counted.Created);
+        }
+
+        [Fact]
+        public void GetService_is_null_until_registered_then_returns_the_registered_object()
+        {
+            Assert.Null(ApplicationServiceExtensions.GetService<IMissingService>(null));
+
+            var service = new RegisteredService();
+            ServiceCollectionServiceExtensions.AddSingleton<IRegisteredService>(ServiceCollection.Current, service);
+
+            Assert.Same(service, ApplicationServiceExtensions.GetService<IRegisteredService>(null));
+        }
+
+        [Fact]
+        public void Messenger_Default_is_the_GalaSoft_bus_and_Unregister_stops_delivery()
+        {
+            var recipient = new object();
+            var received = new List<string>();
+            Messenger.Default.Register<string>(recipient, TestToken.Ping, received.Add);
+            MessengerHelper.Register<bool>(recipient, TimeLineTokenType.CloseEditTextView_Token, b => received.Add("helper:" + b));
+
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("from galasoft", TestToken.Ping);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("other token", TimeLineTokenType.SelectedChanged);
+            MessengerHelper.Send(TimeLineTokenType.CloseEditTextView_Token, false);
+            Messenger.Default.Unregister(recipient);
+            Messenger.Default.Send("after unregister", TestToken.Ping);
+
+            Assert.Equal(new[] { "from galasoft", "helper:False" }, received);
+        }
+
+        [Fact]
+        public async Task EventQueue_runs_the_last_call_once_after_the_delay_and_Clear_drops_it()
+        {
+            var calls = new List<object>();
+            var queue = new EventQueue((s, a) => { lock (calls) { calls.Add(a); } }, 50);
+
+            queue.OnHandler(null, 1);
+            queue.OnHandler(null, 2);
+            await Task.Delay(400);
+            queue.OnHandler(null, 3);
+            queue.Clear();
+            await Task.Delay(400);
+
+            Assert.Equal(new object[] { 2 }, calls);
+        }
+
+        [Fact]
+        public void CompressUtl_extracts_a_zip_over_existing_files_into_a_PathUtils_folder()
+        {
+            string root = Path.Combine(PathUtils.TempFilesCachPath, Guid.NewGuid().ToString("N"));
+            string source = Path.Combine(root, "src");
+            Directory.CreateDirectory(Path.Combine(source, "Resource"));
+            File.WriteAllText(Path.Combine(source, "Resource", "a.txt"), "new");
+            string zip = Path.Combine(root, "pack.zip");
+            ZipFile.CreateFromDirectory(source, zip);
+            string dest = Path.Combine(root, "dest");
+            Directory.CreateDirectory(Path.Combine(dest, "Resource"));
+            File.WriteAllText(Path.Combine(dest, "Resource", "a.txt"), "old");
+
+            CompressUtl.DeCompressDirectory(zip, dest);
+
+            Assert.True(Directory.Exists(PathUtils.TempFilesCachPath));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(dest, "Resource", "a.txt")));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void Serializer_reads_back_what_it_wrote_and_gives_null_for_a_missing_file()
+        {
+            string file = Path.Combine(PathUtils.TempFilesCachPath, Guid.NewGuid().ToString("N"), "list.json");
+            ISerializer serializer = SerializerFactory.GetSerilizer(SerializerProviderType.JSON);
+
+            serializer.Serialize(new List<string> { "a", "b" }, file);
+
+            Assert.Equal(new[] { "a", "b" }, serializer.DeSerialize<List<string>>(file));
+            Assert.Null(SerializerFactory.GetSerilizer(SerializerProviderType.DataJson).DeSerialize<List<string>>(file + ".missing"));
+        }
+
+        [Fact]
+        public void Logger_writes_under_the_log_folder_and_never_throws()
+        {
+            MovieMaker.LogFactory.ITF.ILog log = SolreVioLoger.Instance;
+
+            SolreVioLoger.Instance.Log(LogType.Error, null, new InvalidOperationException());
+            log.Log(MovieMaker.LogFactory.LogType.FATAL, "common test fatal");
+
+            Assert.Contains(Directory.GetFiles(PathUtils.LogPath), f => File.ReadAllText(f).Contains("common test fatal"));
+        }
+    }
+}
