@@ -36,12 +36,13 @@ using System.Windows.Media.Imaging;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using WelteTra.Utils;
+using WelteTra.Services;
 namespace WelteTra
 {
     /// <summary>
     /// <see cref="ShellView"/> is the interaction logic for ShellView.xaml.
     /// </summary>
-    public partial class ShellView
+    public partial class ShellView : IShellView
     {
         #region Override Method
 
@@ -96,6 +97,7 @@ namespace WelteTra
 
             //得到msgswitchmodule 消息，打开查找独有素材窗口
             Messenger.Default.Register<List<MaterialModel>>(this, EnumType.MessageTokenType.FindLostOnlineResources, OnFindLostOnlineResources);
+            ModuleLoader.Load(this);
         }
 
         private void InitGuideService()
@@ -228,6 +230,7 @@ namespace WelteTra
             var name = info.MenuCommandInfo.MenuType;
 
             m_menus[info.MenuCommandInfo.ModuleName] = radioButton;
+            MenuPanel.Children.Add(radioButton);
             if (isFirstModule)
             {
                 firstModule = radioButton;
@@ -237,6 +240,8 @@ namespace WelteTra
             }
             isFirstModule = false;
         }
+
+        void IShellView.AddMenuItem(object info) => AddMenuItem((MenuCommand)info);
 
         #endregion
 

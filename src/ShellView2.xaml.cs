@@ -13,7 +13,6 @@ using WelteTra.AppStart;
 using WelteTra.CustomControls;
 using WelteTra.DialogViews;
 using WelteTra.Modules.TemplateModule;
-using WelteTra.Tests;
 using WelteTra.Utils;
 using WelteTra.Views;
 using MovieMaker.Bll.Repostories;
@@ -22,7 +21,7 @@ using MovieMaker.Common;
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Log4Net;
 using MovieMaker.Common.Utls;
-using MovieMaker.Infrastructure.Commands;
+using WelteTra.Infrastructure;
 using MovieMaker.Infrastructure.Entities;
 using MovieMaker.Infrastructure.Enums;
 using MovieMaker.Infrastructure.Interfaces;
@@ -36,7 +35,7 @@ namespace WelteTra
     /// <summary>
     /// ShellView2.xaml 的交互逻辑
     /// </summary>
-    public partial class ShellView2 : BaseWindow, IShellView, IShowModalBox
+    public partial class ShellView2 : BaseWindow, IShellView
     {
         #region Fileds
 
@@ -303,6 +302,8 @@ namespace WelteTra
         #region Public Methods
 
 
+        void IShellView.AddMenuItem(object info) => AddMenuItem((MenuCommand)info);
+
         /// <summary>
         /// Add menu item
         /// </summary>
@@ -509,15 +510,13 @@ namespace WelteTra
 
         private void debug3_Click(object sender, RoutedEventArgs e)
         {
-            var projectWindow = new ProjectWindow();
+            var projectWindow = new ProjectWindow(new MovieMaker.Plugin.PluginController(MovieMaker.DependencyInjection.ApplicationServiceExtensions.GetService<MovieMaker.LogFactory.ITF.ILog>(Application.Current)));
             projectWindow.Show();
 
         }
 
         private void debug4_Click(object sender, RoutedEventArgs e)
         {
-            var rw = new Window1();
-            rw.Show();
         }
 
         private void TextBlock_DragEnter(object sender, DragEventArgs e)

@@ -30,11 +30,6 @@ namespace MovieMaker.MVVM
         protected virtual Type VMType => null;
 
         /// <summary>
-        /// The guide overlay host of the window; null unless one has been set.
-        /// </summary>
-        public object FlowContent { get; set; }
-
-        /// <summary>
         /// Raised by EndInit at the end of InitializeComponent.
         /// </summary>
         protected override void OnInitialized(EventArgs e)

@@ -41,6 +41,13 @@ namespace WelteTra.AppStart
         public Action CloseLoadingWindow;
         public Action LoadMainWindow;
 
+        public INavigationService NavService => ApplicationServiceExtensions.GetService<INavigationService>(Application.Current);
+        public IShowModalBox ShowModalBox => ApplicationServiceExtensions.GetService<IShowModalBox>(Application.Current);
+        public MovieMaker.Common.Configs.HwaccelAbility DecodeAccelInfo => ApplicationServiceExtensions.GetService<IPCContainer>(Application.Current)?.DecodeAccelInfo;
+        public System.Collections.Specialized.NameValueCollection AppConfig => System.Configuration.ConfigurationManager.AppSettings;
+        public T Resolve<T>() where T : class => ApplicationServiceExtensions.GetService<T>(Application.Current);
+        public void RegisterService<T>(T service) where T : class => ServiceCollectionServiceExtensions.AddSingleton(serviceCollection, service);
+
         private AppContextManager()
         {
             _Logger = ApplicationServiceExtensions.GetService<ILog>(Application.Current);
@@ -83,6 +90,7 @@ namespace WelteTra.AppStart
             ServiceCollectionServiceExtensions.AddSingleton<IHtmlToXamlConverter>(serviceCollection, new HtmlToXamlConverter());
             ServiceCollectionServiceExtensions.AddSingleton<ISkinManger>(serviceCollection, new SkinManger.SkinManger(_Logger));
             ServiceCollectionServiceExtensions.AddSingleton(serviceCollection, new DialogService() as IDialogService);
+            ServiceCollectionServiceExtensions.AddSingleton<MovieMaker.Infrastructure.Entities.IDialogService>(serviceCollection, new WelteTra.DialogViews.DialogService());
             IShowModalBox showModalBox = new ShowModalBoxImpl(_Logger);
             ServiceCollectionServiceExtensions.AddSingleton<IShowModalBox>(serviceCollection, showModalBox);
             var d = new LimitRuleDialogService(showModalBox);

@@ -18,10 +18,7 @@ namespace WelteTra.DialogViews
     /// </summary>
     public class DialogService : IDialogService
     {
-        /// <summary>
-        /// Private, so the class cannot be created with new from outside itself.
-        /// </summary>
-        private DialogService()
+        public DialogService()
         {
         }
 

@@ -16,5 +16,6 @@ namespace WelteTra.Infrastructure
         Item2,
         System,
         SubSystemMenu,
+        SYSTEMMENU,
     }
 }

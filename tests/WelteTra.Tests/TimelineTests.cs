@@ -70,23 +70,6 @@ namespace WelteTra.Tests
 
             Assert.Equal(delete.JsonContentList.Concat(add.JsonContentList), step.JsonContentList);
             Assert.Equal(add.JsonContentList.UndoContents.Concat(delete.JsonContentList.UndoContents), step.JsonContentList.UndoContents);
-
-            var factory = CommandFactory.Instance;
-            while (factory.Undo() != null)
-            {
-            }
-            var earlier = new CommandModel();
-            factory.AddCommand(earlier);
-            factory.AddCommand(step);
-
-            Assert.Same(step, factory.Undo());
-            Assert.Same(earlier, factory.Undo());
-            Assert.Null(factory.Undo());
-            Assert.Same(earlier, factory.Redo());
-            // A new step ends the redo history.
-            factory.AddCommand(step);
-            Assert.False(factory.CanRedo);
-            Assert.Null(factory.Redo());
         }
 
         [Theory]

@@ -62,13 +62,13 @@ namespace WelteTra.Modules.TemplateModule
         private System.Windows.Window m_view;
 
         /// <summary>
-        /// Passes false so closing the window sends no C_EditWindowShow. Once ShowModalBox returns,
-        /// navigation goes back to the previous module.
+        /// Passes false so closing the window sends no C_EditWindowShow. ShowModalBoxAsync returns at
+        /// once, so navigation goes back to the previous module while the window is shown.
         /// </summary>
         private void ShowModuleExecute_EventHandler(object obj)
         {
             m_view = new TemplateMainWindow(false);
-            SingletonBase<WelteTra.AppStart.AppContextManager>.Instance.ShowModalBox.ShowModalBox(m_view);
+            SingletonBase<WelteTra.AppStart.AppContextManager>.Instance.ShowModalBox.ShowModalBoxAsync(m_view);
             m_navService.RedirectToLastModule();
         }
     }
