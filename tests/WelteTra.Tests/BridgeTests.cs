@@ -1,14 +1,26 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using MovieMaker.Bll.Services;
 using MovieMaker.Bridge;
+using MovieMaker.Communication.ITF;
+using MovieMaker.Config;
+using MovieMaker.DependencyInjection;
+using MovieMaker.GAService.ITF;
+using MovieMaker.GuideService.Interfaces;
+using MovieMaker.Infrastructure.Interfaces;
+using MovieMaker.LogFactory.ITF;
 using MovieMaker.Models.Model.ProjectManagementModel;
-using MovieMaker.Models.Model.RatioModel;
 using Xunit;
 
 namespace WelteTra.Tests
 {
+    /// <summary>
+    /// The program's own bookkeeping, reached as the program reaches it: through ApiClient, or
+    /// through Entry where the screens call it directly.
+    /// </summary>
     public class BridgeTests
     {
         private static ResponseEntity Call(string path, object data = null)
@@ -17,13 +29,29 @@ namespace WelteTra.Tests
         }
 
         [Fact]
+        public void LoadingDataRegistersWhatTheStartPathResolves()
+        {
+            ApiClient.InitEnvironment();
+            IServiceCollection handedOn = null;
+            Assert.True(ApiClient.LoadingSystemData(services => handedOn = services));
+
+            Assert.Same(ServiceCollection.Current, handedOn);
+            foreach (var type in new[] { typeof(ILog), typeof(IUserOperateData), typeof(IProjectManager), typeof(IPCContainer),
+                typeof(IFileOpration), typeof(IAdMessageService), typeof(IUserConfig), typeof(IGuideService), typeof(IRecentProject), typeof(IGAService) })
+            {
+                Assert.NotNull(ServiceCollection.Current.GetService(type));
+            }
+            Assert.Same(ProjectManagerImpl.Instance, ServiceCollection.Current.GetService(typeof(IProjectManager)));
+        }
+
+        [Fact]
         public void CreatedProjectIsListedAndIsNoTemplate()
         {
-            var ratio = (Call("AspectRatio.GetAspectRatioModelList").Data as List<AspectRatioModel>).First();
-            Assert.IsType<bool>(Call("Project.CreateProject", ratio).Data);
+            // As at start-up: the engine runs before the project window creates a project.
+            Assert.True(ApiClient.LoadingSystemData(services => { }));
+            Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
 
-            var recent = Call("RecentProject.LoadRecentProject").Data as List<RecentProjectModel>;
-            var created = recent.First();
+            var created = (Call("RecentProject.LoadRecentProject").Data as List<RecentProjectModel>).First();
             Assert.True(created.CanUse);
             Assert.True(File.Exists(created.SavePath));
             Assert.False((bool)Call("ProjectManage.CheckTemplateProject", created.SavePath).Data);
@@ -37,11 +65,9 @@ namespace WelteTra.Tests
         [Fact]
         public void SizeFindsItsAspectRatio()
         {
-            var match = Call("AspectRatio.GetAspectRatioModel", new Size(1280, 720));
-            Assert.Equal(1, match.Code);
-            Assert.Equal("16:9", ((AspectRatioModel)match.Data).Name);
-            Assert.Equal("9:16", ((AspectRatioModel)Call("AspectRatio.GetAspectRatioModel", new Size(720, 1280)).Data).Name);
-            Assert.NotNull(Call("AspectRatio.GetAspectRatioModel", Size.Empty).Data);
+            Assert.Equal("16:9", ApiClient.GetAspectRatioModel(new Size(1280, 720)).Name);
+            Assert.Equal("9:16", ApiClient.GetAspectRatioModel(new Size(720, 1280)).Name);
+            Assert.NotNull(ApiClient.GetAspectRatioModel(Size.Empty));
             Assert.NotEqual(1, Call("AspectRatio.GetAspectRatioModel", new Size(100, 37)).Code);
         }
 

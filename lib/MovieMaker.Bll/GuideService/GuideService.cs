@@ -7,11 +7,11 @@ namespace MovieMaker.GuideService.Interfaces
 {
     /// <summary>
     /// The first-run guide: shows the guide overlay the shell hosts until the user has seen it.
-    /// The host is the shell's guide control (any FrameworkElement).
+    /// The host is the shell's guide control (any element).
     /// </summary>
     public interface IGuideService
     {
-        void SetGuideContent(FrameworkElement host, IUserConfig config);
+        void SetGuideContent(DependencyObject host, IUserConfig config);
     }
 }
 
@@ -22,13 +22,13 @@ namespace MovieMaker.GuideService
         /// <summary>
         /// The guide is shown on the first run only: a config that has recorded it hides it.
         /// </summary>
-        public void SetGuideContent(FrameworkElement host, IUserConfig config)
+        public void SetGuideContent(DependencyObject host, IUserConfig config)
         {
             var userConfig = config as UserConfig;
             bool show = userConfig != null && !userConfig.GuideShown;
             if (host != null)
             {
-                host.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+                host.SetValue(UIElement.VisibilityProperty, show ? Visibility.Visible : Visibility.Collapsed);
             }
             if (show)
             {

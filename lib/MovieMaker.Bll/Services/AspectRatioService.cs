@@ -29,9 +29,15 @@ namespace MovieMaker.Bll.Services
             new RatioEntry { Name = "21:9", Width = 2560, Height = 1080, Profile = "cinema_1080p_25" },
         };
 
+        /// <summary>
+        /// One model per ratio, handed out by both calls: the start screen's picker shows the
+        /// default ratio as selected only when it is the very object of its list.
+        /// </summary>
+        private static readonly List<AspectRatioModel> Models = Ratios.Select(ToModel).ToList();
+
         public static List<AspectRatioModel> GetAspectRatioModelList()
         {
-            return Ratios.Select(ToModel).ToList();
+            return Models.ToList();
         }
 
         /// <summary>
@@ -41,7 +47,7 @@ namespace MovieMaker.Bll.Services
         public static AspectRatioModel GetAspectRatioModel(Size size)
         {
             var entry = size.IsEmpty ? Ratios[0] : Match(size);
-            return entry == null ? null : ToModel(entry);
+            return entry == null ? null : Models.First(m => m.Name == entry.Name);
         }
 
         internal static RatioEntry Match(Size size)

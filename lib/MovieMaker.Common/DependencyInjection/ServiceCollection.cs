@@ -8,9 +8,6 @@ namespace MovieMaker.DependencyInjection
     public interface IServiceCollection
     {
         void Add(Type serviceType, object instance);
-
-        /// <summary>The instance registered for serviceType, or null.</summary>
-        object GetService(Type serviceType);
     }
 
     /// <summary>The process's service registry: live (later registrations are seen at once) and thread-safe.</summary>
@@ -29,6 +26,7 @@ namespace MovieMaker.DependencyInjection
             m_services[serviceType] = instance;
         }
 
+        /// <summary>The instance registered for serviceType, or null.</summary>
         public object GetService(Type serviceType)
         {
             object instance;

@@ -5,8 +5,6 @@ namespace MovieMaker.Infrastructure.Interfaces
     /// </summary>
     public interface INavigationService
     {
-        string GetActiveModule();
-
         /// <summary>
         /// Puts the view into the region named by its RegionName. Returns false when the view is
         /// already the active main view.

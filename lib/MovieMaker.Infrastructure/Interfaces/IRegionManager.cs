@@ -8,7 +8,5 @@ namespace MovieMaker.Infrastructure.Interfaces
         bool RemoveViewFromRegion(string regionName);
 
         bool AddViewToRegion(string regionName, object view);
-
-        object GetViewFromRegion(string regionName);
     }
 }

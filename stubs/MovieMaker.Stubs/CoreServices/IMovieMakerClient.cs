@@ -9,19 +9,6 @@ namespace MovieMaker.Bll.CoreServices
         /// <summary>Player and export commands.</summary>
         bool PlayControl(string json);
 
-        /// <summary>Creates the engine's player or export service (OPEN_MOVIE, createPreviewService).</summary>
-        bool CreateService(string json);
-
-        /// <summary>Starts a new engine on that port and connects to it.</summary>
-        bool OpenNew(string host, int port);
-
-        void Close();
-
-        /// <summary>EXPORT_TOTALPOS / EXPORT_CURRENTPOS.</summary>
-        int GetFramePos(string json);
-
-        bool VerifyExportCompleted(string json);
-
         /// <summary>SAVE_XMLFILE: the path of the MLT XML the engine wrote, null on failure.</summary>
         string GetMeltXmlPath(string json);
 

@@ -37,6 +37,7 @@ namespace MovieMaker.Bll.CoreServices
             }
         }
 
+        /// <summary>Starts a new engine on that port and connects to it.</summary>
         public bool OpenNew(string host, int port)
         {
             var engine = EngineHost.Launch(host, port);
@@ -67,12 +68,14 @@ namespace MovieMaker.Bll.CoreServices
             return engine != null && engine.Execute(json);
         }
 
+        /// <summary>Creates the engine's player or export service (OPEN_MOVIE, createPreviewService).</summary>
         public bool CreateService(string json)
         {
             var engine = Engine;
             return engine != null && engine.Execute(json);
         }
 
+        /// <summary>EXPORT_TOTALPOS / EXPORT_CURRENTPOS.</summary>
         public int GetFramePos(string json)
         {
             var engine = Engine;

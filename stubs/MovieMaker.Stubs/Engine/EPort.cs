@@ -8,8 +8,6 @@ namespace MovieMaker.Communication
         /// <summary>The material preview engine (PreviewContext).</summary>
         Preview,
         /// <summary>The export engine, opened per export (ExportContext).</summary>
-        Export,
-        /// <summary>The template editor's engine, opened with the editor (TemplateContext).</summary>
-        Template
+        Export
     }
 }
