@@ -77,7 +77,7 @@ namespace WelteTra.Views
             Loaded += ProjectWindow_Loaded;
             Unloaded += ProjectWindow_Unloaded;
             //接收项目管理查询消息
-            Messenger.Default.Register<string>(this, MessageTokenType.ProjectManagementSearch, DoSearch);
+            Messenger.Default.Register<string>(this, MessageTokenType.RecentProjectChanged, DoSearch);
             // Any sender can close this window by posting this token; the string payload is
             // ignored.
             Messenger.Default.Register<string>(this, MessageTokenType.CloseProjectWindow, s => Close());

@@ -42,9 +42,9 @@ namespace WelteTra.Modules.PlayerMainModel
             InitializeComponent();
 
             this.Loaded += PlayerMainView_Loaded;
-            // Keys broadcast on the PlayExKeyDown token reach the shortcut handler below whichever
+            // Keys broadcast on the OnPreviewKeyUp_Backward5s token reach the shortcut handler below whichever
             // element has focus.
-            Messenger.Default.Register<KeyEventArgs>(this, EnumType.MessageTokenType.PlayExKeyDown, t => UserControl_PreviewKeyUp(t));
+            Messenger.Default.Register<KeyEventArgs>(this, EnumType.MessageTokenType.OnPreviewKeyUp_Backward5s, t => UserControl_PreviewKeyUp(t));
             Messenger.Default.Register<bool>(this, TimeLineTokenType.FullScreen_Token, isFulleScreen =>
             {
                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.Normal, "Play Get RenameHtmlAfter_Token", null);

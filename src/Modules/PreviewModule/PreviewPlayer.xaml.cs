@@ -101,7 +101,7 @@ namespace WelteTra.Modules.PreviewModule
 			});
 
 			//素材预览
-			Messenger.Default.Register<Tuple<Point, MaterialModel, Visibility>>(this, EnumType.MessageTokenType.MaterialPreview, (args) =>
+			Messenger.Default.Register<Tuple<Point, MaterialModel, Visibility>>(this, EnumType.MessageTokenType.ShowPreviewWindow, (args) =>
 			{
 				// Messages may arrive off the UI thread. Invoke is synchronous, so the sender
 				// waits until the popup is updated.
@@ -169,7 +169,7 @@ namespace WelteTra.Modules.PreviewModule
 				});
 			});
 			//帮助视频预览
-			Messenger.Default.Register<Tuple<Point, Visibility, HelpVideoEnum>>(this, EnumType.MessageTokenType.HelpVideoPreview,(args) =>
+			Messenger.Default.Register<Tuple<Point, Visibility, HelpVideoEnum>>(this, EnumType.MessageTokenType.TryPreviewVideoNotice,(args) =>
 			{
 				this.Dispatcher.Invoke(() =>
 				{

@@ -55,7 +55,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             //删除数据成功
             Messenger.Default.Register<List<string>>(this, EnumType.MessageTokenType.Media_Token_Deleted, DoMediaDelete);
             //最少化后如果选择了菜单栏导入素材1
-            Messenger.Default.Register<string>(this, EnumType.MessageTokenType.Menu_Token_ImportSource, OnImportSource);
+            Messenger.Default.Register<string>(this, EnumType.MessageTokenType.ImportFromPC, OnImportSource);
             //恢复默认
             Messenger.Default.Register<string>(this, EnumType.MessageTokenType.MenuResetWindowLayout_Token, OnResetWindowLayout);
             #endregion
