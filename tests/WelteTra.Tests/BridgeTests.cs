@@ -12,6 +12,7 @@ using MovieMaker.GAService.ITF;
 using MovieMaker.GuideService.Interfaces;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.LogFactory.ITF;
+using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.ProjectManagementModel;
 using Xunit;
 
@@ -49,7 +50,12 @@ namespace WelteTra.Tests
         {
             // As at start-up: the engine runs before the project window creates a project.
             Assert.True(ApiClient.LoadingSystemData(services => { }));
+            string announced = null;
+            var player = new object();
+            MVVMLight.Messaging.Messenger.Default.Register<string>(player, MessageTokenType.CreateNewProject_Token, s => announced = s);
             Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
+            MVVMLight.Messaging.Messenger.Default.Unregister(player);
+            Assert.NotNull(announced);
 
             var created = (Call("RecentProject.LoadRecentProject").Data as List<RecentProjectModel>).First();
             Assert.True(created.CanUse);
@@ -67,7 +73,8 @@ namespace WelteTra.Tests
         {
             Assert.Equal("16:9", ApiClient.GetAspectRatioModel(new Size(1280, 720)).Name);
             Assert.Equal("9:16", ApiClient.GetAspectRatioModel(new Size(720, 1280)).Name);
-            Assert.NotNull(ApiClient.GetAspectRatioModel(Size.Empty));
+            // The project window selects the default in its list, so it must be one of its items.
+            Assert.Contains(ApiClient.GetAspectRatioModel(Size.Empty), ApiClient.GetAspectRatioModelList());
             Assert.NotEqual(1, Call("AspectRatio.GetAspectRatioModel", new Size(100, 37)).Code);
         }
 

@@ -1,23 +1,29 @@
-using System.Windows;
+using System.Configuration;
+using System.IO;
+using WelteTra.AppStart;
 using Xunit;
 
 namespace WelteTra.Tests
 {
-    /// <summary>
-    /// Rules the user-facing jobs rely on, reached through the program's own calls.
-    /// </summary>
     public class JobsTests
     {
         /// <summary>
-        /// J3: the start screen's ratio picker (ItemsSource AspectRatioList, SelectedItem
-        /// SelectedAspectRatio) shows the default ratio only if it is an item of the list.
+        /// The skin setting: a written skin name is saved and read back; an absent key reads null.
         /// </summary>
         [Fact]
-        public void DefaultAspectRatioIsAnItemOfTheOfferedList()
+        public void ConfigurationProxySavesTheSkinName()
         {
-            var list = ApiClient.GetAspectRatioModelList();
-            Assert.Contains(ApiClient.GetAspectRatioModel(Size.Empty), list);
-            Assert.Contains(ApiClient.GetAspectRatioModel(new Size(720, 1280)), list);
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".config");
+            File.WriteAllText(file, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"skinName\" value=\"Default\" /></appSettings></configuration>");
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = file };
+
+            new ConfigurationProxy(ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None))["skinName"] = "Dark";
+
+            var reread = new ConfigurationProxy(ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None));
+            Assert.Equal("Dark", reread["skinName"]);
+            Assert.Null(reread["noSuchKey"]);
+            Assert.Null(new ConfigurationProxy(null)["skinName"]);
+            File.Delete(file);
         }
     }
 }

@@ -6,7 +6,9 @@ using MovieMaker.Bll.Repostories;
 using MovieMaker.Common.Utls;
 using MovieMaker.Models;
 using MovieMaker.Models.Model.ProjectManagementModel;
+using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.RatioModel;
+using MVVMLight.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -48,6 +50,11 @@ namespace MovieMaker.Bll.Services
                 manager.DraftPath = project.SavePath;
                 manager.Saved = false;
                 manager.Changed = false;
+                if (created)
+                {
+                    // The new timeline has no tracks yet: the player lays its tracks out again.
+                    Messenger.Default.Send(string.Empty, MessageTokenType.CreateNewProject_Token);
+                }
                 return created;
             }
         }
