@@ -17,6 +17,9 @@ namespace MovieMaker.Bll.Services
     /// </summary>
     public class FileOpration : IFileOpration
     {
+        /// <summary>The frame rate of the engine's project profiles.</summary>
+        private const int FramesPerSecond = 25;
+
         public static HashSet<string> VideoTypeList { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             ".mp4", ".m4v", ".mov", ".avi", ".wmv", ".mkv", ".flv", ".webm", ".mpg", ".mpeg", ".3gp", ".ts", ".mts"
@@ -124,15 +127,18 @@ namespace MovieMaker.Bll.Services
                 string thumb = thumbManager.GetThumbTem(path, ImageFormat.Png);
                 model.ThumImagePath = string.IsNullOrEmpty(thumb) ? path : thumb;
             }
-            else if (VideoTypeList.Contains(ext))
+            else if (VideoTypeList.Contains(ext) || AudioTypeList.Contains(ext))
             {
-                model.Category = MediaType.Videos;
+                bool video = VideoTypeList.Contains(ext);
+                model.Category = video ? MediaType.Videos : MediaType.Music;
                 model._Type = MaterialType.Video;
-            }
-            else if (AudioTypeList.Contains(ext))
-            {
-                model.Category = MediaType.Music;
-                model._Type = MaterialType.Video;
+                VideoStreamInfo stream = ReadStream(path);
+                if (stream != null)
+                {
+                    model.Width = stream.Width;
+                    model.Height = stream.Height;
+                    model.FpsLength = stream.Length;
+                }
             }
             else
             {
@@ -142,18 +148,49 @@ namespace MovieMaker.Bll.Services
         }
 
         /// <summary>
-        /// Stream information of a media file. Pictures are read here (one frame); the streams of
-        /// video and audio files are known only to the engine, so they give null here.
+        /// Stream information of a media file: a picture is one frame; the length of a video or
+        /// music file is counted in frames at the engine's frame rate. Null for a missing file or
+        /// one of a kind the editor does not take.
         /// </summary>
         public static MediaInfo GetVideoProperties(string path, string format, int index)
         {
-            if (!File.Exists(path) || !ImageTypeList.Contains(Path.GetExtension(path)))
+            if (!File.Exists(path))
             {
                 return null;
             }
-            using (var image = Image.FromFile(path))
+            string ext = Path.GetExtension(path);
+            if (ImageTypeList.Contains(ext))
             {
-                return new MediaInfo { Video = new VideoStreamInfo { Length = 1, Width = image.Width, Height = image.Height } };
+                using (var image = Image.FromFile(path))
+                {
+                    return new MediaInfo { Video = new VideoStreamInfo { Length = 1, Width = image.Width, Height = image.Height } };
+                }
+            }
+            VideoStreamInfo stream = VideoTypeList.Contains(ext) || AudioTypeList.Contains(ext) ? ReadStream(path) : null;
+            return stream == null ? null : new MediaInfo { Video = stream };
+        }
+
+        /// <summary>
+        /// Duration and picture size from the file's container headers; null when the container
+        /// cannot be read.
+        /// </summary>
+        private static VideoStreamInfo ReadStream(string path)
+        {
+            try
+            {
+                using (var file = TagLib.File.Create(path))
+                {
+                    return new VideoStreamInfo
+                    {
+                        Length = (int)Math.Round(file.Properties.Duration.TotalSeconds * FramesPerSecond),
+                        Width = file.Properties.VideoWidth,
+                        Height = file.Properties.VideoHeight
+                    };
+                }
+            }
+            catch (Exception ex) when (ex is TagLib.UnsupportedFormatException || ex is TagLib.CorruptFileException)
+            {
+                return null;
             }
         }
 
