@@ -1,5 +1,7 @@
 using System.Collections.ObjectModel;
+using System.Windows.Input;
 using GalaSoft.MvvmLight;
+using MovieMaker.Models.Base;
 using MovieMaker.Models.Interfaces;
 
 namespace MovieMaker.Models.CustomerListBoxModel
@@ -12,6 +14,29 @@ namespace MovieMaker.Models.CustomerListBoxModel
     {
         private ICategory _CurrentSelected;
         private bool _IsTimeLineSelected;
+
+        /// <summary>The list's buttons and tile gestures run the actions through these commands.</summary>
+        protected CustomerListBoxViewModelBase()
+        {
+            CmdAdd = new CommandBase(DoCmdAdd);
+            CmdImport = new CommandBase(DoImport);
+            CmdDownload = new CommandBase(DoDownload);
+            CmdDoubleClickDnld = new CommandBase(DoDoubleClickDnld);
+            CmdDownloadAll = new CommandBase(DoDownloadAll);
+            CmdYoutubeDownload = new CommandBase(DoYoutubeDownload);
+        }
+
+        public ICommand CmdAdd { get; }
+
+        public ICommand CmdImport { get; }
+
+        public ICommand CmdDownload { get; }
+
+        public ICommand CmdDoubleClickDnld { get; }
+
+        public ICommand CmdDownloadAll { get; }
+
+        public ICommand CmdYoutubeDownload { get; }
 
         public ObservableCollection<ICategory> Categories { get; } = new ObservableCollection<ICategory>();
 

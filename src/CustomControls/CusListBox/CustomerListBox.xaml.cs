@@ -41,6 +41,7 @@ namespace WelteTra.CustomControls.CusListBox
         private volatile bool m_isMouseOver = false;
         private ImageBrush m_borderMouseLeaveBg;
         private SelectorAdorner adorner;
+        private Point m_dragStart;
         public static readonly DependencyProperty EnableSelectProperty =
           DependencyProperty.Register("EnableSelect", typeof(bool), typeof(CustomerListBox), new PropertyMetadata(false));
 
@@ -223,6 +224,25 @@ namespace WelteTra.CustomControls.CusListBox
                 }
                 border.Background = m_borderMouseLeaveBg;
             }
+        }
+        /// <summary>
+        /// A press on a tile goes to the view model as a click on that tile, and marks where a
+        /// drag would start.
+        /// </summary>
+        private void border_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            m_dragStart = e.GetPosition(this);
+            (DataContext as CustomerListBoxViewModelBase)?.DoCmdPreviewMouseLeftButtonDown(((Border)sender).Tag);
+        }
+        /// <summary>
+        /// Moving the pressed mouse past the system drag distance hands the tile to the view
+        /// model's drag.
+        /// </summary>
+        private void border_MouseMove(object sender, MouseEventArgs e)
+        {
+            Vector moved = e.GetPosition(this) - m_dragStart;
+            if (e.LeftButton == MouseButtonState.Pressed && (Math.Abs(moved.X) > SystemParameters.MinimumHorizontalDragDistance || Math.Abs(moved.Y) > SystemParameters.MinimumVerticalDragDistance))
+                (DataContext as CustomerListBoxViewModelBase)?.DoMouseMove(((Border)sender).Tag);
         }
         #endregion
         #region 私有方法
