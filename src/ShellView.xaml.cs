@@ -239,6 +239,26 @@ namespace WelteTra
                 firstModule.IsChecked = true;
             }
             isFirstModule = false;
+
+            // Only the PanAndZoomModule button shows the hover help video, after m_delay; leaving
+            // or clicking drops a pending one and hides the tip.
+            if (info.MenuCommandInfo.ModuleName == "PanAndZoomModule")
+            {
+                radioButton.MouseEnter += (sender, e) =>
+                {
+                    m_isMouseOver = true;
+                    var xy = radioButton.PointToScreen(new Point(radioButton.ActualWidth, radioButton.ActualHeight));
+                    m_previewEventQueue.OnHandler(e, Tuple.Create(xy, Visibility.Visible, EnumType.HelpVideoEnum.ProjectWindowVideo));
+                };
+                MouseEventHandler hide = (sender, e) =>
+                {
+                    m_previewEventQueue.Clear();
+                    m_isMouseOver = false;
+                    Messenger.Default.Send(Tuple.Create(new Point(), Visibility.Collapsed, EnumType.HelpVideoEnum.ProjectWindowVideo), EnumType.MessageTokenType.TryPreviewVideoNotice);
+                };
+                radioButton.MouseLeave += hide;
+                radioButton.Click += (sender, e) => hide(sender, null);
+            }
         }
 
         void IShellView.AddMenuItem(object info) => AddMenuItem((MenuCommand)info);

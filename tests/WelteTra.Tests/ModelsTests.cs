@@ -22,8 +22,8 @@ namespace WelteTra.Tests
         {
             Assert.True(PlayStatus.Playing == PlayStatus.play && PlayStatus.play == PlayStatus.playing && PlayStatus.playing == PlayStatus.Play);
             Assert.True(PlayStatus.Pause == PlayStatus.pause && PlayStatus.pause == PlayStatus.paused);
-            Assert.Equal(PlayStatus.Stopped, PlayStatus.close);
-            Assert.Equal(5, new[] { PlayStatus.Playing, PlayStatus.Pause, PlayStatus.Stopped, PlayStatus.unknown, PlayStatus.FINISH }.Distinct().Count());
+            Assert.True(PlayStatus.Stopped == PlayStatus.close && PlayStatus.close == PlayStatus.unknown);
+            Assert.Equal(4, new[] { PlayStatus.Playing, PlayStatus.Pause, PlayStatus.Stopped, PlayStatus.FINISH }.Distinct().Count());
         }
 
         [Fact]

@@ -219,6 +219,8 @@ namespace WelteTra.Modules.PlayerMainModel
                 {
                     Replay();
                 });
+                // Full screen once any text edit is saved: the view opens the window on FullScreen_Token.
+                Messenger.Default.Register<bool?>(this, TimeLineTokenType.RenameHtml_Token, t => Messenger.Default.Send(t == true, TimeLineTokenType.FullScreen_Token));
                 // true detaches both handlers, so progress and status no longer reach the view.
                 // false attaches them again. Each false adds one more subscription, so true and
                 // false must alternate, or handlers run more than once per event.

@@ -2,8 +2,8 @@ namespace MovieMaker.Models.Model.EnumType
 {
     /// <summary>
     /// State of a player. The screens name the same states differently (play/Playing/playing,
-    /// pause/Pause/paused, Stopped/close), so the synonyms share one value and a player reporting
-    /// Playing is also seen as play, playing and Play.
+    /// pause/Pause/paused, Stopped/close/unknown), so the synonyms share one value and a player
+    /// reporting Playing is also seen as play, playing and Play.
     /// </summary>
     public enum PlayStatus
     {
@@ -18,8 +18,7 @@ namespace MovieMaker.Models.Model.EnumType
 
         Stopped = 2,
         close = Stopped,
-
-        unknown = 3,
+        unknown = Stopped,
 
         /// <summary>The export run reached its end.</summary>
         FINISH = 4
