@@ -37,6 +37,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using WelteTra.Utils;
 using WelteTra.Services;
+using MovieMaker.Models.JsonModels;
+using MovieMaker.StoryTimeline.TimeLine;
+using WelteTra.Modules.PlayerMainModel;
+using WelteTra.Modules.PropertyEffectModule;
 namespace WelteTra
 {
     /// <summary>
@@ -98,6 +102,19 @@ namespace WelteTra
             //得到msgswitchmodule 消息，打开查找独有素材窗口
             Messenger.Default.Register<List<MaterialModel>>(this, EnumType.MessageTokenType.FindLostOnlineResources, OnFindLostOnlineResources);
             ModuleLoader.Load(this);
+            MessengerHelper.Register<ITimeLineItem>(this, TimeLineTokenType.SelectedChanged, OnTimeLineSelectedChanged);
+            OnTimeLineSelectedChanged(null);
+        }
+
+        /// <summary>
+        /// The property editor edits the clip selected on the timeline: a video or picture clip gets
+        /// its own editor, driven by the main player; with anything else selected there is none.
+        /// </summary>
+        private void OnTimeLineSelectedChanged(ITimeLineItem item)
+        {
+            var clip = item?.ContentData as AddClipContent;
+            PropertyRegion.DataContext = clip == null ? null : new PropertyVM(clip) { PlayManager = PlayerMainVM.PlayManager };
+            PropertyRegion.Visibility = clip == null ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void InitGuideService()

@@ -1,4 +1,5 @@
 using WelteTra.AppStart;
+using WelteTra.Modules.PropertyEffectModule.Models;
 using WelteTra.Modules.PropertyEffectModule.Service;
 using MovieMaker.Bll;
 using MovieMaker.Bll.Factoty;
@@ -64,6 +65,8 @@ namespace WelteTra.Modules.PropertyEffectModule
             get { return m_clipContent.AttributeInfo.Contrast; }
             set
             {
+                if (RecordStep && value != m_clipContent.AttributeInfo.Contrast)
+                    RedoUndoManager.UndoStack.Push(new SliderValueChangedCommand(this, value, m_clipContent.AttributeInfo.Contrast, "CVal"));
                 m_clipContent.AttributeInfo.Contrast = value;
                 OnPropertyChanged(() => CVal);
             }
@@ -74,6 +77,8 @@ namespace WelteTra.Modules.PropertyEffectModule
             get { return m_clipContent.AttributeInfo.Saturation; }
             set
             {
+                if (RecordStep && value != m_clipContent.AttributeInfo.Saturation)
+                    RedoUndoManager.UndoStack.Push(new SliderValueChangedCommand(this, value, m_clipContent.AttributeInfo.Saturation, "SVal"));
                 m_clipContent.AttributeInfo.Saturation = value;
                 OnPropertyChanged(() => SVal);
             }
@@ -84,6 +89,8 @@ namespace WelteTra.Modules.PropertyEffectModule
             get { return m_clipContent.AttributeInfo.Brightness; }
             set
             {
+                if (RecordStep && value != m_clipContent.AttributeInfo.Brightness)
+                    RedoUndoManager.UndoStack.Push(new SliderValueChangedCommand(this, value, m_clipContent.AttributeInfo.Brightness, "BVal"));
                 m_clipContent.AttributeInfo.Brightness = value;
                 OnPropertyChanged(() => BVal);
             }
@@ -101,6 +108,8 @@ namespace WelteTra.Modules.PropertyEffectModule
                 if (value == LoadLUT) return;
                 if (m_clipContent.AttributeInfo.LUT3D == value) return;
 
+                if (RecordStep)
+                    RedoUndoManager.UndoStack.Push(new ComboboxIndexChangedCommand(this, value, m_clipContent.AttributeInfo.LUT3D));
                 m_clipContent.AttributeInfo.LUT3D = value;
                 OnPropertyChanged(() => SelectedLUT);
                 var v1 = value;
@@ -151,6 +160,7 @@ namespace WelteTra.Modules.PropertyEffectModule
         private string m_vID = "{0}_v0";
         private string m_hID = "{0}_h3";
         private string m_bscID = "{0}_b2";
+        private string m_lutID = "{0}_l4";
         private readonly string m_hFlipName = "hflip";
         private readonly string m_vFlipName = "vflip";
         private float m_rotateRatioX = 1f;
@@ -209,7 +219,7 @@ namespace WelteTra.Modules.PropertyEffectModule
                 cVal = Fx(m_cValMin, m_cValMax, (CVal - SliderMin) / diff);
 
             if (SVal != 0)
-                sVal = Fx(m_sValMin, m_sValMax, (SVal - SliderMin) / diff);
+                sVal = SVal < 0 ? Fx(0, 1, (SVal - SliderMin) / (100)) : Fx(1, 3, (SVal - 0) / (100 - 0));
 
             bVal = Fx(m_bValMin, m_bValMax, (BVal - SliderMin) / diff);
 
@@ -240,6 +250,7 @@ namespace WelteTra.Modules.PropertyEffectModule
             m_vID = string.Format(m_vID, m_clipContent.ID);
             m_rotateID = string.Format(m_rotateID, m_clipContent.ID);
             m_bscID = string.Format(m_bscID, m_clipContent.ID);
+            m_lutID = string.Format(m_lutID, m_clipContent.ID);
             // A clip without attributes starts with sliders at 0, no LUT and the original
             // orientation. An existing CurrentState is kept, but OriginalState is always replaced
             // below.
@@ -324,7 +335,7 @@ namespace WelteTra.Modules.PropertyEffectModule
             if (fileName != None)
             {
                 m_lut3dModel = new Lut3dModel();
-                m_clipContent.AttributeInfo.LutFilter = new AddFilterContent();
+                m_clipContent.AttributeInfo.LutFilter = new AddFilterContent { ID = m_lutID };
                 m_lut3dModel.AvFile = filePath;
                 var propertyKeyValue = m_lut3dModel.ToDictionaryByDataMember().ToDictionary(k => (object)k.Key, k => k.Value);
                 m_clipContent.AttributeInfo.LutFilter.Index = m_clipContent.Index;
@@ -413,6 +424,9 @@ namespace WelteTra.Modules.PropertyEffectModule
             var cmd = RedoUndoManager.UndoStack.Pop();
 
             cmd.Undo();
+            // A slider step only stores the position back; the basic filter is sent here.
+            if (cmd is SliderValueChangedCommand)
+                UndoBscCore();
 
             RedoUndoManager.RedoStack.Push(cmd);
 
@@ -447,6 +461,8 @@ namespace WelteTra.Modules.PropertyEffectModule
             get { return m_clipContent.AttributeInfo.FlipV; }
             set
             {
+                if (RecordStep)
+                    RedoUndoManager.UndoStack.Push(new FlipChangedCommand(this, value, m_clipContent.AttributeInfo.FlipV, "FlipV"));
                 m_clipContent.AttributeInfo.FlipV = value;
 
                 // DoFlip must run before GetRotateFlipJsonCmd, because it updates CurrentState and
@@ -463,6 +479,8 @@ namespace WelteTra.Modules.PropertyEffectModule
             get { return m_clipContent.AttributeInfo.FlipH; }
             set
             {
+                if (RecordStep)
+                    RedoUndoManager.UndoStack.Push(new FlipChangedCommand(this, value, m_clipContent.AttributeInfo.FlipH, "FlipH"));
                 m_clipContent.AttributeInfo.FlipH = value;
 
                 DoFlip(new KeyValuePair<string, string>("avfilter.hflip", m_clipContent.AttributeInfo.FlipH ? "1" : "0"),
@@ -742,6 +760,7 @@ namespace WelteTra.Modules.PropertyEffectModule
             if (PlayManager != null && PlayManager.Status == PlayStatus.Play)
                 PlayManager.Pause();
             var result = MovieMaker.Bll.CoreServices.MovieMakerClient.DefaultContext.SendCommand(json);
+            SingletonBase<ProjectManagerImpl>.Instance.Changed = true;
             var msg = string.Format("execute clip property command:{0},result:{1}", json, result);
             SingletonBase<SolreVioLoger>.Instance.Log(LogType.All, msg, null);
         }
@@ -761,6 +780,8 @@ namespace WelteTra.Modules.PropertyEffectModule
             get { return _angle; }
             set
             {
+                if (RecordStep)
+                    RedoUndoManager.UndoStack.Push(new AngleChangedCommand(this, value, _angle));
                 _angle = value;
                 DoRotate(_angle);
             }

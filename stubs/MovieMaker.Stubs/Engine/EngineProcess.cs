@@ -153,7 +153,9 @@ namespace MovieMaker.Communication
                     return item != null && Put(_Filters, item);
                 case "DeleteFilter":
                 case "remove_filter":
-                    return item != null && _Filters.RemoveAll(f => Str(f, "ID") == (Str(item, "FilterID") ?? Str(item, "ID"))) > 0;
+                    // The engine finds a filter by its id: a delete naming none finds nothing.
+                    return item != null && (Str(item, "FilterID") ?? Str(item, "ID")) != null
+                        && _Filters.RemoveAll(f => Str(f, "ID") == (Str(item, "FilterID") ?? Str(item, "ID"))) > 0;
                 case "addVideoTransition":
                 case "add_transition":
                     return item != null && Put(_Transitions, item);
