@@ -14,6 +14,9 @@ using MovieMaker.DependencyInjection;
 using MVVMLight.Messaging;
 using Xunit;
 
+// The tests share the engine stand-in's DefaultContext and the messenger: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WelteTra.Tests
 {
     public class CommonTests
