@@ -7,7 +7,8 @@ namespace MovieMaker.StoryTimeline.TimeLine
     public interface ITimeLineItem
     {
         /// <summary>
-        /// The engine content behind the item: an AddClipContent for video and image clips.
+        /// The engine content behind the item: an AddClipContent for video and image clips,
+        /// an AudioClipContent for music clips, an AddTransitionContent for transitions.
         /// </summary>
         object ContentData { get; }
     }

@@ -157,6 +157,8 @@ namespace MovieMaker.Communication
                 case "addVideoTransition":
                 case "add_transition":
                     return item != null && Put(_Transitions, item);
+                case "remove_transition":
+                    return item != null && _Transitions.RemoveAll(t => Str(t, "ID") == Str(item, "ID")) > 0;
                 case "update_3d_content":
                     if (item == null || Str(item, "ID") == null)
                     {
