@@ -156,6 +156,53 @@ namespace WelteTra.Tests
             Messenger.Default.Unregister(effects);
         }
 
+        /// <summary>
+        /// The transition settings ask for a new duration as TransitionSetView does: one longer than
+        /// a clip is refused through the callback; a taken change reaches the engine under the same ID.
+        /// </summary>
+        [Fact]
+        public void TransitionSettingsAreRefusedWhenLongerThanAClip()
+        {
+            AddMedia(Picture("a"), new MaterialModel { ID = "v", DisplayName = "v", Category = MediaType.Videos, _Type = MaterialType.Video, FpsLength = 30 });
+            Select("a");
+            Add(new TranMainWindowVM(), new MaterialModel { DisplayName = "Fade", EffectName = "luma", _Type = MaterialType.Transition });
+            var added = _Logs._transitions.Single();
+            var answers = new List<bool>();
+            Action<bool, TransitionType, double> callback = (ok, mode, seconds) => answers.Add(ok);
+
+            foreach (double seconds in new[] { 1.5, 1.0 })
+            {
+                var setting = new AddTransitionContent { ID = added.ID, ClipAID = added.ClipAID, ClipBID = added.ClipBID, Duration = seconds, TransitionType = TransitionType.PREFIX };
+                Messenger.Default.Send(Tuple.Create(setting, callback), MessageTokenType.TRAN_UpdateTransitionParam);
+            }
+            var changed = new AddTransitionContent { ID = added.ID, Duration = 1.0, TransitionType = TransitionType.PREFIX, In = "25", Out = "0" };
+            Messenger.Default.Send(Tuple.Create(added, changed), MessageTokenType.TRAN_FinishedStep_2);
+
+            Assert.Equal(new[] { false, true }, answers);
+            var inEngine = XDocument.Load(_Engine.GetMeltXmlPath(null)).Root.Descendants("transition").Single();
+            Assert.Equal((added.ID, "PREFIX"), ((string)inEngine.Attribute("id"), inEngine.Elements("property").Single(p => (string)p.Attribute("name") == "TransitionType").Value));
+        }
+
+        /// <summary>The music settings shorten the clip, set its fades and volume, and take a fade off again.</summary>
+        [Fact]
+        public void MusicSettingsChangeTheClipAndItsFiltersInTheEngine()
+        {
+            AddMedia(new MaterialModel { ID = "song", DisplayName = "song", Category = MediaType.Music, _Type = MaterialType.Video, FpsLength = 1000 });
+            var audio = _Logs._Audios.Single();
+
+            _Timeline.ApplyMusicSettings(audio, 500, 50, 375, new VolumeProperty { Gain = "0.8" });
+            var fadeIn = audio.Effects.Single(f => f.Title == "volumefadein");
+            Assert.Equal(("500", 500), (audio.ClipData.Out, new PlayManager(_Engine, 0, 800, 450, null).TotalFrameNo - 1));
+            Assert.Equal(new[] { ("volumefadein", "0", "50"), ("volumefadeout", "374", "500"), ("volume", "0", "500") }, audio.Effects.Select(f => (f.Title, f.In, f.Out)));
+            Assert.Equal("0.8", audio.Effects[2].Property["gain"]);
+
+            _Timeline.ApplyMusicSettings(audio, 2000, 0, 2000, new VolumeProperty { Gain = "1" });
+            Assert.Equal("999", audio.ClipData.Out);
+            Assert.Equal("volume", audio.Effects.Single().Title);
+            Assert.Equal(audio.Effects.Select(f => f.ID), EngineIds("filter"));
+            Assert.DoesNotContain(fadeIn.ID, EngineIds("filter"));
+        }
+
         [Fact]
         public void TransitionWithoutANextClipOrWithoutSelectionChangesNothing()
         {

@@ -55,6 +55,8 @@ namespace MovieMaker.StoryTimeline.TimeLine
             Messenger.Default.Register<List<MaterialModel>>(this, MessageTokenType.DataCmdSend, ApplyData);
             Messenger.Default.Register<List<MaterialModel>>(this, MessageTokenType.FilterCmdSend, AddAnimation);
             Messenger.Default.Register<List<MaterialModel>>(this, MessageTokenType.DropToEditor, materials => materials.ForEach(ReplaceClipFilter));
+            Messenger.Default.Register<Tuple<AddTransitionContent, Action<bool, TransitionType, double>>>(this, MessageTokenType.TRAN_UpdateTransitionParam, CheckTransition);
+            Messenger.Default.Register<Tuple<AddTransitionContent, AddTransitionContent>>(this, MessageTokenType.TRAN_FinishedStep_2, ReplaceTransition);
             Messenger.Default.Register<string>(this, MessageTokenType.RePlay_Token, t => Refresh());
             Messenger.Default.Register<string>(this, MessageTokenType.CreateNewProject_Token, t => Refresh());
             Refresh();
@@ -282,6 +284,73 @@ namespace MovieMaker.StoryTimeline.TimeLine
             return logs._videos.Concat(logs._Audios.Select(a => a.ClipData)).Where(c => c != null && c.TrackID == track);
         }
 
+        /// <summary>
+        /// The music settings of a music clip: its last frame (at most the file's), a fade in over
+        /// its first fadeIn frames, a fade out from frame fadeOut to its end, and its volume. A fade
+        /// of no length is taken off. Later clips on its track move with its end.
+        /// </summary>
+        public void ApplyMusicSettings(AudioClipContent audio, int outPoint, int fadeIn, int fadeOut, VolumeProperty volume)
+        {
+            var logs = Logs;
+            var clip = audio.ClipData;
+            if (logs == null)
+            {
+                return;
+            }
+            int first = int.Parse(clip.In, CultureInfo.InvariantCulture);
+            int last = Math.Max(first, clip.RawModel == null ? outPoint : Math.Min(outPoint, Length(clip.RawModel) - 1));
+            var actions = new List<IAction> { new JsonActionBase(MovieCommand.alter_clip, clip.ToAlterClip(clip.In, last.ToString(CultureInfo.InvariantCulture), clip.Index)) };
+            var effects = new List<AddFilterContent>();
+            SetMusicFilter(audio, "volumefadein", fadeIn > 0, first, Math.Min(first + fadeIn, last), new Dictionary<object, object> { { "gain", "0" }, { "end", "1" } }, actions, effects);
+            SetMusicFilter(audio, "volumefadeout", fadeOut < last, Math.Max(first, fadeOut - 1), last, new Dictionary<object, object> { { "gain", "1" }, { "end", "0" } }, actions, effects);
+            SetMusicFilter(audio, "volume", true, first, last, new Dictionary<object, object> { { "gain", volume.Gain } }, actions, effects);
+            if (!_Client.SendCommand(CommandBuilder.BuildMultActionCommand(actions)))
+            {
+                return;
+            }
+            int moved = clip.Start + last - first - clip.End;
+            foreach (var later in logs._Audios.Where(a => a.ClipData.TrackID == clip.TrackID && a.ClipData.Start > clip.Start))
+            {
+                later.ClipData.Start += moved;
+                later.ClipData.End += moved;
+                later.Effects.ForEach(f => { f.BeginTime += moved; f.EndTime += moved; });
+            }
+            clip.Out = last.ToString(CultureInfo.InvariantCulture);
+            clip.End = clip.Start + last - first;
+            audio.Effects = effects;
+            Commit();
+        }
+
+        /// <summary>Adds, changes or (when not wanted) deletes the music clip's filter of that title, from frame inPoint to outPoint of the clip.</summary>
+        private static void SetMusicFilter(AudioClipContent audio, string title, bool wanted, int inPoint, int outPoint, Dictionary<object, object> property,
+            List<IAction> actions, List<AddFilterContent> effects)
+        {
+            var clip = audio.ClipData;
+            var old = audio.Effects.FirstOrDefault(f => string.Equals(f.Title, title, StringComparison.OrdinalIgnoreCase));
+            if (!wanted)
+            {
+                if (old != null)
+                {
+                    actions.Add(new JsonActionBase(MovieCommand.DeleteFilter, new DeleteFilterContent { FilterID = old.ID, Index = clip.Index, TrackID = clip.TrackID }));
+                }
+                return;
+            }
+            var filter = new AddFilterContent
+            {
+                ID = old?.ID ?? Guid.NewGuid().ToString("n"),
+                Title = title,
+                TrackID = clip.TrackID,
+                Index = clip.Index,
+                In = inPoint.ToString(CultureInfo.InvariantCulture),
+                Out = outPoint.ToString(CultureInfo.InvariantCulture),
+                BeginTime = clip.Start + inPoint - int.Parse(clip.In, CultureInfo.InvariantCulture),
+                EndTime = clip.Start + outPoint - int.Parse(clip.In, CultureInfo.InvariantCulture),
+                Property = property
+            };
+            actions.Add(new JsonActionBase(old == null ? MovieCommand.AddFilter : MovieCommand.ChangeFilter, filter));
+            effects.Add(filter);
+        }
+
         #endregion
 
         #region effects, animations, pan-zoom, transitions
@@ -423,6 +492,32 @@ namespace MovieMaker.StoryTimeline.TimeLine
             logs._transitions.Add(transition);
             Commit();
             Select(Items.FirstOrDefault(i => i.ContentData == transition));
+        }
+
+        /// <summary>
+        /// The transition settings ask whether their new duration and mode can be taken: the
+        /// answer (through their callback) is whether the transition still fits both clips.
+        /// </summary>
+        private void CheckTransition(Tuple<AddTransitionContent, Action<bool, TransitionType, double>> request)
+        {
+            var setting = request.Item1;
+            var logs = Logs;
+            bool fits = logs != null && Fits(setting, logs._videos.FirstOrDefault(c => c.ID == setting.ClipAID), logs._videos.FirstOrDefault(c => c.ID == setting.ClipBID));
+            request.Item2(fits, setting.TransitionType, setting.Duration);
+        }
+
+        /// <summary>
+        /// The transition settings changed a transition (the project's list and the undo step are
+        /// theirs): the engine takes the new one in place of the old (same ID).
+        /// </summary>
+        private void ReplaceTransition(Tuple<AddTransitionContent, AddTransitionContent> change)
+        {
+            var update = new TransitionUpdate();
+            _Client.SendCommand(update.GetDeleteCommand(change.Item1).JsonContentList[0]);
+            if (_Client.SendCommand(update.GetAddCommand(change.Item2).JsonContentList[0]))
+            {
+                Commit();
+            }
         }
 
         /// <summary>A transition fits when it is no longer than either of its clips.</summary>

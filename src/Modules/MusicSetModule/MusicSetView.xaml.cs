@@ -148,6 +148,7 @@ namespace WelteTra.Modules.MusicSetModule
 
             // A slider value of 80 becomes "0.8", formatted with the current culture.
             this.Volume.Gain = (this.pBarProVolume.Value / 100.0).ToString();
+            this.DialogResult = true;
         }
 
         private int TimeConverter(DateTime time)
