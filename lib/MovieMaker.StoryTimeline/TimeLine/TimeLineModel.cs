@@ -255,8 +255,8 @@ namespace MovieMaker.StoryTimeline.TimeLine
             {
                 return;
             }
-            Messenger.Default.Send(added, MessageTokenType.Media_Token_MouseMove_Complete);
             Commit();
+            Messenger.Default.Send(added, MessageTokenType.Media_Token_MouseMove_Complete);
         }
 
         /// <summary>Frames of a material: a picture's fixed time, else its length (read from the file when not known).</summary>
