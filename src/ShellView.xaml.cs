@@ -329,6 +329,17 @@ namespace WelteTra
             Close(e);
         }
 
+        /// <summary>
+        /// Export of the main timeline: the export window over the main player and the main
+        /// engine (DefaultContext), as the template editor opens it for its own.
+        /// </summary>
+        private void ExportCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            var exportWindow = new Modules.ExportModule.ExprotFromWPF(new Modules.ExportModule.ExportFromWPFVM(Modules.PlayerMainModel.PlayerMainVM.PlayManager, MovieMaker.Bll.CoreServices.MovieMakerClient.DefaultContext), this);
+            MovieMaker.Common.SystemState.IsExporting = true;
+            exportWindow.ShowDialog(result => MovieMaker.Common.SystemState.IsExporting = false);
+        }
+
         protected override void OnPreviewKeyUp(System.Windows.Input.KeyEventArgs e)
         {
             base.OnPreviewKeyUp(e);

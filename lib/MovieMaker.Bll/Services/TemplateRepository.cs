@@ -74,7 +74,9 @@ namespace MovieMaker.Bll.Services
                 ? new[] { "*.html", "*.webm", "*.mp4" }.SelectMany(p => Directory.GetFiles(folder, p)).FirstOrDefault()
                 : null;
             template.IsDownload = File.Exists(template.ProjectFile);
-            template.Enable = template.IsDownload;
+            // Only a bundled template whose files are missing is disabled; a downloadable one
+            // stays enabled, so using it before its download asks for the download.
+            template.Enable = template.IsDownload || template.ElementModel != null;
         }
     }
 }

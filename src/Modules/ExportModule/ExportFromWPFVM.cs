@@ -998,10 +998,9 @@ namespace WelteTra.Modules.ExportModule
                                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.Warn, string.Format("export {0}---{1}", current, totoal));
                             }
                             Task.Delay(1000, matchWorker).Wait(matchWorker);
-                            // The loop ends only when a poll returns exactly one less than the
-                            // total frame count, e.g. 999 of 1000. A poll that passes over that
-                            // value keeps the loop polling until the token is cancelled.
-                            if (current + 1 == totoal)
+                            // The loop ends once a poll reaches the last frame, e.g. 999 of
+                            // 1000, or passes it; an empty timeline (0 frames) ends at once.
+                            if (current + 1 >= totoal)
                             {
                                 json = CommandBuilder.BuildCommand(MovieCommand.VERIFI_EXPORTCOMPLETED, null);
 

@@ -1323,6 +1323,21 @@ namespace WelteTra.Modules.TemplateModule
             isupdate = 1;
         }
 
+        /// <summary>
+        /// A clip dragged by ListBoxItem_MouseMove dropped on another clip: the target raises
+        /// DropCompleted, which exchanges the two.
+        /// </summary>
+        private void ClipRadioButton_Drop(object sender, DragEventArgs e)
+        {
+            ClipViewModel dest = (sender as FrameworkElement)?.DataContext as ClipViewModel;
+            ClipViewModel source = e.Data.GetData(typeof(ClipViewModel)) as ClipViewModel;
+            if (dest != null && source != null)
+            {
+                dest.Drop(source);
+            }
+            e.Handled = true;
+        }
+
         private void replay_Click(object sender, RoutedEventArgs e)
         {
             PlayManager.RePlay(playPanel.Width, playPanel.Height, 0, false);

@@ -3,9 +3,19 @@ using MovieMaker.Infrastructure.Attributes;
 using MovieMaker.LogFactory.ITF;
 using WelteTra.Infrastructure;
 using MovieMaker.Infrastructure.Entities;
+using MovieMaker.Infrastructure.Enums;
 using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.Models.Base;
+using MovieMaker.Bll.CoreServices;
+using MovieMaker.Models.JsonModels;
+using MovieMaker.Models.Model.ProjectManagementModel;
+using MovieMaker.Models.Model.Templates;
+using MovieMaker.TemplateModule.TemplateProject;
+using MVVMLight.Messaging;
+using WelteTra.DialogViews;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace WelteTra.Modules.TemplateModule
 {
@@ -48,6 +58,7 @@ namespace WelteTra.Modules.TemplateModule
             menu.MenuCommandInfo.MenuType = TopMenuType.SubSystemMenu;
 
             m_navService.SetNavigationMetadata(new MenuCommand[] { menu });
+            Messenger.Default.Register<Tuple<ProjectManagementModel, bool, System.Windows.Window>>(this, TemplateProjectManage.OpenTemplateProjectToken, OpenTemplateProject);
             System.Console.WriteLine(">> TemplateModule Initialize Complete.");
         }
 
@@ -70,6 +81,56 @@ namespace WelteTra.Modules.TemplateModule
             m_view = new TemplateMainWindow(false);
             SingletonBase<WelteTra.AppStart.AppContextManager>.Instance.ShowModalBox.ShowModalBoxAsync(m_view);
             m_navService.RedirectToLastModule();
+        }
+
+        /// <summary>
+        /// A saved template project (.tpl), already loaded into the template engine, opens in the
+        /// template editor owned by the given window. Its stages come from the project as
+        /// DoNextCmd builds them from a template (the Track0 sub clips of a photo album's
+        /// composite), and each slot holds the project's clip. A restored autosave counts as
+        /// changed, so closing asks to save it.
+        /// </summary>
+        private void OpenTemplateProject(Tuple<ProjectManagementModel, bool, System.Windows.Window> args)
+        {
+            ProjectManagementModel model = args.Item1;
+            TemplateModel tplData = new TemplateModel() { ProjectFile = model.SavePath };
+            TemplateEditViewModel tpEditVm = new TemplateEditViewModel() { ProjectModel = model };
+            tpEditVm.Stages = TemplateModelExt.ToStageViewModel(tplData.Stages);
+            List<ClipViewModel> clipVms = tpEditVm.Stages.SelectMany(a => a.Clips).ToList();
+            List<AddClipContent> clips = model._OperationLogs.FirstOrDefault()?._videos ?? new List<AddClipContent>();
+            AddMultClipContent multi = clips.FirstOrDefault() as AddMultClipContent;
+            if (multi != null)
+            {
+                tpEditVm.AddMultContent = multi;
+                clips = multi.SubClips.Where(a => a.TrackID == "Track0").Cast<AddClipContent>().ToList();
+            }
+            if (clips.Count == 0 || clipVms.Count != clips.Count)
+            {
+                MovieMakerClient.TemplateContext.Close();
+                SingletonBase<DialogService>.Instance.ShowMessageDialog(new DialogOptions()
+                {
+                    Buttons = ButtonType.OK,
+                    DialogMessage = "Failed to load project. "
+                });
+                return;
+            }
+            for (int i = 0; i < clips.Count; i++)
+            {
+                clipVms[i].TpContentInfo = clips[i];
+                clipVms[i].ContentInfo = clips[i];
+                tpEditVm.ImportVideos.Add(clips[i]);
+            }
+            tpEditVm.ImportVideos.SynchronousData();
+
+            TemplateEditWindow window = new TemplateEditWindow(tpEditVm);
+            window.isupdate = args.Item2 ? 1 : 0;
+            if (args.Item3 != null)
+            {
+                window.Owner = args.Item3;
+            }
+            window.ShowDialog();
+            clipVms.ForEach(a => a.Dispose());
+            window.Dispose();
         }
     }
 }

@@ -226,7 +226,7 @@ namespace MovieMaker.Communication
                     return true;
 
                 case "EXPORT_MOVIE":
-                    return item != null && StartExport(Str(item, "XmlFile"));
+                    return item != null && StartExport(item);
                 case "STOPEXPORT_MOVIE":
                     _Exporting = false;
                     return true;
@@ -476,16 +476,28 @@ namespace MovieMaker.Communication
             return true;
         }
 
-        private bool StartExport(string xmlFile)
+        /// <summary>EXPORT_MOVIE: reads the project the export is made from and keeps what is to be made.</summary>
+        private bool StartExport(JObject item)
         {
             var loaded = new EngineProcess(Port);
-            if (!loaded.Load(xmlFile))
+            if (!loaded.Load(Str(item, "XmlFile")))
             {
                 return false;
             }
             _ExportTotal = loaded.TotalFrames;
             _ExportStart = DateTime.UtcNow;
             _Exporting = true;
+            var video = Get(item, "Video") as JObject;
+            EngineExport.Last = new EngineExport
+            {
+                FileName = Str(item, "FileName"),
+                Quality = Str(item, "QulityLevel"),
+                VideoEncoder = Str(video, "Encoder"),
+                Width = Int(video, "Width"),
+                Height = Int(video, "Height"),
+                AudioEncoder = Str(Get(item, "Audio") as JObject, "Encoder"),
+                Frames = _ExportTotal
+            };
             return true;
         }
 
@@ -646,6 +658,30 @@ namespace MovieMaker.Communication
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// What an export engine was told to make (EXPORT_MOVIE): the output file, its encoders, size
+    /// and quality, and the frames of the project it reads. The stand-in writes no file.
+    /// </summary>
+    public class EngineExport
+    {
+        /// <summary>The export an engine was last told to run; null before the first.</summary>
+        public static EngineExport Last { get; internal set; }
+
+        public string FileName { get; internal set; }
+
+        public string Quality { get; internal set; }
+
+        public string VideoEncoder { get; internal set; }
+
+        public int Width { get; internal set; }
+
+        public int Height { get; internal set; }
+
+        public string AudioEncoder { get; internal set; }
+
+        public int Frames { get; internal set; }
     }
 
     internal class EngineTrack

@@ -104,6 +104,26 @@ namespace MovieMaker.Models.Model.Templates
             TplEidtVm = vm;
         }
 
+        /// <summary>
+        /// The slot source was dropped on this one: DropCompleted goes out when both are
+        /// replaceable slots holding media, telling whether each media is long enough for the
+        /// other slot (a picture always is; a video needs the slot's frames, Out - In + 1).
+        /// </summary>
+        public void Drop(ClipViewModel source)
+        {
+            if (source == null || source == this || !source.CanReplace || !CanReplace || source.ContentInfo == null || ContentInfo == null)
+            {
+                return;
+            }
+            DropCompleted?.Invoke(source, this, source.Fits(ContentInfo.RawModel) && Fits(source.ContentInfo.RawModel));
+        }
+
+        private bool Fits(MaterialModel media)
+        {
+            return media == null || media.Category == MediaType.Pictures
+                || media.FpsLength >= int.Parse(TpContentInfo.Out) - int.Parse(TpContentInfo.In) + 1;
+        }
+
         /// <summary>Shows the thumbnail of the content's media.</summary>
         public void SetImg(AddClipContent content)
         {

@@ -87,8 +87,9 @@ namespace MovieMaker.Models.Model.Templates
         /// <summary>
         /// Reads the stages again from the project file: one stage whose slots are the clips of
         /// the first operation log (the sub clips on Track0 when that is a composite), each slot
-        /// replaceable, its filler the clip's thumbnail and its time the clip length at 25 fps
-        /// ("mm:ss"). No stage without a readable project file.
+        /// replaceable, its filler the clip's thumbnail (a relative one taken from the template's
+        /// folder) and its time the clip length at 25 fps ("mm:ss"). No stage without a readable
+        /// project file.
         /// </summary>
         public void RefreshStage()
         {
@@ -116,7 +117,7 @@ namespace MovieMaker.Models.Model.Templates
                     CanReplace = true,
                     ID = clip.ID,
                     Index = stage.Clips.Count,
-                    NullFile = clip.RawModel?.ThumImagePath,
+                    NullFile = clip.RawModel?.ThumImagePath == null ? null : Path.Combine(Path.GetDirectoryName(ProjectFile), clip.RawModel.ThumImagePath),
                     Time = string.Format("{0:00}:{1:00}", seconds / 60, seconds % 60)
                 });
             }

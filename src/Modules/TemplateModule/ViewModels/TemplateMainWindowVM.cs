@@ -88,7 +88,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             SingletonBase<SolreVioLoger>.Instance.Log(LogType.Info, "set template server log path " + (cmdre ? "success" : "fail") + " : " + cmd);
 
             // The slots come from the first video of the first operation log, which must be an
-            // AddMultClipContent.
+            // AddMultClipContent: its Track0 sub clips, in order.
             AddMultClipContent multi = pModel._OperationLogs.FirstOrDefault()._videos.FirstOrDefault() as AddMultClipContent;
             if (multi == null)
             {
@@ -121,15 +121,16 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             }
             int clipMin = int.MaxValue;//用来在设置导入视频的默认截取区间
             int inter = 0;
+            var track0 = multi.SubClips.Where(a => a.TrackID == "Track0").ToList();
             for (int i = 0; i < clipCount; i++)
             {
-                if (multi.SubClips[i].TrackID == "Track0")
+                if (track0[i].TrackID == "Track0")
                 {
-                    clipVms[i].TpContentInfo = multi.SubClips[i];
+                    clipVms[i].TpContentInfo = track0[i];
                     if (clipVms[i].BoxModel.CanReplace)
                     {
                         // Lengths are inclusive frame counts: In 0 and Out 124 give 125.
-                        inter = int.Parse(multi.SubClips[i].Out) - int.Parse(multi.SubClips[i].In) + 1;
+                        inter = int.Parse(track0[i].Out) - int.Parse(track0[i].In) + 1;
                         if (inter < clipMin)
                             clipMin = inter;
                     }
@@ -710,9 +711,9 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             int inter = 0;
             for (int i = 0; i < tpsource.Count; i++)
             {
+                clipVms[i].TpContentInfo = tpsource[i];
                 if (tpsource[i].TrackID == "Track0")
                 {
-                    clipVms[i].TpContentInfo = tpsource[i];
                     if (clipVms[i].BoxModel.CanReplace)
                     {
                         inter = int.Parse(tpsource[i].Out) - int.Parse(tpsource[i].In) + 1;
@@ -1075,8 +1076,9 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
 
         /// <summary>
         /// Builds the "All" group first, then one group per TpCatelog in order of first appearance.
-        /// With the new config, templates whose IsOldResource is false come first. OrderBy is
-        /// stable, so order is otherwise kept. "All" ends up selected.
+        /// With the new config, templates whose IsOldResource is false come first (a bundled one,
+        /// without element, counts as old). OrderBy is stable, so order is otherwise kept. "All"
+        /// ends up selected.
         /// </summary>
         private void LoadData()
         {
@@ -1089,7 +1091,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                             ElementsService.IsNewConfigPrepared,
                             cates);
 
-                tplModelList = tplModelList.OrderBy(it => it.ElementModel.IsOldResource)
+                tplModelList = tplModelList.OrderBy(it => it.ElementModel?.IsOldResource ?? true)
                                            .ToList();
 
             }
@@ -1108,7 +1110,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 var itemLst = item.ToList();
                 if (ElementsService.IsNewConfigPrepared)
                 {
-                    itemLst = item.OrderBy(it => it.ElementModel.IsOldResource).ToList();
+                    itemLst = item.OrderBy(it => it.ElementModel?.IsOldResource ?? true).ToList();
                 }
                 itemLst.ForEach(it => tmp.Items.Add(it));
                 TemplateItems.Add(tmp);
@@ -1212,6 +1214,12 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
         private Task<bool> DnldFile(TemplateModel modelProxy)
         {
             var clientElem = modelProxy.ElementModel;
+            // A bundled template has no element to download.
+            if (clientElem == null)
+            {
+                modelProxy.IsDownloading = false;
+                return Task.FromResult(true);
+            }
             return Task.Factory.StartNew(() =>
             {
                 try
