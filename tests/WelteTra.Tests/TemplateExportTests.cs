@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
+using MovieMaker.Bll.CoreServices;
+using MovieMaker.Bll.Factoty;
+using MovieMaker.Bll.Services;
+using MovieMaker.Common.Configs;
+using MovieMaker.Common.Factory;
+using MovieMaker.Common.Model;
+using MovieMaker.Common.Utls;
+using MovieMaker.Communication;
+using MovieMaker.Models;
+using MovieMaker.Models.Interfaces;
+using MovieMaker.Models.JsonModels;
+using MovieMaker.Models.Model;
+using MovieMaker.Models.Model.ProjectManagementModel;
+using MovieMaker.Models.Model.ResourceUpdateModels;
+using MovieMaker.Models.Model.Templates;
+using WelteTra.Modules.ExportModule;
+using WelteTra.Modules.TemplateModule;
+using Xunit;
+
+namespace WelteTra.Tests
+{
+    /// <summary>Templates and export; they share the template engine, so they run one after another.</summary>
+    public class TemplateExportTests
+    {
+        private static TemplateModel Shipped()
+        {
+            return TemplateRepository.GetAllTpls(false, null).Single(t => t.Name == "Two Photos");
+        }
+
+        /// <summary>The template's slots as the editor gets them, each holding its template clip.</summary>
+        private static List<ClipViewModel> Slots(TemplateModel tpl, out List<AddClipContent> clips)
+        {
+            var project = SerializerFactory.GetSerilizer(SerializerProviderType.JSON).DeSerialize<ProjectManagementModel>(tpl.ProjectFile);
+            clips = project._OperationLogs[0]._videos;
+            var slots = TemplateModelExt.ToStageViewModel(tpl.Stages).Single().Clips;
+            for (int i = 0; i < slots.Count; i++)
+            {
+                slots[i].TpContentInfo = clips[i];
+            }
+            return slots;
+        }
+
+        /// <summary>
+        /// J19: the bundled template is listed under its catalog with its preview page, usable, and
+        /// its stage's slots come from its project (filler pictures from its folder, 3 s each).
+        /// </summary>
+        [Fact]
+        public void TheShippedTemplateListsWithStagesFromItsProject()
+        {
+            var tpl = Shipped();
+
+            Assert.Equal("Basic", tpl.TpCatelog);
+            Assert.True(tpl.IsDownload && tpl.Enable);
+            Assert.Equal("preview.html", Path.GetFileName(tpl.URL));
+            Assert.True(File.Exists(tpl.CppProjectFile) && File.Exists(tpl.BgMusic));
+            List<AddClipContent> clips;
+            var slots = Slots(tpl, out clips);
+            Assert.Equal(clips.Select(c => c.ID), slots.Select(s => s.ID));
+            Assert.All(slots, s => Assert.True(s.CanReplace && File.Exists(s.NullFile) && s.BoxModel.Time == "00:03"));
+        }
+
+        /// <summary>
+        /// J38: only a bundled template whose files are missing is disabled (the feedback view); a
+        /// downloadable one not yet downloaded stays enabled, so Next asks for the download.
+        /// </summary>
+        [Fact]
+        public void OnlyABundledTemplateWithoutItsFilesIsDisabled()
+        {
+            var online = new TemplateModel { ElementModel = new ElementFile { RelativePath = Path.GetRandomFileName() } };
+            TemplateRepository.LoadDnldTpl(online);
+            Assert.False(online.IsDownload);
+            Assert.True(online.Enable);
+
+            string catalog = Path.Combine(PathUtils.ConfigAppPath, "TP", Path.GetRandomFileName());
+            string name = Path.GetRandomFileName();
+            Directory.CreateDirectory(Path.Combine(catalog, name));
+            try
+            {
+                var broken = TemplateRepository.GetAllTpls(false, null).Single(t => t.Name == name);
+                Assert.False(broken.Enable);
+                Assert.Empty(broken.Stages);
+            }
+            finally
+            {
+                Directory.Delete(catalog, true);
+            }
+        }
+
+        /// <summary>
+        /// J20: after the template's engine project is loaded, the ALERT batch DoNextCmd builds for
+        /// two of the user's pictures puts them in the two slots; the music and the length stay.
+        /// </summary>
+        [Fact]
+        public void UsingTheTemplateWithTwoPicturesFillsItsSlotsInTheEngine()
+        {
+            var tpl = Shipped();
+            List<AddClipContent> clips;
+            var slots = Slots(tpl, out clips);
+            var acts = new List<IAction>();
+            for (int i = 0; i < slots.Count; i++)
+            {
+                string picture = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
+                File.Copy(slots[i].NullFile, picture);
+                MaterialModel item = FileOpration.GetModelByFileImport(picture, new ThumbManager(), 0);
+                var tp = slots[i].TpContentInfo;
+                acts.Add(new JsonActionBase(MovieCommand.ALERT, new AlertClip
+                {
+                    ID = tp.ID, In = "0", Out = (int.Parse(tp.Out) - int.Parse(tp.In)).ToString(), Index = i, IndexOld = i,
+                    MltService = "freeimage", Resource = item.PreviewPath, TrackID = tp.TrackID, RawModel = item
+                }));
+            }
+
+            Assert.True(MovieMakerClient.TemplateContext.OpenNew("127.0.0.1", 9102));
+            try
+            {
+                Assert.True(MovieMakerClient.TemplateContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.LOAD, new ProjectContent { FileName = tpl.CppProjectFile })));
+                Assert.True(MovieMakerClient.TemplateContext.SendCommand(CommandBuilder.BuildMultActionCommand(acts)));
+                var mlt = XDocument.Load(MovieMakerClient.TemplateContext.GetMeltXmlPath(CommandBuilder.BuildCommand(MovieCommand.SAVE_XMLFILE, null)));
+
+                var track0 = mlt.Root.Elements("playlist").Single(p => (string)p.Attribute("id") == "Track0").Elements("entry").ToList();
+                Assert.Equal(clips.Select(c => c.ID), track0.Select(e => (string)e.Attribute("producer")));
+                var resources = mlt.Root.Elements("producer").ToDictionary(p => (string)p.Attribute("id"), p => (string)p.Elements("property").First(x => (string)x.Attribute("name") == "resource"));
+                Assert.Equal(acts.Select(a => ((AlertClip)((JsonActionBase)a).Content).Resource), clips.Select(c => resources[c.ID]));
+                Assert.Equal(150, new PlayManager(MovieMakerClient.TemplateContext, 0, 0, 0, "atsc_450p_25").TotalFrameNo);
+            }
+            finally
+            {
+                MovieMakerClient.TemplateContext.Close();
+            }
+        }
+
+        /// <summary>
+        /// J21 swap: a clip dropped on another asks their exchange, allowed when each media fits the
+        /// other slot (a 2 s video does not fill a 3 s slot); a drop on itself asks nothing.
+        /// </summary>
+        [Fact]
+        public void DroppingAClipOnAnotherAsksToExchangeThem()
+        {
+            List<AddClipContent> clips;
+            var slots = Slots(Shipped(), out clips);
+            slots.ForEach(s => s.ContentInfo = s.TpContentInfo as AddClipContent);
+            var asked = new List<Tuple<ClipViewModel, ClipViewModel, bool>>();
+            slots[1].DropCompleted += (source, dest, allowed) => asked.Add(Tuple.Create(source, dest, allowed));
+
+            slots[1].Drop(slots[0]);
+            slots[1].Drop(slots[1]);
+            slots[0].ContentInfo.RawModel = new MaterialModel { Category = MediaType.Videos, FpsLength = 50 };
+            slots[1].Drop(slots[0]);
+
+            Assert.Equal(2, asked.Count);
+            Assert.Same(slots[0], asked[0].Item1);
+            Assert.Same(slots[1], asked[0].Item2);
+            Assert.True(asked[0].Item3);
+            Assert.False(asked[1].Item3);
+        }
+
+        /// <summary>
+        /// J28: the export tells the engine the chosen file, encoder and size, and with an empty
+        /// timeline (0 frames) it still ends, complete. The view model is set up as its
+        /// constructor does (config, player, engine, PC platform): that constructor reaches the
+        /// app's WPF context, which Mono cannot load.
+        /// </summary>
+        [Fact]
+        public void ExportTellsTheEngineTheFileAndFormatAndEnds()
+        {
+            Assert.True(MovieMakerClient.TemplateContext.OpenNew("127.0.0.1", 9102));
+            try
+            {
+                var vm = (ExportFromWPFVM)FormatterServices.GetUninitializedObject(typeof(ExportFromWPFVM));
+                typeof(ExportFromWPFVM).GetProperty("ExportConfig").SetValue(vm, XMLHelper.GetExportConfig());
+                vm.PlayManager = new PlayManager(MovieMakerClient.TemplateContext, 0, 320, 180, "atsc_450p_25");
+                vm.ClientProxy = MovieMakerClient.TemplateContext;
+                vm.ExportName = "My Movie";
+                vm.IsExportPCPlatform = true;
+                var export = vm.ExportProcessAsync(null);
+
+                Assert.True(export.Wait(TimeSpan.FromSeconds(30)));
+                Assert.True(export.Result);
+                var asked = EngineExport.Last;
+                Assert.Equal(vm.ExportFullName, asked.FileName);
+                Assert.Equal(vm.PlatFormTypeItem.VideoDecoder, asked.VideoEncoder);
+                Assert.Equal(vm.PlatFormTypeItem.Resolution, asked.Width + "x" + asked.Height);
+                Assert.Equal(0, asked.Frames);
+                Assert.Equal(100, vm.ExportProgressPercentage);
+            }
+            finally
+            {
+                MovieMakerClient.TemplateContext.Close();
+            }
+        }
+    }
+}
