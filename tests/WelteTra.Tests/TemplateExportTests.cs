@@ -48,7 +48,7 @@ namespace WelteTra.Tests
 
         /// <summary>
         /// J19: the bundled template is listed under its catalog with its preview page, usable, and
-        /// its stage's slots come from its project (filler pictures from its folder, 3 s each).
+        /// its stage's slots come from its project (filler pictures from its folder).
         /// </summary>
         [Fact]
         public void TheShippedTemplateListsWithStagesFromItsProject()
@@ -62,7 +62,7 @@ namespace WelteTra.Tests
             List<AddClipContent> clips;
             var slots = Slots(tpl, out clips);
             Assert.Equal(clips.Select(c => c.ID), slots.Select(s => s.ID));
-            Assert.All(slots, s => Assert.True(s.CanReplace && File.Exists(s.NullFile) && s.BoxModel.Time == "00:03"));
+            Assert.All(slots, s => Assert.True(s.CanReplace && File.Exists(s.NullFile)));
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace MovieMaker.Models.Model.Templates
             var stage = new StageModel { Name = " Scenario 1" };
             foreach (var clip in clips)
             {
-                int seconds = (int.Parse(clip.Out) - int.Parse(clip.In) + 1) / 25;
+                int seconds = (int.Parse(clip.Out) - int.Parse(clip.In)) / 25;
                 stage.Clips.Add(new ClipNode
                 {
                     CanReplace = true,
