@@ -221,7 +221,7 @@ namespace WelteTra
             var bitImg = new BitmapImage();
             icon.Stretch = Stretch.Fill;
             icon.Tag = info.MenuCommandInfo.ImageTag;
-            radioButton.Content = icon;
+            radioButton.Content = info.MenuCommandInfo.ModuleName;
 
             radioButton.Tag = info.MenuCommandInfo.MenuType.ToString();
             radioButton.Command = info.MenuDelegateCommand;

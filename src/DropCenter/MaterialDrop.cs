@@ -16,6 +16,7 @@ using MovieMaker.Infrastructure.Interfaces;
 using MovieMaker.MaterialModule.Models;
 using MovieMaker.StoryTimeline.TimeLine;
 using MovieMaker.Models.Interfaces;
+using MovieMaker.Models.CustomerListBoxModel;
 
 namespace WelteTra.DropCenter
 {
@@ -68,7 +69,7 @@ namespace WelteTra.DropCenter
                 return;
             }
 
-            ICategory currentSelect = (viewModel.CurrentMaterialItem.MaterialContent.DataContext as MaterialListBoxViewModelBase).CurrentSelected;
+            ICategory currentSelect = (viewModel.CurrentMaterialItem.MaterialContent.DataContext as CustomerListBoxViewModelBase).CurrentSelected;
             List<string> lstImport = new List<string>();
             if (currentSelect.CategoryName == MediaType.My_Album || currentSelect.CategoryName == MediaType.Videos)
             {

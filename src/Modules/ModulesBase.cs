@@ -141,6 +141,10 @@ namespace WelteTra.Modules
 
         public override void DoDownloadAll(object obj)
         {
+            if (CurrentSelected == null)
+            {
+                return;
+            }
             // Takes a snapshot of the items that are neither downloaded nor downloading. Later
             // changes to ItemsInfo do not affect this run.
             var toDnldItems                                                         = CurrentSelected.ItemsInfo.ToList().FindAll(it => !it.IsDownload && !it.IsDownloading);

@@ -1,4 +1,5 @@
 using MovieMaker.Common.Base;
+using MovieMaker.Infrastructure.Attributes;
 using MovieMaker.LogFactory.ITF;
 using WelteTra.Infrastructure;
 using MovieMaker.Infrastructure.Entities;
@@ -7,7 +8,7 @@ using MovieMaker.Models.Base;
 
 namespace WelteTra.Modules.AnimationModule
 {
-    class AnimationModule
+    public class AnimationModule : IModule
     {
         private readonly INavigationService m_navService;
         private readonly ILog m_loger;
@@ -22,6 +23,7 @@ namespace WelteTra.Modules.AnimationModule
                 return 4;
             }
         }
+        [Setup]
         public AnimationModule(INavigationService navService, ILog loger, IUserOperateData userOptData, IDialogService dialogService)
         {
             this.m_navService = navService;

@@ -58,6 +58,8 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             Messenger.Default.Register<string>(this, EnumType.MessageTokenType.ImportFromPC, OnImportSource);
             //恢复默认
             Messenger.Default.Register<string>(this, EnumType.MessageTokenType.MenuResetWindowLayout_Token, OnResetWindowLayout);
+            //拖放到媒体库或时间线的文件
+            Messenger.Default.Register<Tuple<List<string>, Action<List<MaterialModel>>>>(this, EnumType.MessageTokenType.ImportMaterial, OnImportMaterial);
             #endregion
         }
         #endregion
@@ -220,6 +222,15 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             var files = FileOpration.GetFiles(true);
             if (files == null)
                 return;
+            ImportFiles(files, null);
+        }
+
+        /// <summary>
+        /// Imports the files behind the progress window; the unreadable ones are listed in one
+        /// message afterwards. The callback, if any, gets the new models in the files' order.
+        /// </summary>
+        private void ImportFiles(List<string> files, Action<List<MaterialModel>> callback)
+        {
             // Reversing first keeps the chosen order, because each import is inserted at index 1.
             // For picks a, b, c the loop inserts c, then b, then a, and the album reads import
             // tile, a, b, c.
@@ -229,6 +240,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             {
                 window.SetMaxnum(files.Count);
                 StringBuilder errorFiles = new StringBuilder();
+                List<MaterialModel> imported = new List<MaterialModel>();
                 window.DoWork(new DoWorkEventHandler((ss, ee) =>
                 {
                     ThumbManager defaultImplmention = new ThumbManager();
@@ -258,6 +270,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
                                 AddMaterialModel(modelItem, all);
+                                imported.Insert(0, modelItem);
                             }));
                             //刷新档案系统
                             Messenger.Default.Send(string.Empty, EnumType.MessageTokenType.SaveMediaData_Token);
@@ -290,6 +303,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                         });
                     }));
                 }
+                callback?.Invoke(imported);
             }
             catch (Exception ex)
             {
@@ -594,6 +608,16 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             DoImport(null);
             // After an import from the menu, the view goes back to the first category.
             CurrentSelected = Categories.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Files dropped on the media list or the timeline: imported as DoImport imports them.
+        /// </summary>
+        private void OnImportMaterial(Tuple<List<string>, Action<List<MaterialModel>>> args)
+        {
+            if (args == null || args.Item1 == null || args.Item1.Count == 0)
+                return;
+            ImportFiles(args.Item1, args.Item2);
         }
 
         private void OnResetWindowLayout(string args)
