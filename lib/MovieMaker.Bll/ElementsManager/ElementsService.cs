@@ -21,10 +21,10 @@ namespace MovieMaker.ElementsManager
 
     /// <summary>
     /// The downloadable elements (effects, music, pan-and-zoom, templates) by category. Their
-    /// configuration is the one last fetched from the resource server, kept in the element cache
-    /// (ElementsDirectory\ElementsConfig.json). Until it is read the modules use the bundled
-    /// Configs\Templates folders; a module that asked for elements before then is sent them once
-    /// they are there.
+    /// configuration is the one last fetched from the resource server (when the task starts), kept
+    /// in the element cache (ElementsDirectory\ElementsConfig.json). Until it is read the modules
+    /// use the bundled Configs\Templates folders; a module that asked for elements before then is
+    /// sent them once they are there.
     /// </summary>
     public static class ElementsService
     {
@@ -109,13 +109,29 @@ namespace MovieMaker.ElementsManager
             }
         }
 
+        /// <summary>
+        /// Takes the configuration the resource server publishes into the element cache (without
+        /// an answer the one cached last is used), then marks where each element's package is
+        /// stored and which elements the cache already holds.
+        /// </summary>
         private static void LoadConfig()
         {
+            string published = ResourceServer.GetElementsConfig();
+            if (published != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath));
+                File.WriteAllText(ConfigPath, published);
+            }
             if (!File.Exists(ConfigPath))
             {
                 return;
             }
             var config = JsonConvert.DeserializeObject<Dictionary<ResourceTypes, ResourceConfig>>(File.ReadAllText(ConfigPath));
+            foreach (var element in (config ?? new Dictionary<ResourceTypes, ResourceConfig>()).Values.SelectMany(c => c.Elements))
+            {
+                element.ElemStorePath = Path.Combine(PathUtils.DownLoadPath, "Elements", element.Id + ".zip");
+                element.IsDownloaded = Directory.Exists(Path.Combine(PathUtils.CachePath, "ElementsDirectory", element.RelativePath));
+            }
             List<ResourceTypes> pending;
             lock (_Lock)
             {

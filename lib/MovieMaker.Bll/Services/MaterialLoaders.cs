@@ -103,7 +103,7 @@ namespace MovieMaker.Bll.Services
         /// <summary>
         /// Fills the model's files from the material folder (an element just unpacked).
         /// </summary>
-        public void ReLoadSingleMaterial(MaterialModel model, string folder)
+        public virtual void ReLoadSingleMaterial(MaterialModel model, string folder)
         {
             model.PreviewPath = FirstFile(folder, "*.webm", "*.mp4");
             model.ThumImagePath = FirstFile(folder, "*.png", "*.jpg");
@@ -180,14 +180,33 @@ namespace MovieMaker.Bll.Services
             get { return MaterialType.Video; }
         }
 
+        /// <summary>
+        /// A downloaded piece: the first audio file of its folder is what plays and is added.
+        /// </summary>
+        public override void ReLoadSingleMaterial(MaterialModel model, string folder)
+        {
+            base.ReLoadSingleMaterial(model, folder);
+            string file = AudioFiles(folder).FirstOrDefault();
+            if (file != null)
+            {
+                model.FileName = Path.GetFileName(file);
+                model.SourceFileAddress = file;
+                model.PreviewPath = file;
+            }
+        }
+
+        private static IEnumerable<string> AudioFiles(string dir)
+        {
+            return Directory.GetFiles(dir).Where(f => FileOpration.AudioTypeList.Contains(Path.GetExtension(f))).OrderBy(f => f);
+        }
+
         public override IEnumerable<MaterialModel> LoadMultipleMaterial(string dir)
         {
             if (!Directory.Exists(dir))
             {
                 return Enumerable.Empty<MaterialModel>();
             }
-            return Directory.GetFiles(dir).Where(f => FileOpration.AudioTypeList.Contains(Path.GetExtension(f)))
-                .OrderBy(f => f)
+            return AudioFiles(dir)
                 .Select((file, index) => new MaterialModel
                 {
                     ID = Path.GetFileNameWithoutExtension(file),

@@ -16,9 +16,9 @@ namespace MovieMaker.Common.Utls
     public class Helper
     {
         /// <summary>
-        /// Downloads url to savePath (HTTP GET, synchronous) and returns true on success. When item
-        /// is an IDownloadProgress, its DnldProgress follows the download; callers set 100 at the
-        /// end. A failed download leaves no file behind.
+        /// Downloads url (http, or a file address) to savePath (GET, synchronous) and returns true
+        /// on success. When item is an IDownloadProgress, its DnldProgress follows the download;
+        /// callers set 100 at the end. A failed download leaves no file behind.
         /// </summary>
         public bool HttpDownload(string url, string savePath, object item)
         {
@@ -26,9 +26,9 @@ namespace MovieMaker.Common.Utls
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(savePath)));
-                var request = (HttpWebRequest)WebRequest.Create(url);
+                var request = WebRequest.Create(url);
                 request.Method = "GET";
-                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var response = request.GetResponse())
                 using (Stream input = response.GetResponseStream())
                 using (var output = new FileStream(savePath, FileMode.Create, FileAccess.Write))
                 {
