@@ -77,7 +77,7 @@ namespace WelteTra.Tests
             var thumbs = new ThumbManager(SolreVioLoger.Instance, dir);
 
             var model = FileOpration.GetModelByFileImport(good, thumbs, 0);
-            Assert.Equal((MediaType.Pictures, 1, 1), (model.Category, model.Width, model.Height));
+            Assert.Equal((MediaType.Pictures, 1, 1, true), (model.Category, model.Width, model.Height, model.IsDownload));
             Assert.Null(FileOpration.GetModelByFileImport(broken, thumbs, 0));
             Directory.Delete(dir, true);
         }

@@ -83,8 +83,8 @@ namespace MovieMaker.Bll.Services
         }
 
         /// <summary>
-        /// A material for the file: its kind, size and format; for pictures also the size in
-        /// pixels and a thumbnail. Null when the file is missing or of a kind the editor does not
+        /// A material for the file (on this machine, so downloaded): its kind, size and format; for
+        /// pictures also the size in pixels and a thumbnail. Null when the file is missing or of a kind the editor does not
         /// take.
         /// </summary>
         public static MaterialModel GetModelByFileImport(string path, ThumbManager thumbManager, int index)
@@ -102,7 +102,8 @@ namespace MovieMaker.Bll.Services
                 DisplayName = Path.GetFileNameWithoutExtension(path),
                 FileFormat = ext.TrimStart('.').ToUpperInvariant(),
                 FileSize = new FileInfo(path).Length,
-                SortIndex = index
+                SortIndex = index,
+                IsDownload = true
             };
             if (ImageTypeList.Contains(ext))
             {
