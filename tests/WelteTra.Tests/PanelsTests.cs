@@ -39,7 +39,8 @@ namespace WelteTra.Tests
             media.LoadData();
             var music = media.Categories.Single(c => c.CategoryName == "Music").ItemsInfo.Where(i => !i.IsImport).ToList();
             Assert.Equal(new[] { "Bright", "Calm" }, music.Select(i => i.Name));
-            Assert.All(music, i => Assert.True(File.Exists(((MaterialModelProxy)i).RealData.SourceFileAddress)));
+            // Each piece is a file one second long (25 frames), as the timeline takes it.
+            Assert.All(music.Select(i => ((MaterialModelProxy)i).RealData), m => Assert.Equal((true, 25), (File.Exists(m.SourceFileAddress), m.FpsLength)));
 
             var panels = new (ModulesBase Vm, string Folder, string First)[]
             {

@@ -166,7 +166,8 @@ namespace MovieMaker.Bll.Services
     }
 
     /// <summary>
-    /// Music: every audio file of the folder is one piece, in name order, in the Music category.
+    /// Music: every audio file of the folder is one piece, in name order, in the Music category,
+    /// with its length in frames as an imported piece has it.
     /// </summary>
     public class MusicLoader : MaterialLoaderBase
     {
@@ -192,7 +193,14 @@ namespace MovieMaker.Bll.Services
                 model.FileName = Path.GetFileName(file);
                 model.SourceFileAddress = file;
                 model.PreviewPath = file;
+                model.FpsLength = Length(file);
             }
+        }
+
+        /// <summary>The piece's length in frames, 0 when it cannot be read.</summary>
+        private static int Length(string file)
+        {
+            return FileOpration.GetVideoProperties(file, null, 0)?.Video.Length ?? 0;
         }
 
         private static IEnumerable<string> AudioFiles(string dir)
@@ -214,6 +222,7 @@ namespace MovieMaker.Bll.Services
                     FileName = Path.GetFileName(file),
                     SourceFileAddress = file,
                     PreviewPath = file,
+                    FpsLength = Length(file),
                     Category = MediaType.Music,
                     _Type = Type,
                     IsDownload = true,
