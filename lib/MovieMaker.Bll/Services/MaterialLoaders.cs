@@ -103,7 +103,7 @@ namespace MovieMaker.Bll.Services
         /// <summary>
         /// Fills the model's files from the material folder (an element just unpacked).
         /// </summary>
-        public void ReLoadSingleMaterial(MaterialModel model, string folder)
+        public virtual void ReLoadSingleMaterial(MaterialModel model, string folder)
         {
             model.PreviewPath = FirstFile(folder, "*.webm", "*.mp4");
             model.ThumImagePath = FirstFile(folder, "*.png", "*.jpg");
@@ -166,7 +166,8 @@ namespace MovieMaker.Bll.Services
     }
 
     /// <summary>
-    /// Music: every audio file of the folder is one piece, in name order, in the Music category.
+    /// Music: every audio file of the folder is one piece, in name order, in the Music category,
+    /// with its length in frames as an imported piece has it.
     /// </summary>
     public class MusicLoader : MaterialLoaderBase
     {
@@ -180,14 +181,40 @@ namespace MovieMaker.Bll.Services
             get { return MaterialType.Video; }
         }
 
+        /// <summary>
+        /// A downloaded piece: the first audio file of its folder is what plays and is added.
+        /// </summary>
+        public override void ReLoadSingleMaterial(MaterialModel model, string folder)
+        {
+            base.ReLoadSingleMaterial(model, folder);
+            string file = AudioFiles(folder).FirstOrDefault();
+            if (file != null)
+            {
+                model.FileName = Path.GetFileName(file);
+                model.SourceFileAddress = file;
+                model.PreviewPath = file;
+                model.FpsLength = Length(file);
+            }
+        }
+
+        /// <summary>The piece's length in frames, 0 when it cannot be read.</summary>
+        private static int Length(string file)
+        {
+            return FileOpration.GetVideoProperties(file, null, 0)?.Video.Length ?? 0;
+        }
+
+        private static IEnumerable<string> AudioFiles(string dir)
+        {
+            return Directory.GetFiles(dir).Where(f => FileOpration.AudioTypeList.Contains(Path.GetExtension(f))).OrderBy(f => f);
+        }
+
         public override IEnumerable<MaterialModel> LoadMultipleMaterial(string dir)
         {
             if (!Directory.Exists(dir))
             {
                 return Enumerable.Empty<MaterialModel>();
             }
-            return Directory.GetFiles(dir).Where(f => FileOpration.AudioTypeList.Contains(Path.GetExtension(f)))
-                .OrderBy(f => f)
+            return AudioFiles(dir)
                 .Select((file, index) => new MaterialModel
                 {
                     ID = Path.GetFileNameWithoutExtension(file),
@@ -195,6 +222,7 @@ namespace MovieMaker.Bll.Services
                     FileName = Path.GetFileName(file),
                     SourceFileAddress = file,
                     PreviewPath = file,
+                    FpsLength = Length(file),
                     Category = MediaType.Music,
                     _Type = Type,
                     IsDownload = true,
