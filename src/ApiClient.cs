@@ -95,6 +95,26 @@ namespace WelteTra
            return (bool)Entry.Instance.CallApi(new RequestEntity { Path = "Project.CreateProject", Data = ratioModel }).Data;
         }
 
+        /// <summary>
+        /// The online materials of the opened project that are missing on this machine, or null
+        /// when the project cannot be opened.
+        /// </summary>
+        public static List<MaterialModel> OpenProject(string projectFile, bool autoSave)
+        {
+            var responseEntity = Entry.Instance.CallApi(new RequestEntity { Path = "Project.OpenProject", Data = Tuple.Create(projectFile, autoSave) });
+            return responseEntity.Code == ResponseEntity.Success ? responseEntity.Data as List<MaterialModel> : null;
+        }
+
+        public static bool SaveProject(string savePath)
+        {
+            return (bool)Entry.Instance.CallApi(new RequestEntity { Path = "Project.SaveProject", Data = savePath }).Data;
+        }
+
+        public static bool SaveProjectAs(string savePath)
+        {
+            return (bool)Entry.Instance.CallApi(new RequestEntity { Path = "Project.SaveProjectAs", Data = savePath }).Data;
+        }
+
         public static IList<AspectRatioModel> GetAspectRatioModelList()
         {
             var ratioList = new List<AspectRatioModel>();

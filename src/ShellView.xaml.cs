@@ -316,8 +316,8 @@ namespace WelteTra
             {
                 Messenger.Default.Send(string.Empty, EnumType.MessageTokenType.ClearCurrentProject);
                 ApiClient.DeleteProjectFile();
-                SingletonBase<AppContextManager>.Instance.Stop();
                 ProjectProcess.Instance.Clear();
+                SingletonBase<AppContextManager>.Instance.Stop();
             }
             // The plugin controller is disposed on both paths.
             m_pluginController.Dispose();

@@ -390,6 +390,7 @@ namespace WelteTra.ViewModels
                     // Removed from the list before the delete so it disappears even if deleting
                     // the directory fails.
                     ItemDatas.Remove(recentProjectModel);
+                    Entry.Instance.CallApi(new RequestEntity() { Path = "RecentProject.RemoveRecentProject", Data = recentProjectModel.SavePath });
                     if (System.IO.Directory.Exists(projectDirecotry))
                     {
                         try

@@ -1,5 +1,7 @@
 using WelteTra.Properties;
 using WelteTra.Utils;
+using WelteTra.Modules.MenuModule.ViewModels;
+using WelteTra.Modules.PlayerMainModel;
 using MovieMaker.Bridge;
 using MovieMaker.Bridge.Models;
 using MovieMaker.LogFactory.ITF;
@@ -151,10 +153,16 @@ namespace WelteTra.ViewModels
         }
 
 
+        /// <summary>
+        /// The File and Help menu; it assigns AppCommands and ProjectCommands, which the menu binds.
+        /// </summary>
+        public MenuVM MenuVM { get; }
+
         #region public methods of instance
 
         public ShellVM()
         {
+            MenuVM = (MenuVM)ViewModelFactory.Create(typeof(MenuVM));
             IsBusy = false;
             BusyControlVisibility = Visibility.Collapsed;
             // 获取版本号。
@@ -184,6 +192,14 @@ namespace WelteTra.ViewModels
             {
                 UpdateAppName();
             }));
+            // The main player stops before the program ends.
+            Messenger.Default.Register<string>(this, MessageTokenType.StopPlayMedia, StopMainPlayer);
+            Messenger.Default.Register<string>(this, MessageTokenType.ClearCurrentProject, StopMainPlayer);
+        }
+
+        private void StopMainPlayer(string param)
+        {
+            PlayerMainVM.PlayManager?.Stop();
         }
 
         private void UpdateAppName()

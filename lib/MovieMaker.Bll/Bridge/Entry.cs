@@ -47,8 +47,12 @@ namespace MovieMaker.Bridge
                 ["Project.DeleteProjectFile"] = data => Done(() => ProjectService.DeleteProjectFile()),
                 ["Project.CreateProject"] = data => CreateProject(data as AspectRatioModel),
                 ["Project.AutoSaveProject"] = data => Done(() => ProjectService.AutoSaveProject()),
+                ["Project.OpenProject"] = data => OpenProject(data as Tuple<string, bool>),
+                ["Project.SaveProject"] = data => SaveProject(data as string, false),
+                ["Project.SaveProjectAs"] = data => SaveProject(data as string, true),
                 ["ProjectManage.CheckTemplateProject"] = data => CheckTemplateProject(data as string),
                 ["RecentProject.LoadRecentProject"] = data => ResponseEntity.Ok(RecentProjectRepository.LoadRecentProjects()),
+                ["RecentProject.RemoveRecentProject"] = data => Done(() => RecentProjectRepository.Remove(data as string)),
 
                 ["AspectRatio.GetAspectRatioModelList"] = data => ResponseEntity.Ok(AspectRatioService.GetAspectRatioModelList()),
                 ["AspectRatio.GetAspectRatioModel"] = data => GetAspectRatioModel(data),
@@ -56,6 +60,7 @@ namespace MovieMaker.Bridge
                 ["Preview.PauseMainPreview"] = data => Done(() => AppStartService.PauseMainPreview()),
                 ["Material.DownloadLostOnlineResources"] = data => Done(() => LostMaterialService.Download(data as LostOnlineMaterialDownloadEntity)),
                 ["Register.IsRegister"] = data => ResponseEntity.Ok(LicenceServer.IsRegister()),
+                ["Register.RegisterKey"] = data => ResponseEntity.Ok(LicenceServer.Register(data as string)),
             };
         }
 
@@ -82,6 +87,28 @@ namespace MovieMaker.Bridge
                 return ResponseEntity.Fail("no aspect ratio given", false);
             }
             return ResponseEntity.Ok(ProjectService.CreateProject(ratio));
+        }
+
+        /// <summary>
+        /// Data: the lost online materials of the opened project (empty when none are missing).
+        /// </summary>
+        private static ResponseEntity OpenProject(Tuple<string, bool> project)
+        {
+            if (project == null || string.IsNullOrEmpty(project.Item1) || !System.IO.File.Exists(project.Item1))
+            {
+                return ResponseEntity.Fail($"project file [{project?.Item1}] not found");
+            }
+            var lostMaterials = ProjectService.OpenProject(project.Item1, project.Item2);
+            return lostMaterials == null ? ResponseEntity.Fail($"project file [{project.Item1}] cannot be opened") : ResponseEntity.Ok(lostMaterials);
+        }
+
+        private static ResponseEntity SaveProject(string savePath, bool asNew)
+        {
+            if (string.IsNullOrEmpty(savePath) || ProjectManagerImpl.Instance.CurrentProject == null)
+            {
+                return ResponseEntity.Fail("no project or path to save", false);
+            }
+            return ResponseEntity.Ok(ProjectService.SaveProject(savePath, asNew));
         }
 
         private static ResponseEntity CheckTemplateProject(string projectFile)

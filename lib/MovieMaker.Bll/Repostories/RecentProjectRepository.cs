@@ -84,6 +84,21 @@ namespace MovieMaker.Bll.Repostories
             }
         }
 
+        /// <summary>
+        /// Removes the entries of the project files in that folder.
+        /// </summary>
+        public static void RemoveInFolder(string folder)
+        {
+            lock (_Lock)
+            {
+                var records = ReadRecords();
+                if (records.RemoveAll(r => SamePath(Path.GetDirectoryName(r.SavePath), folder)) > 0)
+                {
+                    WriteRecords(records);
+                }
+            }
+        }
+
         private static RecentProjectModel ToModel(RecentProjectRecord record)
         {
             bool exists = File.Exists(record.SavePath);

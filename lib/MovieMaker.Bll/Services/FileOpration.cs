@@ -50,6 +50,11 @@ namespace MovieMaker.Bll.Services
             get { return AudioTypeList; }
         }
 
+        string IFileOpration.SaveFileByCommDialog(string initialDirectory, string filter, string title, string defaultName, string defaultExt)
+        {
+            return SaveFileByCommDialog(initialDirectory, filter, title, defaultName, defaultExt);
+        }
+
         public List<string> GetFilesByCommDialog(string filter, bool multiSelect = true)
         {
             return OpenFiles(filter, multiSelect);

@@ -79,7 +79,8 @@ namespace MovieMaker.Bll.Services
         }
 
         /// <summary>
-        /// Removes the autosave backup of the given kind ("Project" or "Template").
+        /// Removes the autosave backup of the given kind ("Project" or "Template"), and its entry
+        /// in the recent list.
         /// </summary>
         public void DeleteAutoSaveProject(string kind)
         {
@@ -88,6 +89,7 @@ namespace MovieMaker.Bll.Services
             {
                 Directory.Delete(folder, true);
             }
+            RecentProjectRepository.RemoveInFolder(folder);
         }
     }
 }

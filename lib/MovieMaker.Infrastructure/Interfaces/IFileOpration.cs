@@ -20,5 +20,10 @@ namespace MovieMaker.Infrastructure.Interfaces
         /// Returns the chosen paths, or null when the dialog is cancelled.
         /// </summary>
         List<string> GetFilesByCommDialog(string filter, bool multiSelect = true);
+
+        /// <summary>
+        /// Returns the chosen file to save to, or null when the dialog is cancelled.
+        /// </summary>
+        string SaveFileByCommDialog(string initialDirectory, string filter, string title, string defaultName, string defaultExt);
     }
 }

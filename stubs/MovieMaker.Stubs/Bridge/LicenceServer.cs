@@ -15,5 +15,11 @@ namespace MovieMaker.Bridge.Models
                 AppName = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Name
             };
         }
+
+        /// <summary>Register.RegisterKey: the key is checked and refused; the installation stays unregistered.</summary>
+        public static RegisterResponseEntity Register(string licenceKey)
+        {
+            return IsRegister();
+        }
     }
 }

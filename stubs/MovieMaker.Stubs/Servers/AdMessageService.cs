@@ -1,15 +1,22 @@
-// Stand-in for the advert server: it never has an advert to show.
+// Stand-in for the advert server: the advert is the page named by the app setting AdvertUrl; an
+// empty or missing setting means there is no advert.
+using System.Configuration;
 using MovieMaker.Infrastructure.Interfaces;
 
 namespace MovieMaker.Bll.Services
 {
     public class AdMessageService : IAdMessageService
     {
-        public AdMessage AdMessage { get; } = new AdMessage { IsThereAMessage = false };
+        private static string AdvertUrl
+        {
+            get { return ConfigurationManager.AppSettings["AdvertUrl"] ?? string.Empty; }
+        }
+
+        public AdMessage AdMessage { get; } = new AdMessage { IsThereAMessage = !string.IsNullOrEmpty(AdvertUrl) };
 
         public string GetAdMessage()
         {
-            return string.Empty;
+            return AdvertUrl;
         }
     }
 }

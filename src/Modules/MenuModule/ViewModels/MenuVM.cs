@@ -2,13 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using MVVMLight.Messaging;
 using WelteTra.AppStart;
 using WelteTra.Modules.MenuModule.Views;
 using WelteTra.Services;
 using WelteTra.Utils;
+using MovieMaker.Bll.Services;
+using MovieMaker.Bridge;
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Utls;
 using MovieMaker.DependencyInjection;
@@ -24,6 +28,7 @@ using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.RatioModel;
 using MovieMaker.MVVM;
 using MovieMaker.RegistModule.ITF;
+using MovieMaker.TemplateModule.TemplateProject;
 using MovieMaker.UICommon.Dialog;
 
 namespace WelteTra.Modules.MenuModule.ViewModels
@@ -82,6 +87,12 @@ namespace WelteTra.Modules.MenuModule.ViewModels
                     this.DoCmdExit(args);
                 }
             );
+            // The shell's close with an unsaved or changed project asks here, as File > Exit does.
+            Messenger.Default.Register<object>(this, MessageTokenType.HandelBeforeClosedTask, DoCmdExit);
+            Messenger.Default.Register<Tuple<string, bool>>(this, MessageTokenType.OpenProject, OnOpenProject);
+            Messenger.Default.Register<AspectRatioModel>(this, MessageTokenType.CreateProject, OnCreateProject);
+            Messenger.Default.Register<object>(this, MessageTokenType.SaveProject, OnSaveProject);
+            Messenger.Default.Register<string>(this, MessageTokenType.SaveProjToAnewMmm, OnSaveProjectAs);
         }
 
         private void InitAspectRatio()
@@ -255,6 +266,118 @@ namespace WelteTra.Modules.MenuModule.ViewModels
                 ProjectProcess.Instance.Clear();
                 SingletonBase<AppContextManager>.Instance.Stop();
             }
+        }
+
+        /// <summary>
+        /// Opens a project file (Item2: it is an autosave). A template project goes to the template
+        /// editor; any other becomes the current project, and its missing online materials are
+        /// offered for download.
+        /// </summary>
+        private void OnOpenProject(Tuple<string, bool> project)
+        {
+            if (!AskSaveChanges())
+            {
+                return;
+            }
+            if ((bool)Entry.Instance.CallApi(new RequestEntity { Path = "ProjectManage.CheckTemplateProject", Data = project.Item1 }).Data)
+            {
+                new TemplateProjectManage().OpenProject(project.Item1, project.Item2, Application.Current.MainWindow);
+                return;
+            }
+
+            ApiClient.DeleteProjectFile();
+            var lostMaterials = ApiClient.OpenProject(project.Item1, project.Item2);
+            if (lostMaterials == null)
+            {
+                this.m_logger.Log(LogType.Error, $"open project [{project.Item1}] fail");
+                this.m_dialogService.ShowMessageDialog(new DialogOptions() { DialogTitle = "Error", Buttons = ButtonType.Ok,
+                    DialogMessage = $"Cannot open project {Path.GetFileNameWithoutExtension(project.Item1)}.{Environment.NewLine}It has been moved or is missing." });
+                return;
+            }
+            if (lostMaterials.Count > 0)
+            {
+                Messenger.Default.Send(lostMaterials, MessageTokenType.FindLostOnlineResources);
+            }
+        }
+
+        private void OnCreateProject(AspectRatioModel aspectRatioModel)
+        {
+            if (!AskSaveChanges())
+            {
+                return;
+            }
+            ApiClient.DeleteProjectFile();
+            ApiClient.CreateProject(aspectRatioModel);
+        }
+
+        /// <summary>
+        /// File > Save and File > Exit (null) save the project; a close event (CancelEventArgs or
+        /// ExecutedRoutedEventArgs) first asks about a changed project. A closed prompt or a
+        /// cancelled save dialog cancels the close.
+        /// </summary>
+        private void OnSaveProject(object closeEvent)
+        {
+            bool done = closeEvent == null ? SaveCurrentProject() : AskSaveChanges();
+            if (!done && closeEvent is ExecutedRoutedEventArgs)
+            {
+                (closeEvent as ExecutedRoutedEventArgs).Handled = true;
+            }
+            else if (!done && closeEvent is CancelEventArgs)
+            {
+                (closeEvent as CancelEventArgs).Cancel = true;
+            }
+        }
+
+        private void OnSaveProjectAs(string param)
+        {
+            string savePath = AskProjectPath();
+            if (savePath != null && !ApiClient.SaveProjectAs(savePath))
+            {
+                this.m_logger.Log(LogType.Warn, $"save project as [{savePath}]: the engine did not save its project");
+            }
+        }
+
+        /// <summary>
+        /// True when the project may be left: it is unchanged, or the user answered No, or Yes and
+        /// it was saved.
+        /// </summary>
+        private bool AskSaveChanges()
+        {
+            if (!this.m_projectManager.Changed)
+            {
+                return true;
+            }
+            bool? answer = this.m_dialogService.ShowMessageDialog(new DialogOptions() { DialogTitle = "Save", Buttons = ButtonType.YesNo,
+                DialogMessage = "Do you want to save the changes to the current project?" });
+            return answer == false || (answer == true && SaveCurrentProject());
+        }
+
+        /// <summary>
+        /// Saves the project where it was saved; a never-saved project asks for a path first.
+        /// False when that dialog is cancelled.
+        /// </summary>
+        private bool SaveCurrentProject()
+        {
+            string savePath = ProjectManagerImpl.Instance.CurrentProject?.SavePath;
+            if (!this.m_projectManager.Saved)
+            {
+                savePath = AskProjectPath();
+                if (savePath == null)
+                {
+                    return false;
+                }
+            }
+            if (!ApiClient.SaveProject(savePath))
+            {
+                this.m_logger.Log(LogType.Warn, $"save project [{savePath}]: the engine did not save its project");
+            }
+            return true;
+        }
+
+        private string AskProjectPath()
+        {
+            return this.m_fileOpration.SaveFileByCommDialog(string.Empty, "(file)|*.mmm", "Save Project",
+                Path.GetFileNameWithoutExtension(ProjectManagerImpl.Instance.CurrentProject?.SavePath), ".mmm");
         }
 
         private void DoLincenseCommand(object param)
