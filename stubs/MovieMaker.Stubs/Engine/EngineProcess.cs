@@ -526,8 +526,8 @@ namespace MovieMaker.Communication
             }
             var tractor = new XElement("tractor", new XAttribute("id", "tractor0"),
                 new XElement("multitrack", _Tracks.Select(t => new XElement("track", new XAttribute("producer", t.Id)))),
-                _Filters.Select(f => new XElement("filter", new XAttribute("id", Str(f, "ID") ?? ""), Properties(Flat(f)))),
-                _Transitions.Select(t => new XElement("transition", new XAttribute("id", Str(t, "ID") ?? ""), Properties(Flat(t)))));
+                _Filters.Select(f => new XElement("filter", new XAttribute("id", Str(f, "ID") ?? ""), Properties(Flat(f)), Content(f))),
+                _Transitions.Select(t => new XElement("transition", new XAttribute("id", Str(t, "ID") ?? ""), Properties(Flat(t)), Content(t))));
             var doc = new XDocument(new XElement("mlt", new XAttribute("profile", _Profile), producers, playlists, tractor));
             try
             {
@@ -587,7 +587,24 @@ namespace MovieMaker.Communication
                 }
                 _Tracks.Add(track);
             }
+            var tractor = doc.Root.Element("tractor");
+            if (tractor != null)
+            {
+                _Filters.AddRange(Contents(tractor.Elements("filter")));
+                _Transitions.AddRange(Contents(tractor.Elements("transition")));
+            }
             return true;
+        }
+
+        /// <summary>A filter or transition as it was told, kept whole beside its flat properties.</summary>
+        private static XElement Content(JObject item)
+        {
+            return new XElement("property", new XAttribute("name", "content"), item.ToString(Newtonsoft.Json.Formatting.None));
+        }
+
+        private static IEnumerable<JObject> Contents(IEnumerable<XElement> elements)
+        {
+            return elements.Select(e => Property(e, "content")).Where(c => c != null).Select(JObject.Parse);
         }
 
         private static IEnumerable<XElement> Properties(IDictionary<string, string> values)

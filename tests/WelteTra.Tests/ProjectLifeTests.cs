@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MovieMaker.Bll.CoreServices;
+using MovieMaker.Bll.Factoty;
+using MovieMaker.Bll.Services;
+using MovieMaker.Bridge;
+using MovieMaker.Bridge.Models;
+using MovieMaker.Common.Utls;
+using MovieMaker.Models;
+using MovieMaker.Models.JsonModels;
+using MovieMaker.Models.Model.EnumType;
+using MovieMaker.Models.Model.ProjectManagementModel;
+using MovieMaker.Models.Model.ResourceUpdateModels;
+using MovieMaker.RegistModule;
+using MVVMLight.Messaging;
+using Xunit;
+
+namespace WelteTra.Tests
+{
+    /// <summary>
+    /// The project's life as the menu and the project window drive it: new, save, save as, open
+    /// and autosave through ApiClient and Entry, and the licence-key window.
+    /// </summary>
+    [Collection("The current project")]
+    public class ProjectLifeTests
+    {
+        private static ProjectManagerImpl Manager
+        {
+            get { return ProjectManagerImpl.Instance; }
+        }
+
+        private static List<RecentProjectModel> Recent()
+        {
+            return Entry.Instance.CallApi(new RequestEntity { Path = "RecentProject.LoadRecentProject" }).Data as List<RecentProjectModel>;
+        }
+
+        private static RecentProjectModel Listed(string savePath)
+        {
+            return Recent().Single(p => p.SavePath == savePath);
+        }
+
+        private static string NewPath()
+        {
+            return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "My film.mmm");
+        }
+
+        /// <summary>A new project with one clip on its first track, in the engine and in the model, as the timeline keeps it.</summary>
+        private static AddClipContent NewProjectWithClip(MaterialModel material)
+        {
+            Assert.True(ApiClient.LoadingSystemData(services => { }));
+            Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
+            var clip = new AddClipContent { ID = "clip1", TrackID = "Track0", In = "0", Out = "99", Resource = "holiday.mp4", RawModel = material };
+            Assert.True(MovieMakerClient.DefaultContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.PROJECT_TIMELINE_ADD_TRACK, new { ID = "Track0" })));
+            Assert.True(MovieMakerClient.DefaultContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.addClip, clip)));
+            var log = new OperationLog();
+            log._videos.Add(clip);
+            Manager.CurrentProject._OperationLogs.Add(log);
+            Manager.Changed = true;
+            return clip;
+        }
+
+        [Fact]
+        public void SavedProjectOpensAgainWithItsClipsAndNamesItsMissingOnlineMaterials()
+        {
+            var online = new MaterialModel { ID = "sparkle", ElementModel = new ClientElementFile { Id = "sparkle", RelativePath = Path.Combine("Effects", Guid.NewGuid().ToString("N")) } };
+            NewProjectWithClip(online);
+            Assert.False(Listed(Manager.CurrentProject.SavePath).IsAutoSave);
+            string path = NewPath();
+            Assert.True(ApiClient.SaveProject(path));
+            Assert.True(Manager.Saved && !Manager.Changed);
+            Assert.False(Listed(path).IsAutoSave);
+            // Save As: the copy gets an engine project of its own.
+            string copy = NewPath();
+            Assert.True(ApiClient.SaveProjectAs(copy));
+            Assert.NotEqual(Listed(path).CppSavePath, Listed(copy).CppSavePath);
+
+            Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
+            string replayed = null;
+            var player = new object();
+            Messenger.Default.Register<string>(player, MessageTokenType.RePlay_Token, s => replayed = s);
+            var lost = ApiClient.OpenProject(path, false);
+            Messenger.Default.Unregister(player);
+
+            Assert.Equal(new[] { "sparkle" }, lost.Select(m => m.ID));
+            Assert.NotNull(replayed);
+            Assert.Equal(path, Manager.CurrentProject.SavePath);
+            Assert.Equal("holiday.mp4", Manager.CurrentProject._OperationLogs.Single()._videos.Single().Resource);
+            Assert.True(Manager.Saved && !Manager.Changed);
+            Assert.Contains("holiday.mp4", File.ReadAllText(MovieMakerClient.DefaultContext.GetMeltXmlPath(string.Empty)));
+        }
+
+        [Fact]
+        public void ProjectThatCannotBeOpenedLeavesTheCurrentOne()
+        {
+            NewProjectWithClip(null);
+            string path = NewPath();
+            Assert.True(ApiClient.SaveProject(path));
+            File.Delete(Listed(path).CppSavePath);
+            Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
+            var current = Manager.CurrentProject;
+
+            Assert.Null(ApiClient.OpenProject(path + ".missing", false));
+            // The engine refuses a project whose engine file is gone.
+            Assert.Null(ApiClient.OpenProject(path, false));
+            Assert.Same(current, Manager.CurrentProject);
+        }
+
+        [Fact]
+        public void AutosaveIsListedUntilDeletedAndOpensAsNeverSaved()
+        {
+            NewProjectWithClip(null);
+            string backupFolder = Path.Combine(PathUtils.CachePath, "Backup", "Project");
+            Func<List<RecentProjectModel>> backups = () => Recent().Where(p => p.IsAutoSave && Path.GetDirectoryName(p.SavePath) == backupFolder).ToList();
+            ApiClient.AutoSaveProject();
+            var backup = backups().Single();
+
+            Assert.NotNull(ApiClient.OpenProject(backup.SavePath, true));
+            Assert.Equal("holiday.mp4", Manager.CurrentProject._OperationLogs.Single()._videos.Single().Resource);
+            Assert.False(Manager.Saved);
+
+            Manager.DeleteAutoSaveProject("Project");
+            Assert.Empty(backups());
+        }
+
+        [Fact]
+        public void LicenceKeyIsRefusedAndTheInstallationStaysUnregistered()
+        {
+            var window = new LicenseKeyWindowVM { LicenseKey = "ABCD-EFGH-IJKL-MNOP" };
+            bool registered = false;
+            window.Registered += (sender, e) => registered = true;
+            bool refreshed = false;
+            var shell = new object();
+            Messenger.Default.Register<bool>(shell, MessageTokenType.UpdateAppName, b => refreshed = true);
+            window.RegisterCommand.Execute(null);
+            Messenger.Default.Unregister(shell);
+
+            Assert.Equal(LicenseKeyWindowVM.InvalidKeyMessage, window.Message);
+            Assert.False(registered || refreshed);
+            Assert.False(((RegisterResponseEntity)Entry.Instance.CallApi(new RequestEntity { Path = "Register.IsRegister" }).Data).IsRegister);
+        }
+    }
+}
