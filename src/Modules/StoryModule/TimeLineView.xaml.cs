@@ -20,9 +20,13 @@ namespace WelteTra.Modules.StoryModule
     {
         private TransitionSetView m_transitionView;
 
+        internal readonly TimeLineControl timeLineControl;
+
         public TimeLineView()
         {
             InitializeComponent();
+            ApplyTemplate();
+            timeLineControl = (TimeLineControl)Template.FindName("timeLineControl", this);
             MessengerHelper.Register<ITimeLineItem>(this, TimeLineTokenType.SelectedChanged, item =>
             {
                 if (item?.ContentData is AddTransitionContent transition)
