@@ -41,6 +41,7 @@ using MovieMaker.Models.JsonModels;
 using MovieMaker.StoryTimeline.TimeLine;
 using WelteTra.Modules.PlayerMainModel;
 using WelteTra.Modules.PropertyEffectModule;
+using WelteTra.Modules.PropertyEffectModule.Service;
 namespace WelteTra
 {
     /// <summary>
@@ -113,6 +114,11 @@ namespace WelteTra
         private void OnTimeLineSelectedChanged(ITimeLineItem item)
         {
             var clip = item?.ContentData as AddClipContent;
+            // The steps undone are the edited clip's own, and a slider left focused takes no
+            // change from the new clip's values.
+            RedoUndoManager.UndoStack.Clear();
+            RedoUndoManager.RedoStack.Clear();
+            Keyboard.ClearFocus();
             PropertyRegion.DataContext = clip == null ? null : new PropertyVM(clip) { PlayManager = PlayerMainVM.PlayManager };
             PropertyRegion.Visibility = clip == null ? Visibility.Collapsed : Visibility.Visible;
         }

@@ -20,12 +20,13 @@ namespace MovieMaker.PropertyEditModule
         /// <summary>
         /// The view model stores a slider position without sending it; its DoBsc applies the three
         /// positions. It runs after the binding has written the new value back, and only for a
-        /// change the user made, not for values the view model pushes.
+        /// change the user made (dragged, clicked on the track, or keyed), not for values the view
+        /// model pushes.
         /// </summary>
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             var slider = (Slider)sender;
-            if (!slider.IsMouseCaptureWithin && !slider.IsKeyboardFocusWithin)
+            if (!slider.IsMouseCaptureWithin && !slider.IsKeyboardFocusWithin && !slider.IsMouseOver)
             {
                 return;
             }

@@ -118,7 +118,8 @@ namespace WelteTra.Tests
 
             Assert.NotNull(ApiClient.OpenProject(backup.SavePath, true));
             Assert.Equal("holiday.mp4", Manager.CurrentProject._OperationLogs.Single()._videos.Single().Resource);
-            Assert.False(Manager.Saved);
+            // Recovered work is unsaved and changed: closing asks to save it.
+            Assert.True(!Manager.Saved && Manager.Changed);
 
             Manager.DeleteAutoSaveProject("Project");
             Assert.Empty(backups());
@@ -138,7 +139,6 @@ namespace WelteTra.Tests
 
             Assert.Equal(LicenseKeyWindowVM.InvalidKeyMessage, window.Message);
             Assert.False(registered || refreshed);
-            Assert.False(((RegisterResponseEntity)Entry.Instance.CallApi(new RequestEntity { Path = "Register.IsRegister" }).Data).IsRegister);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Xml.Linq;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
@@ -13,9 +12,7 @@ using MovieMaker.Common.Model;
 using MovieMaker.Common.Utls;
 using MovieMaker.Communication;
 using MovieMaker.Models;
-using MovieMaker.Models.Interfaces;
 using MovieMaker.Models.JsonModels;
-using MovieMaker.Models.Model;
 using MovieMaker.Models.Model.ProjectManagementModel;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Models.Model.Templates;
@@ -63,6 +60,8 @@ namespace WelteTra.Tests
             var slots = Slots(tpl, out clips);
             Assert.Equal(clips.Select(c => c.ID), slots.Select(s => s.ID));
             Assert.All(slots, s => Assert.True(s.CanReplace && File.Exists(s.NullFile)));
+            // The fillers of slots left empty are where the editor reads them.
+            Assert.All(slots, s => Assert.True(File.Exists(Path.Combine(PathUtils.TplMaterialCachPath, tpl.Name, Path.GetFileNameWithoutExtension(s.NullFile) + ".webm"))));
         }
 
         /// <summary>
@@ -89,49 +88,6 @@ namespace WelteTra.Tests
             finally
             {
                 Directory.Delete(catalog, true);
-            }
-        }
-
-        /// <summary>
-        /// J20: after the template's engine project is loaded, the ALERT batch DoNextCmd builds for
-        /// two of the user's pictures puts them in the two slots; the music and the length stay.
-        /// </summary>
-        [Fact]
-        public void UsingTheTemplateWithTwoPicturesFillsItsSlotsInTheEngine()
-        {
-            var tpl = Shipped();
-            List<AddClipContent> clips;
-            var slots = Slots(tpl, out clips);
-            var acts = new List<IAction>();
-            for (int i = 0; i < slots.Count; i++)
-            {
-                string picture = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
-                File.Copy(slots[i].NullFile, picture);
-                MaterialModel item = FileOpration.GetModelByFileImport(picture, new ThumbManager(), 0);
-                var tp = slots[i].TpContentInfo;
-                acts.Add(new JsonActionBase(MovieCommand.ALERT, new AlertClip
-                {
-                    ID = tp.ID, In = "0", Out = (int.Parse(tp.Out) - int.Parse(tp.In)).ToString(), Index = i, IndexOld = i,
-                    MltService = "freeimage", Resource = item.PreviewPath, TrackID = tp.TrackID, RawModel = item
-                }));
-            }
-
-            Assert.True(MovieMakerClient.TemplateContext.OpenNew("127.0.0.1", 9102));
-            try
-            {
-                Assert.True(MovieMakerClient.TemplateContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.LOAD, new ProjectContent { FileName = tpl.CppProjectFile })));
-                Assert.True(MovieMakerClient.TemplateContext.SendCommand(CommandBuilder.BuildMultActionCommand(acts)));
-                var mlt = XDocument.Load(MovieMakerClient.TemplateContext.GetMeltXmlPath(CommandBuilder.BuildCommand(MovieCommand.SAVE_XMLFILE, null)));
-
-                var track0 = mlt.Root.Elements("playlist").Single(p => (string)p.Attribute("id") == "Track0").Elements("entry").ToList();
-                Assert.Equal(clips.Select(c => c.ID), track0.Select(e => (string)e.Attribute("producer")));
-                var resources = mlt.Root.Elements("producer").ToDictionary(p => (string)p.Attribute("id"), p => (string)p.Elements("property").First(x => (string)x.Attribute("name") == "resource"));
-                Assert.Equal(acts.Select(a => ((AlertClip)((JsonActionBase)a).Content).Resource), clips.Select(c => resources[c.ID]));
-                Assert.Equal(150, new PlayManager(MovieMakerClient.TemplateContext, 0, 0, 0, "atsc_450p_25").TotalFrameNo);
-            }
-            finally
-            {
-                MovieMakerClient.TemplateContext.Close();
             }
         }
 

@@ -67,7 +67,7 @@ namespace MovieMaker.Bll.Services
         /// <summary>
         /// Reads the project, loads its engine project into the main engine (an autosave keeps it
         /// beside the file, as .mlt) and makes it the current, unchanged project; a recovered
-        /// autosave counts as never saved. The player is told to play the loaded timeline.
+        /// autosave counts as never saved and changed, so closing asks to save it. The player is told to play the loaded timeline.
         /// Returns the online materials the project uses that are not on this machine, or null
         /// when the file cannot be read or the engine refuses it.
         /// </summary>
@@ -82,6 +82,11 @@ namespace MovieMaker.Bll.Services
                     return null;
                 }
                 project.SavePath = projectFile;
+                if (autoSave)
+                {
+                    // A recovered backup is a project of its own: saving it leaves the original's engine file alone.
+                    project.Id = Guid.NewGuid().ToString("N");
+                }
                 string cppPath = autoSave ? Path.ChangeExtension(projectFile, ".mlt") : project.CppProjectSavePath;
                 var load = new ProjectContent() { FileName = cppPath };
                 if (!MovieMakerClient.DefaultContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.LOAD, load)))
@@ -93,7 +98,7 @@ namespace MovieMaker.Bll.Services
                 var manager = ProjectManagerImpl.Instance;
                 manager.CurrentProject = project;
                 manager.Saved = !autoSave;
-                manager.Changed = false;
+                manager.Changed = autoSave;
                 Messenger.Default.Send(string.Empty, MessageTokenType.RePlay_Token);
                 return LostOnlineMaterials(project);
             }

@@ -27,6 +27,11 @@ namespace MovieMaker.Bll.Services
                     {
                         var template = new TemplateModel { Name = Path.GetFileName(folder), TpCatelog = Path.GetFileName(catalog) };
                         Fill(template, folder);
+                        if (Directory.Exists(Path.Combine(folder, "Resource")))
+                        {
+                            // The fillers of empty slots go where the template editor reads them, as a download puts them.
+                            FileSystem.CopyFolder(Path.Combine(folder, "Resource"), Path.Combine(PathUtils.TplMaterialCachPath, template.Name));
+                        }
                         templates.Add(template);
                     }
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using MovieMaker.Bll.CoreServices;
@@ -211,7 +212,7 @@ namespace MovieMaker.StoryTimeline.TimeLine
             var added = new List<string>();
             foreach (var material in materials)
             {
-                bool audio = material.Category == MediaType.Music;
+                bool audio = material.Category == MediaType.Music || FileOpration.AudioTypeList.Contains(Path.GetExtension(material.SourceFileAddress ?? material.PreviewPath ?? string.Empty));
                 string target = track != null && IsAudioTrack(track) == audio ? track : (audio ? Tracks[1] : Tracks[0]);
                 var onTrack = ClipsOn(logs, target).ToList();
                 int end = onTrack.Count == 0 ? 0 : onTrack.Max(c => c.End) + 1;
@@ -299,6 +300,8 @@ namespace MovieMaker.StoryTimeline.TimeLine
             }
             int first = int.Parse(clip.In, CultureInfo.InvariantCulture);
             int last = Math.Max(first, clip.RawModel == null ? outPoint : Math.Min(outPoint, Length(clip.RawModel) - 1));
+            // The fade out keeps its length when the end is held at the file's.
+            fadeOut -= Math.Max(0, outPoint - last);
             var actions = new List<IAction> { new JsonActionBase(MovieCommand.alter_clip, clip.ToAlterClip(clip.In, last.ToString(CultureInfo.InvariantCulture), clip.Index)) };
             var effects = new List<AddFilterContent>();
             SetMusicFilter(audio, "volumefadein", fadeIn > 0, first, Math.Min(first + fadeIn, last), new Dictionary<object, object> { { "gain", "0" }, { "end", "1" } }, actions, effects);
