@@ -65,7 +65,7 @@ namespace WelteTra.Tests
         }
 
         /// <summary>
-        /// Import: a readable picture becomes a material; a broken one gives none, so the import
+        /// Import: a readable picture becomes a material; a broken picture or video gives none, so the import
         /// lists it among the files it could not take.
         /// </summary>
         [Fact]
@@ -79,6 +79,8 @@ namespace WelteTra.Tests
 
             var model = FileOpration.GetModelByFileImport(good, thumbs, 0);
             Assert.Equal((MediaType.Pictures, 1, 1, true), (model.Category, model.Width, model.Height, model.IsDownload));
+            Assert.Null(FileOpration.GetModelByFileImport(broken, thumbs, 0));
+            File.Move(broken, broken = Path.ChangeExtension(broken, ".mp4"));
             Assert.Null(FileOpration.GetModelByFileImport(broken, thumbs, 0));
             Directory.Delete(dir, true);
         }

@@ -89,8 +89,8 @@ namespace MovieMaker.Bll.Services
 
         /// <summary>
         /// A material for the file (on this machine, so downloaded): its kind, size and format; for
-        /// pictures also the size in pixels and a thumbnail. Null when the file is missing or of a kind the editor does not
-        /// take.
+        /// pictures also the size in pixels and a thumbnail. Null when the file is missing, cannot be
+        /// read, or is of a kind the editor does not take.
         /// </summary>
         public static MaterialModel GetModelByFileImport(string path, ThumbManager thumbManager, int index)
         {
@@ -139,12 +139,14 @@ namespace MovieMaker.Bll.Services
                 model.Category = video ? MediaType.Videos : MediaType.Music;
                 model._Type = MaterialType.Video;
                 VideoStreamInfo stream = ReadStream(path);
-                if (stream != null)
+                if (stream == null)
                 {
-                    model.Width = stream.Width;
-                    model.Height = stream.Height;
-                    model.FpsLength = stream.Length;
+                    // A container that cannot be read is no media the editor can take.
+                    return null;
                 }
+                model.Width = stream.Width;
+                model.Height = stream.Height;
+                model.FpsLength = stream.Length;
             }
             else
             {

@@ -227,7 +227,8 @@ namespace WelteTra.Modules.MediaModule.ViewModels
 
         /// <summary>
         /// Imports the files behind the progress window; the unreadable ones are listed in one
-        /// message afterwards. The callback, if any, gets the new models in the files' order.
+        /// message afterwards. The callback, if any, gets the models of the files (new or already
+        /// in the library) in the files' order.
         /// </summary>
         private void ImportFiles(List<string> files, Action<List<MaterialModel>> callback)
         {
@@ -254,7 +255,13 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                         // Files already in "My Album" with the same source path are skipped, which
                         // keeps the no-duplicates rule of AddMaterialModel. This check runs on the
                         // worker thread.
-                        bool isAdded = all.ItemsInfo.FirstOrDefault(a => (a as MaterialModelProxy).RealData.SourceFileAddress == files[i]) != null;
+                        var known = all.ItemsInfo.FirstOrDefault(a => (a as MaterialModelProxy).RealData.SourceFileAddress == files[i]) as MaterialModelProxy;
+                        bool isAdded = known != null;
+                        if (isAdded)
+                        {
+                            // A file already in the library still goes where it was dropped.
+                            imported.Insert(0, known.RealData);
+                        }
                         if (!isAdded)
                         {
                             MaterialModel modelItem = FileOpration.GetModelByFileImport(files[i], defaultImplmention, 0);
