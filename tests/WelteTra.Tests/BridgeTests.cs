@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -22,7 +21,6 @@ namespace WelteTra.Tests
     /// The program's own bookkeeping, reached as the program reaches it: through ApiClient, or
     /// through Entry where the screens call it directly.
     /// </summary>
-    [Collection("The current project")]
     public class BridgeTests
     {
         private static ResponseEntity Call(string path, object data = null)

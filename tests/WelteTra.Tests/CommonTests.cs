@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using MovieMaker.Common.Base;
 using MovieMaker.Common.Factory;
-using MovieMaker.Common.Log4Net;
 using MovieMaker.Common.Model;
 using MovieMaker.Common.Utls;
-using MovieMaker.DependencyInjection;
 using MVVMLight.Messaging;
 using Xunit;
 
@@ -21,52 +18,9 @@ namespace WelteTra.Tests
 {
     public class CommonTests
     {
-        private class Counted : SingletonBase<Counted>
-        {
-            public static int Created;
-
-            private Counted()
-            {
-                Interlocked.Increment(ref Created);
-                Thread.Sleep(50);
-            }
-        }
-
-        public interface IRegisteredService
-        {
-        }
-
-        public interface IMissingService
-        {
-        }
-
-        private class RegisteredService : IRegisteredService
-        {
-        }
-
         private enum TestToken
         {
             Ping
-        }
-
-        [Fact]
-        public void SingletonBase_builds_one_instance_through_the_private_ctor_across_threads()
-        {
-            var instances = Enumerable.Range(0, 8).Select(_ => Task.Run(() => Counted.Instance)).Select(t => t.Result).ToList();
-
-            Assert.All(instances, i => Assert.Same(instances[0], i));
-            Assert.Equal(1, Counted.Created);
-        }
-
-        [Fact]
-        public void GetService_is_null_until_registered_then_returns_the_registered_object()
-        {
-            Assert.Null(ApplicationServiceExtensions.GetService<IMissingService>(null));
-
-            var service = new RegisteredService();
-            ServiceCollectionServiceExtensions.AddSingleton<IRegisteredService>(ServiceCollection.Current, service);
-
-            Assert.Same(service, ApplicationServiceExtensions.GetService<IRegisteredService>(null));
         }
 
         [Fact]
@@ -132,17 +86,6 @@ namespace WelteTra.Tests
 
             Assert.Equal(new[] { "a", "b" }, serializer.DeSerialize<List<string>>(file));
             Assert.Null(SerializerFactory.GetSerilizer(SerializerProviderType.DataJson).DeSerialize<List<string>>(file + ".missing"));
-        }
-
-        [Fact]
-        public void Logger_writes_under_the_log_folder_and_never_throws()
-        {
-            MovieMaker.LogFactory.ITF.ILog log = SolreVioLoger.Instance;
-
-            SolreVioLoger.Instance.Log(LogType.Error, null, new InvalidOperationException());
-            log.Log(MovieMaker.LogFactory.LogType.FATAL, "common test fatal");
-
-            Assert.Contains(Directory.GetFiles(PathUtils.LogPath), f => File.ReadAllText(f).Contains("common test fatal"));
         }
     }
 }

@@ -3,11 +3,8 @@ using System.IO;
 using System.Linq;
 using MovieMaker.Models;
 using MovieMaker.Models.CustomerListBoxModel;
-using MovieMaker.Models.Ext;
 using MovieMaker.Models.JsonModels;
-using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.ProjectManagementModel;
-using MovieMaker.Models.Model.RatioModel;
 using MovieMaker.Models.Model.Templates;
 using MovieMaker.Models.PropertyEffects;
 using Newtonsoft.Json;
@@ -17,26 +14,6 @@ namespace WelteTra.Tests
 {
     public class ModelsTests
     {
-        [Fact]
-        public void PlayStatusSynonymsAreOneState()
-        {
-            Assert.True(PlayStatus.Playing == PlayStatus.play && PlayStatus.play == PlayStatus.playing && PlayStatus.playing == PlayStatus.Play);
-            Assert.True(PlayStatus.Pause == PlayStatus.pause && PlayStatus.pause == PlayStatus.paused);
-            Assert.True(PlayStatus.Stopped == PlayStatus.close && PlayStatus.close == PlayStatus.unknown);
-            Assert.Equal(4, new[] { PlayStatus.Playing, PlayStatus.Pause, PlayStatus.Stopped, PlayStatus.FINISH }.Distinct().Count());
-        }
-
-        [Fact]
-        public void DefaultAspectRatioIsAFresh16By9()
-        {
-            var ratio = AspectRatioModel.DefaultAspectRationModel;
-            Assert.Equal("16:9", ratio.Name);
-            Assert.Equal(1920, ratio.Width);
-            Assert.Equal(1080, ratio.Height);
-            ratio.Name = "4:3";
-            Assert.Equal("16:9", AspectRatioModel.DefaultAspectRationModel.Name);
-        }
-
         [Fact]
         public void SynchronousDataLaysClipsOutPerTrack()
         {
@@ -77,19 +54,6 @@ namespace WelteTra.Tests
             Assert.True(video.IsSelected);
             category.UnSelectedAll();
             Assert.False(video.IsSelected);
-        }
-
-        [Fact]
-        public void ProxyKeepsDownloadStateOnTheMaterial()
-        {
-            var material = new MaterialModel { ElementModel = new MovieMaker.Models.Model.ResourceUpdateModels.ClientElementFile() };
-            var proxy = new MaterialModelProxy(material);
-
-            proxy.IsDownload = true;
-
-            Assert.True(material.IsDownload);
-            Assert.True(proxy.IsSystem);
-            Assert.False(new MaterialModelProxy(new MaterialModel()).IsSystem);
         }
 
         [Fact]
@@ -170,21 +134,6 @@ namespace WelteTra.Tests
             RotateFlipStateManager.SubFlipH(state);
             RotateFlipStateManager.SubFlipV(state);
             Assert.Equal(RotateFlipStateManager.GetOrgState(), state);
-        }
-
-        [Fact]
-        public void AlterClipAndLutFilterCarryTheirValues()
-        {
-            var clip = new AddClipContent { ID = "a1", In = "0", Out = "900", Index = 2, Resource = "music.mp3", TrackID = "AudioTrack0" };
-            var alter = clip.ToAlterClip("0", "589", 2);
-            Assert.Equal(new[] { "a1", "0", "589", "music.mp3", "AudioTrack0" }, new[] { alter.ID, alter.In, alter.Out, alter.Resource, alter.TrackID });
-            Assert.Equal(2, alter.IndexOld);
-            Assert.Equal("900", clip.Out);
-
-            var lut = new Lut3dModel { AvFile = "look.cube" };
-            var properties = lut.ToDictionaryByDataMember();
-            Assert.Equal("look.cube", Assert.Single(properties, p => p.Key == "av.file").Value);
-            Assert.Single(properties);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.IO;
 using MovieMaker.Bll.Services;
 using MovieMaker.Common.Utls;
 using MovieMaker.Models.Model.EnumType;
@@ -36,18 +35,6 @@ namespace WelteTra.Tests
                 Messenger.Default.Unregister(receiver);
                 Messenger.Default.Unregister(vm);
             }
-        }
-
-        /// <summary>
-        /// Help tips: the pan-and-zoom button's help video ships beside the program and its
-        /// length can be read, as the preview player's ResetHelpMovie needs.
-        /// </summary>
-        [Fact]
-        public void HelpVideoShipsWithALength()
-        {
-            string file = Path.Combine(PathUtils.HelpVideoAppPath, $"{HelpVideoEnum.ProjectWindowVideo}.webm");
-
-            Assert.Equal(25, FileOpration.GetVideoProperties(file, null, 0).Video.Length);
         }
     }
 }

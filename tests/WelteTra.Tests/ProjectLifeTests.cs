@@ -6,7 +6,6 @@ using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
 using MovieMaker.Bridge;
-using MovieMaker.Bridge.Models;
 using MovieMaker.Common.Utls;
 using MovieMaker.Models;
 using MovieMaker.Models.JsonModels;
@@ -23,7 +22,6 @@ namespace WelteTra.Tests
     /// The project's life as the menu and the project window drive it: new, save, save as, open
     /// and autosave through ApiClient and Entry, and the licence-key window.
     /// </summary>
-    [Collection("The current project")]
     public class ProjectLifeTests
     {
         private static ProjectManagerImpl Manager

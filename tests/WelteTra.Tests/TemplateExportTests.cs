@@ -44,7 +44,7 @@ namespace WelteTra.Tests
         }
 
         /// <summary>
-        /// J19: the bundled template is listed under its catalog with its preview page, usable, and
+        /// The bundled template is listed under its catalog with its preview page, usable, and
         /// its stage's slots come from its project (filler pictures from its folder).
         /// </summary>
         [Fact]
@@ -65,7 +65,7 @@ namespace WelteTra.Tests
         }
 
         /// <summary>
-        /// J38: only a bundled template whose files are missing is disabled (the feedback view); a
+        /// Only a bundled template whose files are missing is disabled (the feedback view); a
         /// downloadable one not yet downloaded stays enabled, so Next asks for the download.
         /// </summary>
         [Fact]
@@ -92,7 +92,7 @@ namespace WelteTra.Tests
         }
 
         /// <summary>
-        /// J21 swap: a clip dropped on another asks their exchange, allowed when each media fits the
+        /// In the template editor, a clip dropped on another asks their exchange, allowed when each media fits the
         /// other slot (a 2 s video does not fill a 3 s slot); a drop on itself asks nothing.
         /// </summary>
         [Fact]
@@ -117,38 +117,35 @@ namespace WelteTra.Tests
         }
 
         /// <summary>
-        /// J28: the export tells the engine the chosen file, encoder and size, and with an empty
-        /// timeline (0 frames) it still ends, complete. The view model is set up as its
-        /// constructor does (config, player, engine, PC platform): that constructor reaches the
+        /// The export of a new, empty project (0 frames) tells the engine the chosen file, encoder
+        /// and size, and still ends, complete. The view model is set up as its constructor does
+        /// (config, the main player and its engine, PC platform): that constructor reaches the
         /// app's WPF context, which Mono cannot load.
         /// </summary>
         [Fact]
         public void ExportTellsTheEngineTheFileAndFormatAndEnds()
         {
-            Assert.True(MovieMakerClient.TemplateContext.OpenNew("127.0.0.1", 9102));
-            try
+            if (MovieMakerClient.DefaultContext.IsClosed)
             {
-                var vm = (ExportFromWPFVM)FormatterServices.GetUninitializedObject(typeof(ExportFromWPFVM));
-                typeof(ExportFromWPFVM).GetProperty("ExportConfig").SetValue(vm, XMLHelper.GetExportConfig());
-                vm.PlayManager = new PlayManager(MovieMakerClient.TemplateContext, 0, 320, 180, "atsc_450p_25");
-                vm.ClientProxy = MovieMakerClient.TemplateContext;
-                vm.ExportName = "My Movie";
-                vm.IsExportPCPlatform = true;
-                var export = vm.ExportProcessAsync(null);
+                EngineHost.Start();
+            }
+            Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
+            var vm = (ExportFromWPFVM)FormatterServices.GetUninitializedObject(typeof(ExportFromWPFVM));
+            typeof(ExportFromWPFVM).GetProperty("ExportConfig").SetValue(vm, XMLHelper.GetExportConfig());
+            vm.PlayManager = new PlayManager(MovieMakerClient.DefaultContext, 0, 320, 180, "atsc_450p_25");
+            vm.ClientProxy = MovieMakerClient.DefaultContext;
+            vm.ExportName = "My Movie";
+            vm.IsExportPCPlatform = true;
+            var export = vm.ExportProcessAsync(null);
 
-                Assert.True(export.Wait(TimeSpan.FromSeconds(30)));
-                Assert.True(export.Result);
-                var asked = EngineExport.Last;
-                Assert.Equal(vm.ExportFullName, asked.FileName);
-                Assert.Equal(vm.PlatFormTypeItem.VideoDecoder, asked.VideoEncoder);
-                Assert.Equal(vm.PlatFormTypeItem.Resolution, asked.Width + "x" + asked.Height);
-                Assert.Equal(0, asked.Frames);
-                Assert.Equal(100, vm.ExportProgressPercentage);
-            }
-            finally
-            {
-                MovieMakerClient.TemplateContext.Close();
-            }
+            Assert.True(export.Wait(TimeSpan.FromSeconds(30)));
+            Assert.True(export.Result);
+            var asked = EngineExport.Last;
+            Assert.Equal(vm.ExportFullName, asked.FileName);
+            Assert.Equal(vm.PlatFormTypeItem.VideoDecoder, asked.VideoEncoder);
+            Assert.Equal(vm.PlatFormTypeItem.Resolution, asked.Width + "x" + asked.Height);
+            Assert.Equal(0, asked.Frames);
+            Assert.Equal(100, vm.ExportProgressPercentage);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
+using MovieMaker.Communication;
 using MovieMaker.Models;
 using MovieMaker.Models.CustomerListBoxModel;
 using MovieMaker.Models.JsonModels;
@@ -20,30 +21,25 @@ using Xunit;
 
 namespace WelteTra.Tests
 {
-    /// <summary>The timeline and its project and engine are shared state: these run alone.</summary>
-    [CollectionDefinition("Timeline", DisableParallelization = true)]
-    public class TimelineCollection
-    {
-    }
-
-    [Collection("Timeline")]
     public class TimelineJobsTests : IDisposable
     {
-        private readonly MovieMakerClient _Engine = new MovieMakerClient();
+        private readonly MovieMakerClient _Engine = MovieMakerClient.DefaultContext;
         private readonly TimeLineModel _Timeline;
         private readonly OperationLog _Logs;
 
-        /// <summary>As at start: the engine runs, the player has laid out its tracks, a project is open.</summary>
+        /// <summary>As at start: the engine runs, a new project is open, the player has laid out its tracks.</summary>
         public TimelineJobsTests()
         {
-            _Engine.OpenNew("localhost", 9090);
+            if (_Engine.IsClosed)
+            {
+                EngineHost.Start();
+            }
+            Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
             foreach (var track in new[] { new AddTrackContent(TrackType.Video, "Track0", true), new AddTrackContent(TrackType.Audio, "AudioTrack0", false),
                 new AddTrackContent(TrackType.Audio, "AudioTrack1", false), new AddTrackContent(TrackType.Video, "Track1", false) })
             {
                 _Engine.SendCommand(CommandBuilder.BuildCommand(MovieCommand.PROJECT_TIMELINE_ADD_TRACK, track));
             }
-            ProjectManagerImpl.Instance.CurrentProject = new ProjectManagementModel();
-            ProjectManagerImpl.Instance.Changed = false;
             _Timeline = new TimeLineModel(_Engine);
             _Logs = _Timeline.OptManager.OptData.Logs;
         }
@@ -61,6 +57,12 @@ namespace WelteTra.Tests
                 category.ItemsInfo.Add(new MaterialModelProxy(material));
             }
             return category;
+        }
+
+        /// <summary>A transition as the bundled "Dissolve" is loaded, with its effect.json.</summary>
+        private static MaterialModel Fade()
+        {
+            return new MaterialModel { DisplayName = "Fade", EffectName = "luma", _Type = MaterialType.Transition, EffectJson = new Dictionary<string, string> { { "name", "luma" }, { "softness", "0" } } };
         }
 
         private static MaterialModel Picture(string id)
@@ -147,7 +149,7 @@ namespace WelteTra.Tests
             Assert.Equal(new[] { effect.ID, zoomOut.ID }, _Logs._videos[0].EffectIds.Select(f => f.ID));
             Assert.Equal(new[] { effect.ID, zoomOut.ID }, EngineIds("filter"));
 
-            Add(new TranMainWindowVM(), new MaterialModel { DisplayName = "Fade", EffectName = "luma", _Type = MaterialType.Transition });
+            Add(new TranMainWindowVM(), Fade());
             var transition = _Logs._transitions.Single();
             Assert.Equal((_Logs._videos[0].ID, _Logs._videos[1].ID, 113, 138), (transition.ClipAID, transition.ClipBID, transition.BeginTime, transition.EndTime));
             Assert.Equal(new[] { transition.ID }, EngineIds("transition"));
@@ -165,7 +167,7 @@ namespace WelteTra.Tests
         {
             AddMedia(Picture("a"), new MaterialModel { ID = "v", DisplayName = "v", Category = MediaType.Videos, _Type = MaterialType.Video, FpsLength = 30 });
             Select("a");
-            Add(new TranMainWindowVM(), new MaterialModel { DisplayName = "Fade", EffectName = "luma", _Type = MaterialType.Transition });
+            Add(new TranMainWindowVM(), Fade());
             var added = _Logs._transitions.Single();
             var answers = new List<bool>();
             Action<bool, TransitionType, double> callback = (ok, mode, seconds) => answers.Add(ok);
@@ -208,7 +210,7 @@ namespace WelteTra.Tests
         {
             AddMedia(Picture("a"), Picture("b"));
             ProjectManagerImpl.Instance.Changed = false;
-            var fade = new MaterialModel { DisplayName = "Fade", EffectName = "luma", _Type = MaterialType.Transition };
+            var fade = Fade();
 
             Select("b");
             Add(new TranMainWindowVM(), fade);

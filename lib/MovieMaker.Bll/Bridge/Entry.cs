@@ -94,9 +94,9 @@ namespace MovieMaker.Bridge
         /// </summary>
         private static ResponseEntity OpenProject(Tuple<string, bool> project)
         {
-            if (project == null || string.IsNullOrEmpty(project.Item1) || !System.IO.File.Exists(project.Item1))
+            if (!System.IO.File.Exists(project.Item1))
             {
-                return ResponseEntity.Fail($"project file [{project?.Item1}] not found");
+                return ResponseEntity.Fail($"project file [{project.Item1}] not found");
             }
             var lostMaterials = ProjectService.OpenProject(project.Item1, project.Item2);
             return lostMaterials == null ? ResponseEntity.Fail($"project file [{project.Item1}] cannot be opened") : ResponseEntity.Ok(lostMaterials);
@@ -104,7 +104,7 @@ namespace MovieMaker.Bridge
 
         private static ResponseEntity SaveProject(string savePath, bool asNew)
         {
-            if (string.IsNullOrEmpty(savePath) || ProjectManagerImpl.Instance.CurrentProject == null)
+            if (ProjectManagerImpl.Instance.CurrentProject == null)
             {
                 return ResponseEntity.Fail("no project or path to save", false);
             }

@@ -44,7 +44,7 @@ namespace MovieMaker.StoryTimeline.Unitity
             int outFrames = frames - inFrames;
 
             var property = new Dictionary<object, object>();
-            foreach (var element in raw.EffectJson ?? new Dictionary<string, string>())
+            foreach (var element in raw.EffectJson)
             {
                 property.Add(element.Key, element.Value);
             }

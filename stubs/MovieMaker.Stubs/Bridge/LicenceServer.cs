@@ -16,7 +16,7 @@ namespace MovieMaker.Bridge.Models
             };
         }
 
-        /// <summary>Register.RegisterKey: the key is checked and refused; the installation stays unregistered.</summary>
+        /// <summary>Register.RegisterKey: every key is refused; the installation stays unregistered.</summary>
         public static RegisterResponseEntity Register(string licenceKey)
         {
             return IsRegister();

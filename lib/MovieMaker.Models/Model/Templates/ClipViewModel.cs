@@ -111,7 +111,7 @@ namespace MovieMaker.Models.Model.Templates
         /// </summary>
         public void Drop(ClipViewModel source)
         {
-            if (source == null || source == this || !source.CanReplace || !CanReplace || source.ContentInfo == null || ContentInfo == null)
+            if (source == this || !source.CanReplace || !CanReplace || source.ContentInfo == null || ContentInfo == null)
             {
                 return;
             }

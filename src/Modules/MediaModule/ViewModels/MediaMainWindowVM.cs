@@ -622,7 +622,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
         /// </summary>
         private void OnImportMaterial(Tuple<List<string>, Action<List<MaterialModel>>> args)
         {
-            if (args == null || args.Item1 == null || args.Item1.Count == 0)
+            if (args.Item1.Count == 0)
                 return;
             ImportFiles(args.Item1, args.Item2);
         }
