@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
@@ -14,7 +15,9 @@ using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.ProjectManagementModel;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.RegistModule;
+using MovieMaker.StoryTimeline.TimeLine;
 using MVVMLight.Messaging;
+using WelteTra.Modules.PlayerMainModel;
 using Xunit;
 
 namespace WelteTra.Tests
@@ -59,6 +62,64 @@ namespace WelteTra.Tests
             Manager.CurrentProject._OperationLogs.Add(log);
             Manager.Changed = true;
             return clip;
+        }
+
+        /// <summary>
+        /// As the shell joins them: the player (PlayerMainVM, its window opened as InitiPlayManager
+        /// opens it) and the timeline, on the main engine; the user drops a picture on the first track.
+        /// </summary>
+        private static void WithPlayerAndTimeline(Action<Action> job)
+        {
+            Assert.True(ApiClient.LoadingSystemData(services => { }));
+            var player = new PlayerMainVM();
+            var window = PlayerMainVM.PlayManager;
+            PlayerMainVM.PlayManager = new PlayManager(MovieMakerClient.DefaultContext, 7, 800, 450, "atsc_450p_25");
+            var timeline = new TimeLineModel(MovieMakerClient.DefaultContext);
+            var picture = new MaterialModel { ID = "beach", DisplayName = "beach", Category = MediaType.Pictures, _Type = MaterialType.Image, SourceFileAddress = "beach.png" };
+            try
+            {
+                job(() => timeline.Drop(new List<MaterialModel> { picture }, new System.Windows.Point(0, 0)));
+                Assert.Contains(timeline.Items, i => i.Title == "beach");
+            }
+            finally
+            {
+                Messenger.Default.Unregister(player);
+                Messenger.Default.Unregister(timeline);
+                PlayerMainVM.PlayManager = window;
+            }
+        }
+
+        [Fact]
+        public void NewProjectKeepsItsAspectRatioAndFrameRateWhenSavedAndOpenedAgain()
+        {
+            string path = NewPath();
+            WithPlayerAndTimeline(dropPicture =>
+            {
+                Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().Single(r => r.Name == "4:3")));
+                dropPicture();
+                Assert.True(ApiClient.SaveProject(path));
+                Assert.NotNull(ApiClient.OpenProject(path, false));
+
+                Assert.Equal("hdv_1080_25p_4_3", (string)XDocument.Load(Listed(path).CppSavePath).Root.Attribute("profile"));
+                // The picture's five seconds at 25 frames a second.
+                Assert.Equal("00:00:05.00", PlayerMainVM.PlayManager.TotalTimeStr);
+            });
+        }
+
+        /// <summary>A never-saved draft stays listed after a clean exit and, opened from the list, takes media onto its tracks.</summary>
+        [Fact]
+        public void NeverSavedDraftOpenedFromTheListTakesMedia()
+        {
+            WithPlayerAndTimeline(dropPicture =>
+            {
+                Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
+                string draft = Manager.CurrentProject.SavePath;
+                ApiClient.DeleteProjectFile();
+
+                Assert.NotNull(ApiClient.OpenProject(Listed(draft).SavePath, false));
+                dropPicture();
+                Assert.Contains("beach.png", File.ReadAllText(MovieMakerClient.DefaultContext.GetMeltXmlPath(null)));
+            });
         }
 
         [Fact]

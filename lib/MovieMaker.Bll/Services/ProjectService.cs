@@ -57,8 +57,10 @@ namespace MovieMaker.Bll.Services
                 manager.Changed = false;
                 if (created)
                 {
-                    // The new timeline has no tracks yet: the player lays its tracks out again.
+                    // The new timeline has no tracks yet: the player lays its tracks out again, and the
+                    // draft's engine file is written again with them, so the listed draft reopens with its tracks.
                     Messenger.Default.Send(string.Empty, MessageTokenType.CreateNewProject_Token);
+                    MovieMakerClient.DefaultContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.saveProject, new { FileName = cppPath }));
                 }
                 return created;
             }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -45,6 +46,9 @@ namespace MovieMaker.Communication
 
         public int Height { get; private set; }
 
+        /// <summary>The player window's (the consumer's) profile; the project keeps its own.</summary>
+        public string WindowProfile { get; private set; }
+
         public double Volume { get; private set; } = 1;
 
         public bool ConsumerRunning { get; private set; } = true;
@@ -53,10 +57,10 @@ namespace MovieMaker.Communication
         {
             get
             {
-                // Engine profiles end in their frame rate: atsc_450p_25, cif_320p_25.
+                // The frame rate follows the size: atsc_450p_25, cif_320p_25, hdv_1080_25p_4_3 (then the ratio).
                 int fps;
-                string last = _Profile.Split('_').Last();
-                return int.TryParse(last, out fps) && fps > 0 ? fps : 25;
+                Match rate = Regex.Match(_Profile, @"_(\d+)p?(_\d+_\d+)?$");
+                return rate.Success && int.TryParse(rate.Groups[1].Value, out fps) && fps > 0 ? fps : 25;
             }
         }
 
@@ -187,7 +191,7 @@ namespace MovieMaker.Communication
                     {
                         return false;
                     }
-                    _Profile = Str(item, "Profile") ?? _Profile;
+                    WindowProfile = Str(item, "Profile") ?? WindowProfile;
                     _CachePath = Str(item, "CachePath") ?? _CachePath;
                     SetWindow(item);
                     return true;
@@ -340,7 +344,7 @@ namespace MovieMaker.Communication
                 WindowId = windowId;
                 Width = width;
                 Height = height;
-                _Profile = profile ?? _Profile;
+                WindowProfile = profile ?? WindowProfile;
             }
         }
 

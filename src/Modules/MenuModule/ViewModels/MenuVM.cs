@@ -312,8 +312,8 @@ namespace WelteTra.Modules.MenuModule.ViewModels
 
         /// <summary>
         /// File > Save and File > Exit (null) save the project; a close event (CancelEventArgs or
-        /// ExecutedRoutedEventArgs) first asks about a changed project. A closed prompt or a
-        /// cancelled save dialog cancels the close.
+        /// ExecutedRoutedEventArgs) first asks about a changed project. A closed prompt, a
+        /// cancelled save dialog or a save the engine refuses cancels the close.
         /// </summary>
         private void OnSaveProject(object closeEvent)
         {
@@ -354,7 +354,7 @@ namespace WelteTra.Modules.MenuModule.ViewModels
 
         /// <summary>
         /// Saves the project where it was saved; a never-saved project asks for a path first.
-        /// False when that dialog is cancelled.
+        /// False when that dialog is cancelled or the engine does not save.
         /// </summary>
         private bool SaveCurrentProject()
         {
@@ -370,6 +370,7 @@ namespace WelteTra.Modules.MenuModule.ViewModels
             if (!ApiClient.SaveProject(savePath))
             {
                 this.m_logger.Log(LogType.Warn, $"save project [{savePath}]: the engine did not save its project");
+                return false;
             }
             return true;
         }
