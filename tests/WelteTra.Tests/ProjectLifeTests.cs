@@ -7,6 +7,7 @@ using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
 using MovieMaker.Bridge;
+using MovieMaker.Communication;
 using MovieMaker.Common.Utls;
 using MovieMaker.Models;
 using MovieMaker.Models.JsonModels;
@@ -118,6 +119,23 @@ namespace WelteTra.Tests
                 dropPicture();
                 Assert.Contains("beach.png", File.ReadAllText(MovieMakerClient.DefaultContext.GetMeltXmlPath(null)));
             });
+        }
+
+        /// <summary>A save the engine refuses is not taken for done: the project stays changed and unsaved.</summary>
+        [Fact]
+        public void RefusedSaveLeavesTheProjectChanged()
+        {
+            NewProjectWithClip(new MaterialModel());
+            MovieMakerClient.DefaultContext.Close();
+            try
+            {
+                Assert.False(ApiClient.SaveProject(NewPath()));
+                Assert.True(Manager.Changed && !Manager.Saved);
+            }
+            finally
+            {
+                EngineHost.Start();
+            }
         }
 
         [Fact]

@@ -50,9 +50,9 @@ namespace MovieMaker.Bll.Services
         }
 
         /// <summary>
-        /// Writes the model and asks the engine to save its project. An autosave writes the same
-        /// files but leaves Saved, Changed and the recent list alone. Returns whether the engine
-        /// saved its part.
+        /// Writes the model and asks the engine to save its project. An autosave, or a save the
+        /// engine refuses, writes the same files but leaves Saved, Changed and the recent list alone.
+        /// Returns whether the engine saved its part.
         /// </summary>
         public bool SaveProject(ProjectManagementModel project, IMovieMakerClient client, bool isAuto)
         {
@@ -68,7 +68,7 @@ namespace MovieMaker.Bll.Services
                 bool engineSaved = client.SendCommand(CommandBuilder.BuildCommand(MovieCommand.saveProject, new { FileName = cppPath }));
                 File.WriteAllText(project.SavePath, JsonConvert.SerializeObject(project, JsonSettings));
 
-                if (!isAuto)
+                if (!isAuto && engineSaved)
                 {
                     Saved = true;
                     Changed = false;
