@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 
 namespace MovieMaker.PropertyEditModule
@@ -12,9 +13,35 @@ namespace MovieMaker.PropertyEditModule
     /// </summary>
     public partial class PropertyEditMainView : UserControl
     {
+        private double m_dragStart;
+
         public PropertyEditMainView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A drag is one undo step: the view model records none of its moves (RecordStep), and at
+        /// its end the start value is put back unrecorded and the end value set again, recorded.
+        /// </summary>
+        private void Slider_DragStarted(object sender, DragStartedEventArgs e)
+        {
+            m_dragStart = ((Slider)sender).Value;
+            SetRecordStep(false);
+        }
+
+        private void Slider_DragCompleted(object sender, DragCompletedEventArgs e)
+        {
+            var slider = (Slider)sender;
+            var end = slider.Value;
+            slider.Value = m_dragStart;
+            SetRecordStep(true);
+            slider.Value = end;
+        }
+
+        private void SetRecordStep(bool record)
+        {
+            DataContext?.GetType().GetProperty("RecordStep")?.SetValue(DataContext, record);
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using MovieMaker.Bll.CoreServices;
 using MovieMaker.Communication;
 using MovieMaker.Models;
 using MovieMaker.Models.JsonModels;
+using Newtonsoft.Json.Linq;
 using WelteTra.Modules.PropertyEffectModule;
 using WelteTra.Modules.PropertyEffectModule.Service;
 using Xunit;
@@ -42,6 +43,15 @@ namespace WelteTra.Tests
         private static string[] HeldOf(string clipId)
         {
             return Held().Select(f => f.Id).Where(id => id.StartsWith(clipId + "_")).OrderBy(id => id).ToArray();
+        }
+
+        /// <summary>The clip's filters the engine holds, as the first property each was sent with.</summary>
+        private static string[] Sent(string clipId)
+        {
+            return XDocument.Load(MovieMakerClient.DefaultContext.GetMeltXmlPath("")).Descendants("filter")
+                .Where(f => ((string)f.Attribute("id")).StartsWith(clipId + "_"))
+                .Select(f => (JProperty)JObject.Parse(f.Elements("property").Single(p => (string)p.Attribute("name") == "content").Value)["Property"].First)
+                .Select(p => p.Name + "=" + p.Value).ToArray();
         }
 
         /// <summary>DoBsc hands the sliders to its queue, which sends a moment later.</summary>
@@ -100,6 +110,63 @@ namespace WelteTra.Tests
             Assert.Equal(-50, vm.SVal);
             Assert.Equal(before, saturation());
             Assert.Equal(new[] { clip.AttributeInfo.FilterBsc.ID }, HeldOf("pe2"));
+        }
+
+        /// <summary>
+        /// A slider drag as PropertyEditMainView runs it: its moves are sent unrecorded, and at its end
+        /// the start is put back unrecorded and the end set recorded, so one undo takes it all back.
+        /// </summary>
+        [Fact]
+        public void ASliderDragIsOneUndoStep()
+        {
+            var vm = Editor("pe4", out var clip);
+            vm.RecordStep = false;
+            foreach (var position in new[] { 10f, 20f, 30f })
+            {
+                vm.CVal = position;
+                vm.DoBsc();
+            }
+            vm.CVal = 0;
+            vm.RecordStep = true;
+            vm.CVal = 30;
+            vm.DoBsc();
+            Until(() => clip.AttributeInfo.FilterBsc != null);
+
+            vm.CmdUndo.Execute(null);
+            Assert.Equal(0, vm.CVal);
+            Assert.Empty(HeldOf("pe4"));
+            Assert.False(vm.CmdUndo.CanExecute(null));
+        }
+
+        /// <summary>
+        /// Flip V mirrors top to bottom, set alone or with Flip H set and taken off again around it;
+        /// both flips together are a half turn alone.
+        /// </summary>
+        [Fact]
+        public void FlipVMirrorsTopToBottom()
+        {
+            var vm = Editor("pe5", out _);
+            vm.CmdFlipV.Execute(null);
+            Assert.Equal(new[] { "avfilter.vflip=1" }, Sent("pe5"));
+            vm.CmdFlipV.Execute(null);
+
+            vm.CmdFlipH.Execute(null);
+            vm.CmdFlipV.Execute(null);
+            Assert.Equal(new[] { "transition.fix_rotate_x=180" }, Sent("pe5"));
+            vm.CmdFlipH.Execute(null);
+            Assert.Equal(new[] { "avfilter.vflip=1" }, Sent("pe5"));
+        }
+
+        [Fact]
+        public void AfterResetFlipHMirrorsAgain()
+        {
+            var vm = Editor("pe6", out _);
+            vm.CmdFlipH.Execute(null);
+            vm.CmdReset.Execute(null);
+            Assert.Empty(Sent("pe6"));
+
+            vm.CmdFlipH.Execute(null);
+            Assert.Equal(new[] { "avfilter.hflip=1" }, Sent("pe6"));
         }
 
         [Fact]

@@ -100,8 +100,9 @@ namespace MovieMaker.Models.PropertyEffects
         }
 
         /// <summary>
-        /// Every operation that turns the original state into the given one, fewest mirrors first
-        /// (an orientation has two: a 180° turn equals both mirrors).
+        /// Every operation that turns the original state into the given one, fewest filters first
+        /// (an orientation has two, as a 180° turn equals both mirrors): a mirror alone comes before
+        /// a turn with the other mirror, and a 180° turn before both mirrors.
         /// </summary>
         public static List<OperationCmd> Match(List<MyPoint> state)
         {
@@ -126,7 +127,7 @@ namespace MovieMaker.Models.PropertyEffects
                     }
                 }
             }
-            return matches;
+            return matches.OrderBy(m => (m.Angle == 0 ? 0 : 1) + m.FlipH + m.FlipV).ToList();
         }
     }
 }

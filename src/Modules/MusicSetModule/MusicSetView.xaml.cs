@@ -43,8 +43,8 @@ namespace WelteTra.Modules.MusicSetModule
             this.MaxTime = int.Parse(durations[0]) * 3600 + int.Parse(durations[1]) * 60 + int.Parse(durations[2]);
 
             var outVal = int.Parse(audioClipData.ClipData.Out);
-            // Out is divided by 25 and floored, so 260 becomes 10 and is shown as "00:00:10".
-            var outTimespan = (int)Math.Floor(outVal / 25.0);
+            // Out is the clip's last frame, so 249 (250 frames) rounds up to 10 and is shown as "00:00:10".
+            var outTimespan = (int)Math.Ceiling((outVal + 1) / 25.0);
             TimeSpan timespan1 = new TimeSpan(0, 0, outTimespan);
             this.pktime.Text = timespan1.ToString();
 
@@ -136,13 +136,13 @@ namespace WelteTra.Modules.MusicSetModule
             {
                 return;
             }
-            // Only the time of day counts, so 00:00:10 gives Out 250.
-            Out = (int)(TimeConverter(result) * 25.0);
+            // Only the time of day counts, so 00:00:10 gives Out 249, the last of 250 frames.
+            Out = (int)(TimeConverter(result) * 25.0) - 1;
 
 
             FadeIn = (int)(this.pBarProIn.Value * 25);
 
-            // With Out 250 and the fade-out slider at 5, FadeOut is 250 - 125 = 125.
+            // With Out 249 and the fade-out slider at 5, FadeOut is 249 - 125 = 124.
             FadeOut = Out - (int)(this.pBarProOut.Value * 25);
 
 

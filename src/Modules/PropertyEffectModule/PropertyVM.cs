@@ -406,6 +406,7 @@ namespace WelteTra.Modules.PropertyEffectModule
             m_clipContent.AttributeInfo.CurrentState.Clear();
             m_clipContent.AttributeInfo.OriginalState = RotateFlipStateManager.GetOrgState();
             m_clipContent.AttributeInfo.CurrentState = RotateFlipStateManager.GetOrgState();
+            m_clipContent.AttributeInfo.FlipH = m_clipContent.AttributeInfo.FlipV = false;
             ClearPropertyEffect();
 
             // Undo steps recorded before the reset are dropped along with it.
