@@ -219,7 +219,7 @@ namespace WelteTra.Modules.PropertyEffectModule
                 cVal = Fx(m_cValMin, m_cValMax, (CVal - SliderMin) / diff);
 
             if (SVal != 0)
-                sVal = SVal < 0 ? Fx(0, 1, (SVal - SliderMin) / (100)) : Fx(1, 3, (SVal - 0) / (100 - 0));
+                sVal = Fx(m_sValMin, m_sValMax, (SVal - SliderMin) / diff);
 
             bVal = Fx(m_bValMin, m_bValMax, (BVal - SliderMin) / diff);
 
@@ -427,7 +427,7 @@ namespace WelteTra.Modules.PropertyEffectModule
             cmd.Undo();
             // A slider step only stores the position back; the basic filter is sent here.
             if (cmd is SliderValueChangedCommand)
-                UndoBscCore();
+                DoBscCore();
 
             RedoUndoManager.RedoStack.Push(cmd);
 
