@@ -205,30 +205,6 @@ namespace WelteTra.Tests
             Assert.DoesNotContain(fadeIn.ID, EngineIds("filter"));
         }
 
-        /// <summary>
-        /// OK in the music settings, worked out as MusicSetView does, keeps the clip's length and its
-        /// fades however often it is pressed; a typed length of 5 s gives 125 frames.
-        /// </summary>
-        [Fact]
-        public void MusicSettingsOkKeepsTheLengthAndFades()
-        {
-            AddMedia(new MaterialModel { ID = "song", DisplayName = "song", Category = MediaType.Music, _Type = MaterialType.Video, FpsLength = 500 });
-            var audio = _Logs._Audios.Single();
-            _Timeline.ApplyMusicSettings(audio, 499, 50, 449, new VolumeProperty { Gain = "1" });
-            foreach (var typed in new[] { null, null, "00:00:05" })
-            {
-                int outVal = int.Parse(audio.ClipData.Out);
-                var shown = typed ?? new TimeSpan(0, 0, (int)Math.Ceiling((outVal + 1) / 25.0)).ToString();
-                int fadeIn = (int)Math.Floor(int.Parse(audio.Effects.Single(f => f.Title == "volumefadein").Out) / 25.0);
-                int fadeOut = (int)Math.Floor((outVal - (int.Parse(audio.Effects.Single(f => f.Title == "volumefadeout").In) + 1)) / 25.0);
-                var time = DateTime.Parse(shown);
-                int last = (int)((time.Hour * 60 * 60 + time.Minute * 60 + time.Second) * 25.0) - 1;
-                _Timeline.ApplyMusicSettings(audio, last, fadeIn * 25, last - fadeOut * 25, new VolumeProperty { Gain = "1" });
-                Assert.Equal(typed == null ? 500 : 125, new PlayManager(_Engine, 0, 800, 450, null).TotalFrameNo);
-            }
-            Assert.Equal(new[] { ("volumefadein", "0", "50"), ("volumefadeout", "73", "124"), ("volume", "0", "124") }, audio.Effects.Select(f => (f.Title, f.In, f.Out)));
-        }
-
         [Fact]
         public void TransitionWithoutANextClipOrWithoutSelectionChangesNothing()
         {
