@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Threading;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
@@ -11,12 +13,14 @@ using MovieMaker.Common.Factory;
 using MovieMaker.Common.Model;
 using MovieMaker.Common.Utls;
 using MovieMaker.Communication;
+using MovieMaker.ElementsManager;
 using MovieMaker.Models;
 using MovieMaker.Models.JsonModels;
 using MovieMaker.Models.Model.ProjectManagementModel;
 using MovieMaker.Models.Model.ResourceUpdateModels;
 using MovieMaker.Models.Model.Templates;
 using WelteTra.Modules.ExportModule;
+using WelteTra.Modules.ResourceModule.MyFiles.ViewModels;
 using WelteTra.Modules.TemplateModule;
 using Xunit;
 
@@ -41,6 +45,24 @@ namespace WelteTra.Tests
                 slots[i].TpContentInfo = clips[i];
             }
             return slots;
+        }
+
+        /// <summary>The template's engine project in the template engine and its player, as the editor plays it.</summary>
+        private static PlayManager TemplatePlayer(TemplateModel tpl)
+        {
+            Assert.True(EngineHost.StartTemplate());
+            Assert.True(MovieMakerClient.TemplateContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.LOAD, new ProjectContent { FileName = tpl.CppProjectFile })));
+            return new PlayManager(MovieMakerClient.TemplateContext, 0, 320, 180, "atsc_450p_25");
+        }
+
+        private static void Until(Func<bool> condition)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(10);
+            }
+            Assert.True(condition());
         }
 
         /// <summary>
@@ -114,6 +136,122 @@ namespace WelteTra.Tests
             Assert.Same(slots[1], asked[0].Item2);
             Assert.True(asked[0].Item3);
             Assert.False(asked[1].Item3);
+        }
+
+        /// <summary>
+        /// The editor's slots as Next fills them with two of the user's pictures: once the editor has
+        /// laid them out, each seeks to its own clip's start (the second after the first's 75 frames)
+        /// and shows the user's picture, not the template's filler.
+        /// </summary>
+        [Fact]
+        public void EditorSlotsSeekToTheirClipsAndShowTheUsersPictures()
+        {
+            List<AddClipContent> clips;
+            var slots = Slots(Shipped(), out clips);
+            var editor = new TemplateEditViewModel();
+            foreach (var slot in slots)
+            {
+                var tp = slot.TpContentInfo;
+                slot.ContentInfo = new AlertClip
+                {
+                    ID = tp.ID, In = "0", Out = (int.Parse(tp.Out) - int.Parse(tp.In)).ToString(), TrackID = tp.TrackID,
+                    RawModel = new MaterialModel { Category = MediaType.Pictures, ThumImagePath = tp.ID + "_mine.png" }
+                };
+                editor.ImportVideos.Add(slot.ContentInfo);
+            }
+
+            editor.ImportVideos.SynchronousData();
+            slots.ForEach(s => s.SetImg(s.ContentInfo));
+
+            Assert.Equal(new[] { 0, 75 }, slots.Select(s => s.ContentInfo.Start + s.OffsetFrame));
+            Assert.Equal(new[] { "slot1_mine.png", "slot2_mine.png" }, slots.Select(s => s.PreviewPath));
+        }
+
+        /// <summary>The editor's Play, disabled while the preview plays, comes back when it reaches its end.</summary>
+        [Fact]
+        public void PlayComesBackWhenThePreviewEnds()
+        {
+            var player = TemplatePlayer(Shipped());
+            try
+            {
+                var strip = new PlayInfoViewModel(player);
+                player.Seek(player.TotalFrameNo - 5, MovieCommand.pause);
+                strip.PlayCommand.Execute(null);
+                Assert.False(strip.IsPlayEnable);
+
+                Until(() => strip.IsPlayEnable);
+                Assert.False(strip.IsPauseEnable);
+            }
+            finally
+            {
+                MovieMakerClient.TemplateContext.Close();
+            }
+        }
+
+        /// <summary>Replaced music ends on the template's last frame, so the movie keeps its length.</summary>
+        [Fact]
+        public void ReplacedMusicEndsWithTheTemplate()
+        {
+            var tpl = Shipped();
+            var player = TemplatePlayer(tpl);
+            try
+            {
+                var project = SerializerFactory.GetSerilizer(SerializerProviderType.JSON).DeSerialize<ProjectManagementModel>(tpl.ProjectFile);
+                var music = new ReplaceMusicVM(project._OperationLogs, player.TotalFrameNo) { MusicPath = tpl.BgMusic };
+
+                Assert.True(music.Apply());
+                Assert.Equal(150, player.TotalFrameNo);
+            }
+            finally
+            {
+                MovieMakerClient.TemplateContext.Close();
+            }
+        }
+
+        /// <summary>
+        /// Online templates: two of one category, as the resource check hands them to the browser
+        /// (their category once per template), are both listed under it.
+        /// </summary>
+        [Fact]
+        public void TwoOnlineTemplatesOfOneCategoryAreListed()
+        {
+            var domain = AppDomain.CreateDomain("templates", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(ListOnlineTemplates);
+                Assert.Null(domain.GetData("failure"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void ListOnlineTemplates()
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ResourceServer");
+            try
+            {
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, ResourceServer.ConfigFileName), "{\"Template\":{\"Categories\":[{\"Id\":\"c1\",\"Title\":\"Travel\"}],\"Elements\":["
+                    + "{\"Id\":\"t1\",\"ParentId\":\"c1\",\"Title\":\"Beach\",\"RelativePath\":\"Template/t1\"},{\"Id\":\"t2\",\"ParentId\":\"c1\",\"Title\":\"City\",\"RelativePath\":\"Template/t2\"}]}}");
+                ApiClient.InitSystemResource();
+                Until(() => ElementsService.IsNewConfigPrepared);
+                var category = ElementsService.GetElementsByRscType(ResourceTypes.Template).Single();
+
+                var listed = TemplateRepository.GetTpls(new List<ClientCategoryFile> { category, category });
+
+                Assert.Equal(new[] { ("Beach", "Travel"), ("City", "Travel") }, listed.Select(t => (t.Name, t.TpCatelog)));
+            }
+            catch (Exception e)
+            {
+                AppDomain.CurrentDomain.SetData("failure", e.ToString());
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                File.Delete(ElementsService.ConfigPath);
+            }
         }
 
         /// <summary>

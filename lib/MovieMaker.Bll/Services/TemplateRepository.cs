@@ -43,10 +43,10 @@ namespace MovieMaker.Bll.Services
             return templates;
         }
 
-        /// <summary>The downloadable templates of the given categories.</summary>
+        /// <summary>The downloadable templates of the given categories (a category may be given more than once).</summary>
         public static List<TemplateModel> GetTpls(List<ClientCategoryFile> categories)
         {
-            var titles = categories.ToDictionary(c => c.Id, c => c.Title);
+            var titles = categories.GroupBy(c => c.Id).ToDictionary(g => g.Key, g => g.First().Title);
             return ElementsService.GetElements(ResourceTypes.Template, categories)
                 .Select(element =>
                 {

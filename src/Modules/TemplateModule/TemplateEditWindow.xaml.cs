@@ -215,6 +215,7 @@ namespace WelteTra.Modules.TemplateModule
             tpEditVm.PlayInfoVM = new PlayInfoViewModel(PlayManager);
             TemplateProjectProcess.Instance.Start(tpEditVm);
             m_vm = tpEditVm;
+            m_vm.ImportVideos.SynchronousData();
             if (m_vm.ProjectModel.TplType == "photoalbum")
             {
                 // CachePath and the first clip's Html are joined by plain concatenation, then the
@@ -278,6 +279,7 @@ namespace WelteTra.Modules.TemplateModule
                         a.SetTpEditVm(m_vm);
                         if (a.ContentInfo != null)
                         {
+                            a.SetImg(a.ContentInfo);
                             a.CheckedChanged += (clipVm) =>
                             {
                                 // Checking one radio button in the group also unchecks another,

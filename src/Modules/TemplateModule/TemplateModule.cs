@@ -120,7 +120,6 @@ namespace WelteTra.Modules.TemplateModule
                 clipVms[i].ContentInfo = clips[i];
                 tpEditVm.ImportVideos.Add(clips[i]);
             }
-            tpEditVm.ImportVideos.SynchronousData();
 
             TemplateEditWindow window = new TemplateEditWindow(tpEditVm);
             window.isupdate = args.Item2 ? 1 : 0;

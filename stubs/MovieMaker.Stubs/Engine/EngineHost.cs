@@ -27,6 +27,12 @@ namespace MovieMaker.Communication
             return started;
         }
 
+        /// <summary>Starts the template editor's engine and connects TemplateContext to it, on the port the editor opens.</summary>
+        public static bool StartTemplate()
+        {
+            return MovieMakerClient.TemplateContext.OpenNew(EngineSettings.Host, 9102);
+        }
+
         /// <summary>Stops every engine; nothing happens when none runs.</summary>
         public static void StopAll()
         {

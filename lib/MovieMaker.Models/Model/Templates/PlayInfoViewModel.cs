@@ -3,12 +3,14 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using MovieMaker.Models.Base;
 using MovieMaker.Models.Interfaces;
+using MovieMaker.Models.Model.EnumType;
 
 namespace MovieMaker.Models.Model.Templates
 {
     /// <summary>
     /// The player strip of the template editor: progress bar and back/play/pause/next buttons.
-    /// The progress follows the player from construction until UnHookPlayProgressChanged.
+    /// The progress follows the player from construction until UnHookPlayProgressChanged; Play and
+    /// Pause follow its status (Play comes back when the preview ends).
     /// </summary>
     public class PlayInfoViewModel : ObservableObject
     {
@@ -27,6 +29,7 @@ namespace MovieMaker.Models.Model.Templates
             PlayCommand = new CommandBase(o => DoPlay());
             PauseCommand = new CommandBase(o => DoPause());
             HookPlayProgressChanged();
+            _Player.OnPlayStatusChanged += OnPlayStatusChanged;
         }
 
         public ICommand BackCommand { get; }
@@ -85,6 +88,24 @@ namespace MovieMaker.Models.Model.Templates
         {
             TotalProgress = e.TotalFrameNo;
             PlayProgress = e.CurrentFrameNo;
+        }
+
+        private void OnPlayStatusChanged(object sender, PlayStatus e)
+        {
+            switch (e)
+            {
+                case PlayStatus.Playing:
+                    IsPlayEnable = false;
+                    IsPauseEnable = true;
+                    break;
+                case PlayStatus.Stopped:
+                case PlayStatus.Pause:
+                    IsPlayEnable = true;
+                    IsPauseEnable = false;
+                    break;
+                default:
+                    break;
+            }
         }
 
         private void DoPlay()

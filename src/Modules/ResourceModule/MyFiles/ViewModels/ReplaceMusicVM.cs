@@ -62,7 +62,7 @@ namespace WelteTra.Modules.ResourceModule.MyFiles.ViewModels
                 return false;
             }
             audio.ClipData.Resource = MusicPath;
-            AlertClip clip = audio.ClipData.ToAlterClip("0", _totalProgress.ToString(), audio.ClipData.Index);
+            AlertClip clip = audio.ClipData.ToAlterClip("0", (_totalProgress - 1).ToString(), audio.ClipData.Index);
             string command = CommandBuilder.BuildMultActionCommand(new List<IAction> { new JsonActionBase(MovieCommand.ALERT, clip) });
             return MovieMakerClient.TemplateContext.SendCommand(command);
         }
