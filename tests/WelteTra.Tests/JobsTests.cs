@@ -1,5 +1,7 @@
+using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Text;
 using MovieMaker.Bll.Services;
 using MovieMaker.Models;
@@ -60,6 +62,37 @@ namespace WelteTra.Tests
             Assert.Equal(50, FileOpration.GetVideoProperties(wav, null, 0).Video.Length);
             Assert.Null(FileOpration.GetVideoProperties(wav + ".missing", null, 0));
             File.Delete(wav);
+        }
+
+        /// <summary>
+        /// Import: a QuickTime or 3GP video is measured from its container by the MPEG-4 reader. The
+        /// file here is a two-second container: its type box and a movie header (time scale 1000,
+        /// duration 2000), no media.
+        /// </summary>
+        [Fact]
+        public void ImportedQuickTimeAnd3gpVideosGetTheirLength()
+        {
+            var header = new byte[100];
+            header[14] = 0x03;
+            header[15] = 0xE8;
+            header[18] = 0x07;
+            header[19] = 0xD0;
+            byte[] movie = Box("ftyp", Encoding.ASCII.GetBytes("qt  \0\0\0\0qt  ")).Concat(Box("moov", Box("mvhd", header))).ToArray();
+            foreach (string ext in new[] { ".mov", ".3gp" })
+            {
+                string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ext);
+                File.WriteAllBytes(file, movie);
+                var model = FileOpration.GetModelByFileImport(file, null, 0);
+                File.Delete(file);
+                Assert.Equal((MediaType.Videos, 50), (model?.Category, model?.FpsLength));
+            }
+        }
+
+        private static byte[] Box(string type, byte[] content)
+        {
+            byte[] size = BitConverter.GetBytes(8 + content.Length);
+            Array.Reverse(size);
+            return size.Concat(Encoding.ASCII.GetBytes(type)).Concat(content).ToArray();
         }
     }
 }

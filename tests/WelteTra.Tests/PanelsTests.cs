@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
@@ -10,6 +12,7 @@ using MovieMaker.Common.Utls;
 using MovieMaker.ElementsManager;
 using MovieMaker.Models;
 using MovieMaker.Models.CustomerListBoxModel;
+using MovieMaker.Models.Model.ResourceUpdateModels;
 using WelteTra.Modules;
 using WelteTra.Modules.AnimationModule.ViewModels;
 using WelteTra.Modules.EffectModule.ViewModels;
@@ -153,6 +156,51 @@ namespace WelteTra.Tests
                 }
                 File.Delete(ElementsService.ConfigPath);
             }
+        }
+
+        /// <summary>
+        /// Download All in the media panel's music takes the online pieces, not the import tile,
+        /// which stands for files on this machine.
+        /// </summary>
+        [Fact]
+        public void DownloadAllLeavesTheImportTile()
+        {
+            var media = new MediaMainWindowVM(SolreVioLoger.Instance);
+            media.LoadData();
+            media.CurrentSelected = media.Categories.Single(c => c.CategoryName == "Music");
+            var tile = (MaterialModelProxy)media.CurrentSelected.ItemsInfo[0];
+            var online = new MaterialModelProxy(new MaterialModel { ID = "tune", ElementModel = new ClientElementFile
+            {
+                DownloadUrl = new Uri(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).AbsoluteUri,
+                ElemStorePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())
+            } });
+            media.CurrentSelected.ItemsInfo.Add(online);
+            var changed = new ConcurrentQueue<MaterialModelProxy>();
+            foreach (var proxy in new[] { tile, online })
+            {
+                proxy.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(MaterialModelProxy.IsDownloading)) changed.Enqueue(proxy); };
+            }
+
+            media.CmdDownloadAll.Execute(null);
+            // The online piece's download starts after the tile's would, and ends (its file is missing).
+            WaitFor(() => changed.Count(p => p == online) == 2);
+            Assert.DoesNotContain(tile, changed);
+        }
+
+        /// <summary>The resources check: a package that cannot be unpacked still ends the queue, so the window closes.</summary>
+        [Fact]
+        public void LostResourcesCompleteAfterABrokenPackage()
+        {
+            string package = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            File.WriteAllText(package, "not a zip");
+            var element = new ClientElementFile { DownloadUrl = new Uri(package).AbsoluteUri, ElemStorePath = package + ".zip", RelativePath = "Effect/" + Path.GetFileName(package) };
+            var completed = new ManualResetEventSlim();
+
+            ApiClient.DownloadLostOnlineResources(new List<MaterialModel> { new MaterialModel { ID = "lost", ElementModel = element } }, () => { }, (id, done, size, progress) => { }, completed.Set);
+
+            Assert.True(completed.Wait(TimeSpan.FromSeconds(20)));
+            File.Delete(package);
+            File.Delete(element.ElemStorePath);
         }
 
         private static void WaitFor(Func<bool> condition)

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
+using MovieMaker.Common.Utls;
 using MovieMaker.Models;
 using MovieMaker.Models.CustomerListBoxModel;
 using MovieMaker.Models.JsonModels;
@@ -116,7 +118,7 @@ namespace WelteTra.Tests
         [Fact]
         public void DroppedFilesGoToTheDropTrackAndTime()
         {
-            var music = new MaterialModel { ID = "song", DisplayName = "song", Category = MediaType.Music, _Type = MaterialType.Video, FpsLength = 100 };
+            var music = new MaterialModel { ID = "song", DisplayName = "song", Category = MediaType.Music, _Type = MaterialType.Video, FpsLength = 100, SourceFileAddress = "song.mp3" };
             double secondMusicRow = 2.5 * TimeLineModel.TrackHeight;
             Messenger.Default.Send(Tuple.Create(new List<MaterialModel> { music }, new System.Windows.Point(500, secondMusicRow)), MessageTokenType.ImportMaterialToTimeLine);
             Messenger.Default.Send(Tuple.Create(new List<MaterialModel> { Picture("a"), Picture("b") }, new System.Windows.Point(100, secondMusicRow)), MessageTokenType.ImportMaterialToTimeLine);
@@ -163,7 +165,7 @@ namespace WelteTra.Tests
         [Fact]
         public void TransitionSettingsAreRefusedWhenLongerThanAClip()
         {
-            AddMedia(Picture("a"), new MaterialModel { ID = "v", DisplayName = "v", Category = MediaType.Videos, _Type = MaterialType.Video, FpsLength = 30 });
+            AddMedia(Picture("a"), new MaterialModel { ID = "v", DisplayName = "v", Category = MediaType.Videos, _Type = MaterialType.Video, FpsLength = 30, SourceFileAddress = "v.mp4" });
             Select("a");
             Add(new TranMainWindowVM(), new MaterialModel { DisplayName = "Fade", EffectName = "luma", _Type = MaterialType.Transition });
             var added = _Logs._transitions.Single();
@@ -187,7 +189,7 @@ namespace WelteTra.Tests
         [Fact]
         public void MusicSettingsChangeTheClipAndItsFiltersInTheEngine()
         {
-            AddMedia(new MaterialModel { ID = "song", DisplayName = "song", Category = MediaType.Music, _Type = MaterialType.Video, FpsLength = 1000 });
+            AddMedia(new MaterialModel { ID = "song", DisplayName = "song", Category = MediaType.Music, _Type = MaterialType.Video, FpsLength = 1000, SourceFileAddress = "song.mp3" });
             var audio = _Logs._Audios.Single();
 
             _Timeline.ApplyMusicSettings(audio, 500, 50, 375, new VolumeProperty { Gain = "0.8" });
@@ -217,6 +219,40 @@ namespace WelteTra.Tests
 
             Assert.Empty(_Logs._transitions);
             Assert.Empty(EngineIds("transition"));
+            Assert.False(ProjectManagerImpl.Instance.Changed);
+        }
+
+        /// <summary>Pictures imported into the media panel and added with Add are the tiles marked as added; the import tile is not.</summary>
+        [Fact]
+        public void ImportedMediaAreMarkedWhenAdded()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var media = new MediaMainWindowVM(null);
+            media.LoadData();
+            foreach (string name in new[] { "a.png", "b.png" })
+            {
+                File.Copy(Path.Combine(PathUtils.AppPath, @"Configs\Templates\EffectNew\Basic\Blur\thumb.png"), Path.Combine(dir, name));
+                media.AddMaterialModel(FileOpration.GetModelByFileImport(Path.Combine(dir, name), new ThumbManager(), 0), media.CurrentSelected);
+            }
+            var tiles = media.CurrentSelected.ItemsInfo.Take(3).ToList();
+            tiles.ForEach(t => t.IsSelected = !t.IsImport);
+            media.CmdAdd.Execute(null);
+
+            Assert.Equal(new[] { "b", "a" }, _Logs._videos.Select(c => c.Title));
+            Assert.Equal(new[] { false, true, true }, tiles.Select(t => t.IsAdded));
+            Messenger.Default.Unregister(media);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>An online item not downloaded yet has no file: dragged onto the timeline, it stays off it.</summary>
+        [Fact]
+        public void MaterialWithoutAFileStaysOffTheTimeline()
+        {
+            var online = new MaterialModel { ID = "tune", DisplayName = "tune", Category = "Calm", _Type = MaterialType.Video };
+            _Timeline.Drop(new List<MaterialModel> { online }, new System.Windows.Point(0, 0));
+
+            Assert.Empty(_Timeline.Items);
+            Assert.Equal(0, new PlayManager(_Engine, 0, 800, 450, null).TotalFrameNo);
             Assert.False(ProjectManagerImpl.Instance.Changed);
         }
     }

@@ -22,7 +22,7 @@ namespace MovieMaker.Bll.Services
 
         public static HashSet<string> VideoTypeList { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            ".mp4", ".m4v", ".mov", ".avi", ".wmv", ".mkv", ".flv", ".webm", ".mpg", ".mpeg", ".3gp", ".ts", ".mts"
+            ".mp4", ".m4v", ".mov", ".avi", ".wmv", ".mkv", ".webm", ".mpg", ".mpeg", ".3gp"
         };
 
         public static HashSet<string> ImageTypeList { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -101,6 +101,7 @@ namespace MovieMaker.Bll.Services
             string ext = Path.GetExtension(path);
             var model = new MaterialModel
             {
+                ID = Guid.NewGuid().ToString("N"),
                 SourceFileAddress = path,
                 PreviewPath = path,
                 FileName = Path.GetFileName(path),
@@ -179,14 +180,15 @@ namespace MovieMaker.Bll.Services
         }
 
         /// <summary>
-        /// Duration and picture size from the file's container headers; null when the container
-        /// cannot be read.
+        /// Duration and picture size from the file's container headers (QuickTime and 3GP files
+        /// by the MPEG-4 reader of their container family); null when the container cannot be read.
         /// </summary>
         private static VideoStreamInfo ReadStream(string path)
         {
             try
             {
-                using (var file = TagLib.File.Create(path))
+                bool mpeg4 = new[] { ".mov", ".3gp" }.Contains(Path.GetExtension(path), StringComparer.OrdinalIgnoreCase);
+                using (var file = TagLib.File.Create(path, mpeg4 ? "video/mp4" : null, TagLib.ReadStyle.Average))
                 {
                     return new VideoStreamInfo
                     {

@@ -8,7 +8,8 @@ namespace MovieMaker.Bll.Services
 {
     /// <summary>
     /// Downloads the online materials a project misses, one after the other on a worker thread,
-    /// into the element cache (CachePath\ElementsDirectory\&lt;RelativePath&gt;).
+    /// into the element cache (CachePath\ElementsDirectory\&lt;RelativePath&gt;). A package that
+    /// fails to unpack ends the queue, which then completes too.
     /// </summary>
     internal static class LostMaterialService
     {
@@ -59,7 +60,7 @@ namespace MovieMaker.Bll.Services
                     entity.DownloadEventHandle?.Invoke(material.ID, done, 100, done ? 100 : 0);
                 }
                 entity.DownloadQueueCompletionHandle?.Invoke();
-            });
+            }).ContinueWith(t => entity.DownloadQueueCompletionHandle?.Invoke(), TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 }

@@ -200,7 +200,8 @@ namespace MovieMaker.StoryTimeline.TimeLine
         /// Puts each material on the track of its kind (music on a music track, the rest on a video
         /// track), the given one when it is of that kind, else the first. The first clip starts at
         /// the frame when that is past the track's last clip, otherwise right after it; the others
-        /// follow. The library then marks the added materials (Media_Token_MouseMove_Complete).
+        /// follow; a material with no file is left out. The library then marks the added materials
+        /// (Media_Token_MouseMove_Complete).
         /// </summary>
         private void AddMedia(List<MaterialModel> materials, string track, int frame)
         {
@@ -212,6 +213,11 @@ namespace MovieMaker.StoryTimeline.TimeLine
             var added = new List<string>();
             foreach (var material in materials)
             {
+                if (material.SourceFileAddress == null && material.PreviewPath == null)
+                {
+                    // An online item not downloaded yet has no file to play.
+                    continue;
+                }
                 bool audio = material.Category == MediaType.Music || FileOpration.AudioTypeList.Contains(Path.GetExtension(material.SourceFileAddress ?? material.PreviewPath ?? string.Empty));
                 string target = track != null && IsAudioTrack(track) == audio ? track : (audio ? Tracks[1] : Tracks[0]);
                 var onTrack = ClipsOn(logs, target).ToList();

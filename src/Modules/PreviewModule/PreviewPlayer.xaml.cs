@@ -83,6 +83,11 @@ namespace WelteTra.Modules.PreviewModule
 				m_effectClip = Path.Combine(PathUtils.ResCachePath, @"BaseVideo", "preview1.webm");
 				m_tranClipA = Path.Combine(PathUtils.ResCachePath, @"BaseVideo", "preview2.webm");
 				m_tranClipB = Path.Combine(PathUtils.ResCachePath, @"BaseVideo", "preview3.webm");
+				// Until the cache holds base clips of its own, the blank ones shipped with the program play.
+				if (!Directory.Exists(Path.GetDirectoryName(m_effectClip)))
+				{
+					FileSystem.CopyFolder(Path.Combine(PathUtils.AppPath, "Configs", "BaseVideo"), Path.GetDirectoryName(m_effectClip));
+				}
 
 				var previewEntity = new OpenMovieContent()
 				{

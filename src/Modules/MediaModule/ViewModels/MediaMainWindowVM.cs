@@ -439,6 +439,8 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             {
                 Category = "None",
                 DisplayName = "Import Media Files",
+                // The tile stands for files on this machine: nothing to download.
+                IsDownload = true,
                 ThumImagePath = Path.Combine(PathUtils.AppPath, "images/defult/lmport_big_nor.png")
             };
             MaterialModelProxy importBox = new MaterialModelProxy(importModel);
@@ -633,6 +635,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             {
                 Category = "None",
                 DisplayName = "Import Media Files",
+                IsDownload = true,
                 ThumImagePath = Path.Combine(PathUtils.AppPath, "images/defult/lmport_big_nor.png")
             };
             MaterialModelProxy importBox = new MaterialModelProxy(importModel);
