@@ -1,6 +1,3 @@
-using MovieMaker.Bll.Services;
-using MovieMaker.Common.Utls;
-using MovieMaker.Models.Model.EnumType;
 using MVVMLight.Messaging;
 using WelteTra.Modules.PlayerMainModel;
 using Xunit;
