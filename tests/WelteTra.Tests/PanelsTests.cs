@@ -88,10 +88,16 @@ namespace WelteTra.Tests
         [Fact]
         public void ElementDownloadsFromTheResourceFolder()
         {
-            var domain = AppDomain.CreateDomain("resources", null, AppDomain.CurrentDomain.SetupInformation);
+            InOwnDomain(DownloadElement);
+        }
+
+        /// <summary>Runs the job in an application domain of its own; the job records a failure as its "failure" data.</summary>
+        internal static void InOwnDomain(CrossAppDomainDelegate job)
+        {
+            var domain = AppDomain.CreateDomain("own", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.DoCallBack(DownloadElement);
+                domain.DoCallBack(job);
                 Assert.Null(domain.GetData("failure"));
             }
             finally
@@ -194,7 +200,7 @@ namespace WelteTra.Tests
             File.Delete(element.ElemStorePath);
         }
 
-        private static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             var clock = Stopwatch.StartNew();
             while (!condition() && clock.Elapsed < TimeSpan.FromSeconds(20))

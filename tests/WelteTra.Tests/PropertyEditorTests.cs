@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using System.Xml.Linq;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Communication;
@@ -54,17 +52,6 @@ namespace WelteTra.Tests
                 .Select(p => p.Name + "=" + p.Value).ToArray();
         }
 
-        /// <summary>DoBsc hands the sliders to its queue, which sends a moment later.</summary>
-        private static void Until(System.Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 2000)
-            {
-                Thread.Sleep(5);
-            }
-            Assert.True(condition());
-        }
-
         [Fact]
         public void EachChangeReachesTheEngineAndUndoReversesTheLastStep()
         {
@@ -78,7 +65,7 @@ namespace WelteTra.Tests
             Assert.Equal(2, HeldOf("pe1").Length);
             vm.CVal = 50;
             vm.DoBsc();
-            Until(() => HeldOf("pe1").Length == 3);
+            PanelsTests.WaitFor(() => HeldOf("pe1").Length == 3);
             Assert.True(vm.CmdUndo.CanExecute(null));
 
             vm.CmdUndo.Execute(null);
@@ -100,11 +87,11 @@ namespace WelteTra.Tests
             System.Func<object> saturation = () => clip.AttributeInfo.FilterBsc?.Property["av.saturation"];
             vm.SVal = -50;
             vm.DoBsc();
-            Until(() => saturation() != null);
+            PanelsTests.WaitFor(() => saturation() != null);
             var before = saturation();
             vm.SVal = 50;
             vm.DoBsc();
-            Until(() => !Equals(saturation(), before));
+            PanelsTests.WaitFor(() => !Equals(saturation(), before));
 
             vm.CmdUndo.Execute(null);
             Assert.Equal(-50, vm.SVal);
@@ -130,7 +117,7 @@ namespace WelteTra.Tests
             vm.RecordStep = true;
             vm.CVal = 30;
             vm.DoBsc();
-            Until(() => clip.AttributeInfo.FilterBsc != null);
+            PanelsTests.WaitFor(() => clip.AttributeInfo.FilterBsc != null);
 
             vm.CmdUndo.Execute(null);
             Assert.Equal(0, vm.CVal);

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Threading;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
@@ -53,16 +51,6 @@ namespace WelteTra.Tests
             Assert.True(EngineHost.StartTemplate());
             Assert.True(MovieMakerClient.TemplateContext.SendCommand(CommandBuilder.BuildCommand(MovieCommand.LOAD, new ProjectContent { FileName = tpl.CppProjectFile })));
             return new PlayManager(MovieMakerClient.TemplateContext, 0, 320, 180, "atsc_450p_25");
-        }
-
-        private static void Until(Func<bool> condition)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                Thread.Sleep(10);
-            }
-            Assert.True(condition());
         }
 
         /// <summary>
@@ -179,7 +167,7 @@ namespace WelteTra.Tests
                 strip.PlayCommand.Execute(null);
                 Assert.False(strip.IsPlayEnable);
 
-                Until(() => strip.IsPlayEnable);
+                PanelsTests.WaitFor(() => strip.IsPlayEnable);
                 Assert.False(strip.IsPauseEnable);
             }
             finally
@@ -215,16 +203,7 @@ namespace WelteTra.Tests
         [Fact]
         public void TwoOnlineTemplatesOfOneCategoryAreListed()
         {
-            var domain = AppDomain.CreateDomain("templates", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(ListOnlineTemplates);
-                Assert.Null(domain.GetData("failure"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            PanelsTests.InOwnDomain(ListOnlineTemplates);
         }
 
         private static void ListOnlineTemplates()
@@ -236,7 +215,7 @@ namespace WelteTra.Tests
                 File.WriteAllText(Path.Combine(folder, ResourceServer.ConfigFileName), "{\"Template\":{\"Categories\":[{\"Id\":\"c1\",\"Title\":\"Travel\"}],\"Elements\":["
                     + "{\"Id\":\"t1\",\"ParentId\":\"c1\",\"Title\":\"Beach\",\"RelativePath\":\"Template/t1\"},{\"Id\":\"t2\",\"ParentId\":\"c1\",\"Title\":\"City\",\"RelativePath\":\"Template/t2\"}]}}");
                 ApiClient.InitSystemResource();
-                Until(() => ElementsService.IsNewConfigPrepared);
+                PanelsTests.WaitFor(() => ElementsService.IsNewConfigPrepared);
                 var category = ElementsService.GetElementsByRscType(ResourceTypes.Template).Single();
 
                 var listed = TemplateRepository.GetTpls(new List<ClientCategoryFile> { category, category });
