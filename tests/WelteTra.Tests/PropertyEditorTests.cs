@@ -83,8 +83,11 @@ namespace WelteTra.Tests
         public void UndoingASliderStepRestoresTheValueSentBeforeIt()
         {
             var vm = Editor("pe2", out var clip);
-            // The clip keeps the basic filter as it last told the engine.
-            System.Func<object> saturation = () => clip.AttributeInfo.FilterBsc?.Property["av.saturation"];
+            // The saturation of the clip's basic filter as the engine holds it.
+            System.Func<string> saturation = () => XDocument.Load(MovieMakerClient.DefaultContext.GetMeltXmlPath("")).Descendants("filter")
+                .Where(f => ((string)f.Attribute("id")).StartsWith("pe2_"))
+                .Select(f => (string)JObject.Parse(f.Elements("property").Single(p => (string)p.Attribute("name") == "content").Value)["Property"]["av.saturation"])
+                .SingleOrDefault();
             vm.SVal = -50;
             vm.DoBsc();
             PanelsTests.WaitFor(() => saturation() != null);
@@ -106,7 +109,7 @@ namespace WelteTra.Tests
         [Fact]
         public void ASliderDragIsOneUndoStep()
         {
-            var vm = Editor("pe4", out var clip);
+            var vm = Editor("pe4", out _);
             vm.RecordStep = false;
             foreach (var position in new[] { 10f, 20f, 30f })
             {
@@ -117,7 +120,7 @@ namespace WelteTra.Tests
             vm.RecordStep = true;
             vm.CVal = 30;
             vm.DoBsc();
-            PanelsTests.WaitFor(() => clip.AttributeInfo.FilterBsc != null);
+            PanelsTests.WaitFor(() => HeldOf("pe4").Length == 1);
 
             vm.CmdUndo.Execute(null);
             Assert.Equal(0, vm.CVal);
