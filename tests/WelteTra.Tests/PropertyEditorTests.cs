@@ -43,13 +43,18 @@ namespace WelteTra.Tests
             return Held().Select(f => f.Id).Where(id => id.StartsWith(clipId + "_")).OrderBy(id => id).ToArray();
         }
 
-        /// <summary>The clip's filters the engine holds, as the first property each was sent with.</summary>
-        private static string[] Sent(string clipId)
+        /// <summary>The clip's filters the engine holds, as the content each was last sent with.</summary>
+        private static IEnumerable<JObject> Contents(string clipId)
         {
             return XDocument.Load(MovieMakerClient.DefaultContext.GetMeltXmlPath("")).Descendants("filter")
                 .Where(f => ((string)f.Attribute("id")).StartsWith(clipId + "_"))
-                .Select(f => (JProperty)JObject.Parse(f.Elements("property").Single(p => (string)p.Attribute("name") == "content").Value)["Property"].First)
-                .Select(p => p.Name + "=" + p.Value).ToArray();
+                .Select(f => JObject.Parse(f.Elements("property").Single(p => (string)p.Attribute("name") == "content").Value));
+        }
+
+        /// <summary>The clip's filters the engine holds, as the first property each was sent with.</summary>
+        private static string[] Sent(string clipId)
+        {
+            return Contents(clipId).Select(c => (JProperty)c["Property"].First).Select(p => p.Name + "=" + p.Value).ToArray();
         }
 
         [Fact]
@@ -84,10 +89,7 @@ namespace WelteTra.Tests
         {
             var vm = Editor("pe2", out var clip);
             // The saturation of the clip's basic filter as the engine holds it.
-            System.Func<string> saturation = () => XDocument.Load(MovieMakerClient.DefaultContext.GetMeltXmlPath("")).Descendants("filter")
-                .Where(f => ((string)f.Attribute("id")).StartsWith("pe2_"))
-                .Select(f => (string)JObject.Parse(f.Elements("property").Single(p => (string)p.Attribute("name") == "content").Value)["Property"]["av.saturation"])
-                .SingleOrDefault();
+            System.Func<string> saturation = () => (string)Contents("pe2").SingleOrDefault()?["Property"]["av.saturation"];
             vm.SVal = -50;
             vm.DoBsc();
             PanelsTests.WaitFor(() => saturation() != null);
