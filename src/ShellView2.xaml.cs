@@ -81,8 +81,9 @@ namespace WelteTra
         private Window minWindow;
 
         /// <summary>
-        /// Both are set by ShowModalBox. The state handlers hide and show the dialog only when
-        /// maskPanel is set and currentElement is a Window.
+        /// Both are set by ShowModalBox, and maskPanel is cleared when its dialog closes. The state
+        /// handlers hide and show the dialog only when maskPanel is set and currentElement is a
+        /// Window.
         /// </summary>
         private MaskPanel maskPanel;
         private FrameworkElement currentElement;
@@ -121,7 +122,7 @@ namespace WelteTra
                     {
                         cur_window.Visibility = Visibility.Collapsed;
                     }
-                    if (minWindow.IsVisible)
+                    if (minWindow != null && minWindow.IsVisible)
                     {
                         minWindow.Visibility = Visibility.Collapsed;
                     }
@@ -437,6 +438,7 @@ namespace WelteTra
                         };
 
                         shouldContinue = maskPanel.ShowDialog();
+                        maskPanel = null;
                     }
 
                 }

@@ -7,13 +7,17 @@ namespace WelteTra.AppStart
         private Configuration m_realConfig=null;
         /// <summary>
         /// The getter returns null when there is no configuration or the key is absent. The setter
-        /// saves only modified settings and refreshes appSettings so later reads see the change.
+        /// writes the given key, adding it when absent, saves only modified settings and refreshes
+        /// appSettings so later reads see the change.
         /// </summary>
         public string this[string key]
         {
             set
             {
-                m_realConfig.AppSettings.Settings["skinName"].Value = value;
+                if (m_realConfig.AppSettings.Settings[key] == null)
+                    m_realConfig.AppSettings.Settings.Add(key, value);
+                else
+                    m_realConfig.AppSettings.Settings[key].Value = value;
                 m_realConfig.Save(ConfigurationSaveMode.Modified);
                 ConfigurationManager.RefreshSection("appSettings");
             }

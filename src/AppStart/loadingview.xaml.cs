@@ -89,15 +89,15 @@ namespace WelteTra.AppStart
 
         /// <summary>
         /// The animation is stopped before the value is set, because an active animation would
-        /// override the local value of 100.
+        /// override the local value of 100. Both run on the UI thread, which owns the storyboard.
         /// </summary>
         private void Complated()
         {
             if (gifComplete)
             {
-                updateProgressStory?.Stop(this);
                 this.Dispatcher.Invoke(() =>
                 {
+                    updateProgressStory?.Stop(this);
                     this.progressBar.Value = 100;
                 });
             }

@@ -14,7 +14,8 @@ namespace WelteTra.DialogViews
 {
     /// <summary>
     /// Each call builds a new DialogViewMode, so no dialog state carries over between calls. The
-    /// owner is the active application window, or the main window when none is active.
+    /// owner is the window given, else the active application window, or the main window when
+    /// none is active.
     /// </summary>
     public class DialogService : IDialogService
     {
@@ -36,7 +37,7 @@ namespace WelteTra.DialogViews
 
         public bool? ShowMessageDialog(Window owner, DialogOptions options)
         {
-            Window owner2 = Application.Current.Windows
+            Window owner2 = owner ?? Application.Current.Windows
                 .OfType<Window>()
                 .FirstOrDefault(t => t.IsActive) ?? Application.Current.MainWindow;
 
@@ -107,9 +108,8 @@ namespace WelteTra.DialogViews
             _dialogWindow = new Dialog();
             _dialogWindow.View = view;
 
-            // The owner is assigned only when the given window itself has an owner. Otherwise the
-            // dialog opens with no Owner.
-            if ((owner != null) && (owner.Owner != null))
+            // With no owner given, the dialog opens with no Owner.
+            if (owner != null)
             {
                 _dialogWindow.Owner = owner;
             }
@@ -164,7 +164,9 @@ namespace WelteTra.DialogViews
                 SetDialogOptions(_dialogWindow, options);
 
             // Unlike the UserControl overloads, IsCancelled is not mapped to null here.
-            return _dialogWindow.ShowDialog();
+            var result = _dialogWindow.ShowDialog();
+            ((IErrorInfoDialogView) view).ErrorInfoChanged -= View_ErrorInfoChanged;
+            return result;
         }
 
         public bool? ShowView(Window owner, IErrorInfoDialogView view, DialogOptions options,
@@ -185,7 +187,9 @@ namespace WelteTra.DialogViews
             if (options != null)
                 SetDialogOptions(_dialogWindow, options);
 
-            return _dialogWindow.ShowDialog();
+            var result = _dialogWindow.ShowDialog();
+            ((IErrorInfoDialogView) view).ErrorInfoChanged -= View_ErrorInfoChanged;
+            return result;
         }
 
         /// <summary>
@@ -235,7 +239,7 @@ namespace WelteTra.DialogViews
             if (options == null)
                 return;
 
-            dialogWindow.ResizeMode = ResizeMode.NoResize;
+            dialogWindow.ResizeMode = options.AllowResize ? ResizeMode.CanResize : ResizeMode.NoResize;
             dialogWindow.Title = options.DialogTitle ?? string.Empty;
 
             // There is no default case. A button type not listed leaves the dialog's own button

@@ -29,8 +29,8 @@ namespace WelteTra.Utils
         private static void Element_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var command = GetCommand((sender as Control));
-            // The command is run with a null parameter; a null command or a non-Control sender
-            // would throw here.
+            // The command is run with a null parameter. The handler is attached only while a
+            // command is set; a non-Control sender would throw here.
             if (command.CanExecute(null))
             {
                 command.Execute(null);
@@ -42,7 +42,8 @@ namespace WelteTra.Utils
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             (d as Control).PreviewMouseDoubleClick -= Element_PreviewMouseDoubleClick;
-            (d as Control).PreviewMouseDoubleClick += Element_PreviewMouseDoubleClick;
+            if (e.NewValue != null)
+                (d as Control).PreviewMouseDoubleClick += Element_PreviewMouseDoubleClick;
         }
     }
 

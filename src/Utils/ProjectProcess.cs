@@ -64,13 +64,15 @@ namespace WelteTra.Utils
 
         /// <summary>
         /// Async void, so the started task completes at the first await and Stop cannot wait for
-        /// the loop itself.
+        /// the loop itself. The loop keeps the token source it started with, so a Stop on another
+        /// thread ends it through the cancellation.
         /// </summary>
         private async void RunThread()
         {
-            while (tokenSource != null && !tokenSource.IsCancellationRequested)
+            var source = tokenSource;
+            while (source != null && !source.IsCancellationRequested)
             {
-                var cancelToken = tokenSource.Token;
+                var cancelToken = source.Token;
                 try
                 {
                     // Cancellation during the delay throws and is swallowed, and the check below
@@ -102,7 +104,7 @@ namespace WelteTra.Utils
             if (tokenSource != null)
             {
                 tokenSource.Cancel();
-                // Nulling the source also ends the loop at its next while check.
+                // The loop holds its own reference to the source and ends on the cancellation.
                 tokenSource = null;
             }
             if (task != null)

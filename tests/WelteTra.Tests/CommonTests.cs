@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
@@ -8,6 +9,7 @@ using MovieMaker.Common.Factory;
 using MovieMaker.Common.Model;
 using MovieMaker.Common.Utls;
 using MVVMLight.Messaging;
+using WelteTra.AppStart;
 using Xunit;
 
 // The tests share the engine stand-in's DefaultContext and the messenger: they run one at a time.
@@ -85,6 +87,23 @@ namespace WelteTra.Tests
 
             Assert.Equal(new[] { "a", "b" }, serializer.DeSerialize<List<string>>(file));
             Assert.Null(SerializerFactory.GetSerilizer(SerializerProviderType.DataJson).DeSerialize<List<string>>(file + ".missing"));
+        }
+
+        [Fact]
+        public void ConfigurationProxy_writes_the_given_key_and_adds_a_missing_one()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(file, "<?xml version=\"1.0\"?><configuration><appSettings>"
+                + "<add key=\"skinName\" value=\"Dark\"/><add key=\"IsVideOnly\" value=\"false\"/></appSettings></configuration>");
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = file };
+            var proxy = new ConfigurationProxy(ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None));
+
+            proxy["IsVideOnly"] = "true";
+            proxy["help_url"] = "help.html";
+
+            var saved = new ConfigurationProxy(ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None));
+            Assert.Equal(new[] { "Dark", "true", "help.html" }, new[] { saved["skinName"], saved["IsVideOnly"], saved["help_url"] });
+            File.Delete(file);
         }
     }
 }

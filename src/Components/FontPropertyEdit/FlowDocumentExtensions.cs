@@ -55,7 +55,7 @@ namespace WelteTra.Components.FontPropertyEdit
         /// <summary>
         /// Sums each run's characters measured one at a time; every Paragraph or LineBreak end
         /// closes a line. Example: runs "a" (7) and "b" (8) then a paragraph end, then "c" (6) and
-        /// its end, gives 15.
+        /// its end, gives 15. A document with no paragraph or line break gives 0.
         /// </summary>
         public static double GetFormattedTextWidth(this FlowDocument doc)
         {
@@ -94,7 +94,7 @@ namespace WelteTra.Components.FontPropertyEdit
                     width = 0;
                 }
             }
-            return widths.Max();
+            return widths.DefaultIfEmpty().Max();
         }
         /// <summary>
         /// Builds one FormattedText from the plain text, then copies each run's font settings by

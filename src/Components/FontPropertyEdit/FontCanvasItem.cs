@@ -161,8 +161,10 @@ namespace WelteTra.Components.FontPropertyEdit
         {
             try
             {
-                // Read before Width is reset below, so this is the previous measurement.
-                double lastRichBoxWidth = richTextBox.ActualWidth;
+                // Width, not ActualWidth, is read before it is reset below, so this is the previous
+                // measurement. It is NaN until first assigned, and the branch below treats that as
+                // a new block.
+                double lastRichBoxWidth = richTextBox.Width;
                 double scale = ContentBox.ActualWidth / lastRichBoxWidth;
                 double richtextBoxWith = GetRichtextBoxRenderWidth();
 
@@ -364,8 +366,8 @@ namespace WelteTra.Components.FontPropertyEdit
             {
                 if (!string.IsNullOrWhiteSpace(scaleStr))
                 {
-                    double scaleX = double.Parse(scaleStr.Split(',')[0]);
-                    double scaleY = double.Parse(scaleStr.Split(',')[1]);
+                    double scaleX = double.Parse(scaleStr.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
+                    double scaleY = double.Parse(scaleStr.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
                     if (scaleX != 0)
                     {
                         richTextBox.Width = Width / scaleX;
@@ -711,9 +713,10 @@ namespace WelteTra.Components.FontPropertyEdit
                     heightScale = diagram.Height / basicsHeight;
                     SetScale(diagram.Width / basicsWidth, heightScale);
 
-                    // Example: 1600 wide with left 25 gives 1600 * 25 / 100 + 1 = 401.
-                    Canvas.SetLeft(this, diagram.Width * htmlLeftPercent / 100 + 1);
-                    Canvas.SetTop(this, diagram.Height * htmlTopPercent / 100 + 3);
+                    // The inverse of OnMoveCompleted. Example: 1600 wide with left 25 gives
+                    // 1600 * 25 / 100 + 3 = 403.
+                    Canvas.SetLeft(this, diagram.Width * htmlLeftPercent / 100 + 3);
+                    Canvas.SetTop(this, diagram.Height * htmlTopPercent / 100 + 1);
                 }
                 SetRotate(Rotate);
                 // Runs after heightScale is refreshed above, so the padding matches the current

@@ -57,11 +57,11 @@ namespace WelteTra.Components.FontPropertyEdit
             // missing key gives null here, which throws. Only top and left have a trailing '%'
             // removed, so width and height must be bare numbers.
             fontCanvasItem.Setlocation(
-                double.Parse(localProperties["width"].ToString()),
-                double.Parse(localProperties["height"].ToString()),
-                double.Parse(localProperties["top"].ToString().TrimEnd('%')),
-                double.Parse(localProperties["left"].ToString().TrimEnd('%')),
-                double.Parse(localProperties["rotate"].ToString()));
+                double.Parse(localProperties["width"].ToString(), System.Globalization.CultureInfo.InvariantCulture),
+                double.Parse(localProperties["height"].ToString(), System.Globalization.CultureInfo.InvariantCulture),
+                double.Parse(localProperties["top"].ToString().TrimEnd('%'), System.Globalization.CultureInfo.InvariantCulture),
+                double.Parse(localProperties["left"].ToString().TrimEnd('%'), System.Globalization.CultureInfo.InvariantCulture),
+                double.Parse(localProperties["rotate"].ToString(), System.Globalization.CultureInfo.InvariantCulture));
             // A text child div is required; with none, reading its style below throws.
             XmlElement textRangeElement = (XmlElement)xmlElement.SelectSingleNode("div[contains(@class,'text')]");
             this.GetElementProperties(textRangeElement, out localProperties);
@@ -75,12 +75,12 @@ namespace WelteTra.Components.FontPropertyEdit
             }
             if (localProperties.ContainsKey("line-height"))
             {
-                fontCanvasItem.FontLineSpacing = double.Parse(localProperties["line-height"].ToString());
+                fontCanvasItem.FontLineSpacing = double.Parse(localProperties["line-height"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
             }
             if (localProperties.ContainsKey("font-size"))
             {
                 // Only a "px" suffix is removed; any other unit makes the parse throw.
-                fontCanvasItem.SetRichtextBoxFontSize(double.Parse(localProperties["font-size"].ToString().Replace("px", "")));
+                fontCanvasItem.SetRichtextBoxFontSize(double.Parse(localProperties["font-size"].ToString().Replace("px", ""), System.Globalization.CultureInfo.InvariantCulture));
             }
             if (localProperties.ContainsKey("font-family"))
             {

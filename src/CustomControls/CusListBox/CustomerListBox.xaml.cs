@@ -293,9 +293,9 @@ namespace WelteTra.CustomControls.CusListBox
             scrllMaterial.RaiseEvent(eventArg);
         }
         /// <summary>
-        /// The area is in listBox coordinates. Every tile is set to match the test, so tiles
-        /// outside the area become unselected. Import tiles are never touched. Items without a
-        /// generated container are skipped.
+        /// The area is in listBox coordinates. Tiles inside the area become selected; tiles outside
+        /// it become unselected unless Ctrl or Shift is held, which keeps the existing selection.
+        /// Import tiles are never touched. Items without a generated container are skipped.
         /// </summary>
         public void UpdateSelection(Rect area)
         {
@@ -314,7 +314,7 @@ namespace WelteTra.CustomControls.CusListBox
                             data.IsSelected = true;
                             data.LastTimeSelectionStatus = true;
                         }
-                        else
+                        else if ((Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Shift)) == 0)
                         {
                             data.IsSelected = false;
                             data.LastTimeSelectionStatus = false;

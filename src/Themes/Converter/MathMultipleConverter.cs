@@ -24,7 +24,7 @@ namespace WelteTra.Themes.Converter
             {
                 // An unparsable value gives 0 rather than leaving the target unchanged; e.g. 2 and
                 // 3.5 give 7.
-                return 0;
+                return 0.0;
             }
 
             return result1 * result2;
