@@ -180,8 +180,9 @@ namespace WelteTra.Modules
                         // Every item must be a MaterialModelProxy.
                         var item       = toDnldItems[i*maxSameTask + j] as MaterialModelProxy;
                         // Checked again because a single download may have started after the
-                        // snapshot. Skipped items count as already completed.
-                        if (item.IsDownload || item.IsDownloading)
+                        // snapshot. An item without element data is skipped, as DoDownload skips
+                        // it. Skipped items count as already completed.
+                        if (item.IsDownload || item.IsDownloading || item.RealData.ElementModel == null)
                         {
                             tasks[j] = Task.FromResult(true);
                         }

@@ -12,7 +12,9 @@ using MovieMaker.Common.Utls;
 using MovieMaker.ElementsManager;
 using MovieMaker.Models;
 using MovieMaker.Models.CustomerListBoxModel;
+using MovieMaker.Models.Model.EnumType;
 using MovieMaker.Models.Model.ResourceUpdateModels;
+using MVVMLight.Messaging;
 using WelteTra.Modules;
 using WelteTra.Modules.AnimationModule.ViewModels;
 using WelteTra.Modules.EffectModule.ViewModels;
@@ -157,7 +159,7 @@ namespace WelteTra.Tests
 
         /// <summary>
         /// Download All in the media panel's music takes the online pieces, not the import tile,
-        /// which stands for files on this machine.
+        /// which stands for files on this machine, nor an item without element data.
         /// </summary>
         [Fact]
         public void DownloadAllLeavesTheImportTile()
@@ -166,6 +168,8 @@ namespace WelteTra.Tests
             media.LoadData();
             media.CurrentSelected = media.Categories.Single(c => c.CategoryName == "Music");
             var tile = (MaterialModelProxy)media.CurrentSelected.ItemsInfo[0];
+            var plain = new MaterialModelProxy(new MaterialModel { ID = "plain" });
+            media.CurrentSelected.ItemsInfo.Add(plain);
             var online = new MaterialModelProxy(new MaterialModel { ID = "tune", ElementModel = new ClientElementFile
             {
                 DownloadUrl = new Uri(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).AbsoluteUri,
@@ -173,7 +177,7 @@ namespace WelteTra.Tests
             } });
             media.CurrentSelected.ItemsInfo.Add(online);
             var changed = new ConcurrentQueue<MaterialModelProxy>();
-            foreach (var proxy in new[] { tile, online })
+            foreach (var proxy in new[] { tile, plain, online })
             {
                 proxy.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(MaterialModelProxy.IsDownloading)) changed.Enqueue(proxy); };
             }
@@ -182,6 +186,35 @@ namespace WelteTra.Tests
             // The online piece's download starts after the tile's would, and ends (its file is missing).
             WaitFor(() => changed.Count(p => p == online) == 2);
             Assert.DoesNotContain(tile, changed);
+            Assert.DoesNotContain(plain, changed);
+        }
+
+        /// <summary>Reset window layout: a picture of the saved album is listed once in the album and once in Pictures.</summary>
+        [Fact]
+        public void ResetLayoutListsASavedPictureOnce()
+        {
+            string picture = Path.Combine(PathUtils.AppPath, @"Configs\Templates\EffectNew\Basic\Blur\thumb.png");
+            var album = new MediaService();
+            var kept = album.LoadData();
+            album.SaveData(new List<MaterialModel> { new MaterialModel { ID = "saved", Category = MediaType.Pictures, SourceFileAddress = picture } });
+            var media = new MediaMainWindowVM(SolreVioLoger.Instance);
+            try
+            {
+                media.LoadData();
+                Messenger.Default.Send(string.Empty, MessageTokenType.MenuResetWindowLayout_Token);
+
+                Assert.Single(media.Categories.Single(c => c.CategoryName == MediaType.My_Album).ItemsInfo, i => i.ID == "saved");
+                Assert.Single(media.Categories.Single(c => c.CategoryName == MediaType.Pictures).ItemsInfo, i => i.ID == "saved");
+            }
+            finally
+            {
+                Messenger.Default.Unregister(media);
+                album.Clear();
+                if (kept != null)
+                {
+                    album.SaveData(kept);
+                }
+            }
         }
 
         /// <summary>The resources check: a package that cannot be unpacked still ends the queue, so the window closes.</summary>

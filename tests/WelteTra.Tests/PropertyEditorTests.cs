@@ -132,7 +132,7 @@ namespace WelteTra.Tests
 
         /// <summary>
         /// Flip V mirrors top to bottom, set alone or with Flip H set and taken off again around it;
-        /// both flips together are a half turn alone.
+        /// both flips together are a half turn alone, and Flip V turned half round is a Flip H.
         /// </summary>
         [Fact]
         public void FlipVMirrorsTopToBottom()
@@ -147,6 +147,10 @@ namespace WelteTra.Tests
             Assert.Equal(new[] { "transition.fix_rotate_x=180" }, Sent("pe5"));
             vm.CmdFlipH.Execute(null);
             Assert.Equal(new[] { "avfilter.vflip=1" }, Sent("pe5"));
+
+            vm.CmdClockWise.Execute(null);
+            vm.CmdClockWise.Execute(null);
+            Assert.Equal(new[] { "avfilter.hflip=1" }, Sent("pe5"));
         }
 
         [Fact]

@@ -236,8 +236,8 @@ namespace WelteTra.Tests
         /// <summary>
         /// The export of a new, empty project (0 frames) tells the engine the chosen file, encoder
         /// and size, and still ends, complete. The view model is set up as its constructor does
-        /// (config, the main player and its engine, PC platform): that constructor reaches the
-        /// app's WPF context, which Mono cannot load.
+        /// (config, default audio level, the main player and its engine, PC platform): that
+        /// constructor reaches the app's WPF context, which Mono cannot load.
         /// </summary>
         [Fact]
         public void ExportTellsTheEngineTheFileAndFormatAndEnds()
@@ -249,6 +249,7 @@ namespace WelteTra.Tests
             Assert.True(ApiClient.CreateProject(ApiClient.GetAspectRatioModelList().First()));
             var vm = (ExportFromWPFVM)FormatterServices.GetUninitializedObject(typeof(ExportFromWPFVM));
             typeof(ExportFromWPFVM).GetProperty("ExportConfig").SetValue(vm, XMLHelper.GetExportConfig());
+            typeof(ExportFromWPFVM).GetField("defaultAudioDecoderLevel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(vm, "normal");
             vm.PlayManager = new PlayManager(MovieMakerClient.DefaultContext, 0, 320, 180, "atsc_450p_25");
             vm.ClientProxy = MovieMakerClient.DefaultContext;
             vm.ExportName = "My Movie";

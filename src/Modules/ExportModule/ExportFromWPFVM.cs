@@ -834,7 +834,8 @@ namespace WelteTra.Modules.ExportModule
                 exportMovieContent.QulityLevel = vm.GetQualityName();
                 if (AudioDecoder != null)
                 {
-                    var level = AudioDecoder.Levels.First();
+                    // The level the size estimate uses (defaultAudioDecoderLevel).
+                    var level = AudioDecoder.Levels.First(t => t.Name == defaultAudioDecoderLevel);
                     exportMovieContent.Audio = new AudioContent
                     {
                         Channel = level.Channels.FirstOrDefault(t => t.IsDefault == true).Channel,

@@ -68,7 +68,7 @@ namespace WelteTra.Modules.MusicSetModule
             if (volumeEffect != null)
             {
                 // A gain of "0.8" gives 80; with no volume effect the slider starts at 100.
-                var volume = (int)(double.Parse(volumeEffect.Property["gain"].ToString()) * 100);
+                var volume = (int)Math.Round(double.Parse(volumeEffect.Property["gain"].ToString()) * 100);
                 this.pBarProVolume.Value = volume;
             }
             else

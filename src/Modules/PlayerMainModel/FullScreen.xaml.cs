@@ -211,10 +211,11 @@ namespace WelteTra.Modules.PlayerMainModel
                             f_loger.Log(LogType.Error, "Reset display error", null);
 
                         }
-                        // When playback was running, it is restarted after the display switch.
+                        // When playback was running, it goes on from the current frame after the
+                        // display switch.
                         if (PlayerMainVM.PlayManager.Status == PlayStatus.play)
                         {
-                            bool result = PlayerMainVM.PlayManager.Play(0);
+                            bool result = PlayerMainVM.PlayManager.Play(PlayerMainVM.PlayManager.CurrentFrameNo);
                             f_loger.Log(LogType.Info, string.Format("PRE_FULL_SCREEN command {0} set play status result {1}", powerSwith, result), null);
                         }
                     }
@@ -583,27 +584,22 @@ namespace WelteTra.Modules.PlayerMainModel
         /// <summary>
         /// 关闭全屏
         /// </summary>
-        private void Close()
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // Runs however the window closes (its buttons, Esc, a panel click or the system close).
             // Unsubscribes first so that events still arriving do not post to a closed window.
             // ResetDisplay(false) then returns the player from full screen before the window
             // closes.
             PlayerMainVM.PlayManager.OnPlayProgressChanged -= new EventHandler<PlayProgressInfo>(F_playManager_OnPlayProgressChanged);
             PlayerMainVM.PlayManager.OnPlayStatusChanged -= new EventHandler<PlayStatus>(PlayManager_OnPlayStatusChanged);
             ResetDisplay(false);
-            base.Close();
         }
 
         public delegate void dgCloseFull(double volume);
         public event dgCloseFull CloseFull;
         private void playPanel_Click(object sender, System.Windows.Forms.MouseEventArgs e)
         {       
-            if (CloseFull != null)
-            {
-                // Hands the current slider volume to the subscriber before closing.
-                CloseFull(sliderVolum.Value);
-            }
-
+            // Window_Closed hands the current slider volume to the subscriber.
             this.Close();
         }
 
@@ -663,6 +659,8 @@ namespace WelteTra.Modules.PlayerMainModel
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            f_animation_timer.Dispose();
+            f_mouseCheck_timer.Dispose();
             if (CloseFull != null)
             {
                 CloseFull(sliderVolum.Value);

@@ -208,7 +208,16 @@ namespace WelteTra.Modules.PlayerMainModel
             try
             {
                 ClientProxy = MovieMakerClient.DefaultContext;
-                CreateTrack();
+                // An engine that cannot take the tracks yet leaves the controls and handlers
+                // below in place; a new project sends the tracks again.
+                try
+                {
+                    CreateTrack();
+                }
+                catch (Exception ex)
+                {
+                    SingletonBase<SolreVioLoger>.Instance.Log(LogType.Error, ex.StackTrace, ex);
+                }
                 InitiaCommand();
                 Messenger.Default.Register<string>(this, MessageTokenType.CreateNewProject_Token, t =>
                 {

@@ -472,7 +472,7 @@ namespace WelteTra.Modules.PreviewModule
 			{
 				if (videoInfo.Video != null)
 				{
-					voideEnd = videoInfo.Video.Length.ToString();
+					voideEnd = (videoInfo.Video.Length - 1).ToString();
 				}
 			}
 			var clipEntity = new AddClipContent()
@@ -559,7 +559,7 @@ namespace WelteTra.Modules.PreviewModule
 			{
 				if (videoInfo.Video != null)
 				{
-					voideEnd = videoInfo.Video.Length.ToString();
+					voideEnd = (videoInfo.Video.Length - 1).ToString();
 				}
 			}
 			var mltService = "avformat";

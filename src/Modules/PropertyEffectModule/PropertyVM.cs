@@ -694,10 +694,13 @@ namespace WelteTra.Modules.PropertyEffectModule
             {
                 // 1.Add delete filter action
                 IAction delF = GetDelFilter(m_clipContent.AttributeInfo.FilterFlipH);
+                m_clipContent.AttributeInfo.FilterFlipH = null;
                 if (delF != null) { actions.Add(delF); }
                 IAction delFilterV = GetDelFilter(m_clipContent.AttributeInfo.FilterFlipV);
+                m_clipContent.AttributeInfo.FilterFlipV = null;
                 if (delFilterV != null) { actions.Add(delFilterV); }
                 IAction delFilterR = GetDelFilter(m_clipContent.AttributeInfo.FilterRotate);
+                m_clipContent.AttributeInfo.FilterRotate = null;
                 if (delFilterR != null) { actions.Add(delFilterR); }
                 // if original state, return delete commands only
                 if (Equals(m_clipContent.AttributeInfo.OriginalState, m_clipContent.AttributeInfo.CurrentState))
@@ -718,7 +721,7 @@ namespace WelteTra.Modules.PropertyEffectModule
                 if (m_optCmd.FlipH == 1)
                 {
                     var fh = GetAddFilpFilterAction(
-                        new KeyValuePair<string, string>("avfilter.hflip", m_clipContent.AttributeInfo.FlipH ? "1" : "0"), m_hID, m_hFlipName
+                        new KeyValuePair<string, string>("avfilter.hflip", "1"), m_hID, m_hFlipName
                     );
                     m_clipContent.AttributeInfo.FilterFlipH = fh.Item1;
                     actions.Add(fh.Item2);
@@ -727,7 +730,7 @@ namespace WelteTra.Modules.PropertyEffectModule
                 if (m_optCmd.FlipV == 1)
                 {
                     var fv = GetAddFilpFilterAction(
-                        new KeyValuePair<string, string>("avfilter.vflip", m_clipContent.AttributeInfo.FlipV ? "1" : "0"), m_vID, m_vFlipName
+                        new KeyValuePair<string, string>("avfilter.vflip", "1"), m_vID, m_vFlipName
                     );
                     m_clipContent.AttributeInfo.FilterFlipV = fv.Item1;
                     actions.Add(fv.Item2);

@@ -172,6 +172,9 @@ namespace WelteTra.Modules.TransitionSetModule
             {
                 tran_timeSpan_cbBEdit.Items.Add(item);
             }
+            // The constructor's selection went to the empty combo; it is made now the items exist.
+            if (m_setting != null)
+                RefreshDuration();
         }
 
         #region IView members

@@ -644,6 +644,14 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             var musicCategory = Categories.FirstOrDefault(a => a.CategoryName == "Music");
             musicCategory.ItemsInfo.Clear();
 
+            // The album reload below adds each cached item to its own category as well.
+            foreach (var category in Categories.Where(a => a.CategoryName == "Videos" || a.CategoryName == "Pictures"))
+            {
+                category.ItemsInfo.Clear();
+                category.ItemsInfo.Add(importBox);
+                category.Count = -1;
+            }
+
             var myAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals("My Album", StringComparison.OrdinalIgnoreCase));
             if (myAlbumCategory != null)
             {
@@ -673,7 +681,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             }
 
             // The tile is added back at index 0 after loading, because Clear removed it. This tile
-            // is a new instance, unlike the one still held by "Videos" and "Pictures".
+            // is a new instance, the one "Videos" and "Pictures" got above.
             myAlbumCategory.ItemsInfo.Insert(0, importBox);
             musicCategory.ItemsInfo.Insert(0, importBox);
 

@@ -216,9 +216,17 @@ namespace WelteTra.Modules.MenuModule.Views
 
         private void Instance_DownLoadError(Exception exception)
         {
+            m_logger.Log(MovieMaker.LogFactory.LogType.FATAL, exception.Message, exception);
             Dispatcher.Invoke(new Action(() =>
             {
-                this.DialogResult = true;
+                m_dialogService?.ShowMessageDialog(new DialogOptions
+                {
+                    DialogTitle = "Error",
+                    Buttons = ButtonType.Ok,
+                    DialogMessage = "Download Failed" +
+                                    Environment.NewLine +
+                                    "An error occurred while downloading the selected updates. "
+                });
                 this.Close();
             }));
         }
@@ -289,8 +297,9 @@ namespace WelteTra.Modules.MenuModule.Views
                     ShowNoUpdateWindow();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                m_logger.Log(MovieMaker.LogFactory.LogType.FATAL, ex.Message, ex);
                 Dispatcher.Invoke(new Action(() =>
                 {
                     m_dialogService?.ShowMessageDialog(new DialogOptions
@@ -301,6 +310,7 @@ namespace WelteTra.Modules.MenuModule.Views
                                         Environment.NewLine +
                                         "An error occurred while checking for software update. "
                     });
+                    this.Close();
                 }));
 
             }
