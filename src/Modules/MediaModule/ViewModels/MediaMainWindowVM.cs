@@ -681,7 +681,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             }
 
             // The tile is added back at index 0 after loading, because Clear removed it. This tile
-            // is a new instance, the one "Videos" and "Pictures" got above.
+            // is the new instance that "Videos" and "Pictures" got above.
             myAlbumCategory.ItemsInfo.Insert(0, importBox);
             musicCategory.ItemsInfo.Insert(0, importBox);
 
