@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Threading;
 using MovieMaker.Bll.CoreServices;
 using MovieMaker.Bll.Factoty;
 using MovieMaker.Bll.Services;
@@ -193,6 +194,38 @@ namespace WelteTra.Tests
             finally
             {
                 MovieMakerClient.TemplateContext.Close();
+            }
+        }
+
+        /// <summary>
+        /// The template editor's autosave (every 20 s) goes on after one that fails (a file stands
+        /// where the project's folder goes): the next one writes the backup.
+        /// </summary>
+        [Fact]
+        public void TemplateAutosaveGoesOnAfterAFailedOne()
+        {
+            var project = new ProjectManagementModel();
+            project._OperationLogs.Add(new ProjectManagementModel.OperationLog());
+            string folder = Path.Combine(PathUtils.RecentProjectsCachePath, project.Id);
+            string backup = Path.Combine(PathUtils.CachePath, "Backup", "Template");
+            File.WriteAllText(folder, "");
+            Directory.CreateDirectory(backup);
+            try
+            {
+                TemplateProjectProcess.Instance.Start(new TemplateEditViewModel { ProjectModel = project });
+                // The first autosave removes the old backup, then fails.
+                Thread.Sleep(15000);
+                PanelsTests.WaitFor(() => !Directory.Exists(backup));
+                Thread.Sleep(500);
+                File.Delete(folder);
+
+                Thread.Sleep(15000);
+                PanelsTests.WaitFor(() => Directory.Exists(backup) && Directory.GetFiles(backup, "*.tpl").Length == 1);
+            }
+            finally
+            {
+                TemplateProjectProcess.Instance.Stop();
+                if (Directory.Exists(folder)) Directory.Delete(folder, true); else File.Delete(folder);
             }
         }
 

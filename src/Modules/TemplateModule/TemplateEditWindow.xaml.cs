@@ -85,8 +85,8 @@ namespace WelteTra.Modules.TemplateModule
         private string PlayBgPath3d = @"3dphotoalbum\pic";
         private string bgPath3d= @"3dphoto\pic";
 
-        private string defaultPicPath = @"C:\Users\user\Desktop\new folder\02.jpg";
-        private string defalutBgmPath= @"C:\MMK\SolreVio Movie Maker\bin\Release\Configs\TP\Family&Friends\Photo Album\bgsound.mp3";
+        private string defaultPicPath = Path.Combine(PathUtils.AppPath, "Configs", "TP", "Basic", "Two Photos", "slot1.png");
+        private string defalutBgmPath= Path.Combine(PathUtils.AppPath, "Configs", "Templates", "Music", "Calm.wav");
 
         /// <summary>
         /// Collects clips and audio set up by InitTplCreateInfo for template generation.
@@ -437,7 +437,7 @@ namespace WelteTra.Modules.TemplateModule
             vm.AddMultContent.RawModel = vm.AddMultContent.SubClips.FirstOrDefault().RawModel;
             log._videos.Add(vm.AddMultContent);
 
-            if (vm.ProjectModel != null)
+            if (vm.ProjectModel != null && vm.ProjectModel._OperationLogs.Count > 0)
             {
                 ProjectManagementModel.OperationLog tempProject = vm.ProjectModel._OperationLogs.FirstOrDefault();
                 if (tempProject._Audios != null)
@@ -476,6 +476,7 @@ namespace WelteTra.Modules.TemplateModule
             else
             {
                 pm.CurrentProject.SavePath = m_vm.ProjectModel.SavePath;
+                pm.CurrentProject.Id = m_vm.ProjectModel.Id;
                 isUpdateOldProjectSave = true;
             }
             //播放器停掉
@@ -636,8 +637,9 @@ namespace WelteTra.Modules.TemplateModule
                     return;
                 }
                 // After a forward drag (moveParam > 0), the bar keeps the dragged position until
-                // the player reports a frame at or past it. Only then does the bar follow the
-                // player again and the flag clear.
+                // the player reports a frame at or past it, or one behind it by no more than the
+                // reports counted since. Only then does the bar follow the player again and the
+                // flag clear.
                 if (moveParam > 0)
                 {
 
@@ -649,7 +651,7 @@ namespace WelteTra.Modules.TemplateModule
                     else
                     {
                         count++;
-                        if (e.CurrentFrameNo - this.pBarPro.Value >= count)     // 当"拖拽播放"距离大于播放器返回的真正播放信息
+                        if (this.pBarPro.Value - e.CurrentFrameNo <= count)     // 当"拖拽播放"距离大于播放器返回的真正播放信息
                         {
                             this.pBarPro.Value = e.CurrentFrameNo;    // "拖拽播放"线程恢复原始播放过程
                             moveParam = 0;
@@ -939,10 +941,13 @@ namespace WelteTra.Modules.TemplateModule
                 string multActionOne = CommandBuilder.BuildCommand(MovieCommand.alter_multi_clip, content);
                 if (!MovieMakerClient.TemplateContext.SendCommand(multActionOne))
                 {
-                    SingletonBase<DialogService>.Instance.ShowMessageDialog(new DialogOptions()
+                    this.Dispatcher.Invoke(() =>
                     {
-                        Buttons = ButtonType.OK,
-                        DialogMessage = "Modify slice failed."
+                        SingletonBase<DialogService>.Instance.ShowMessageDialog(new DialogOptions()
+                        {
+                            Buttons = ButtonType.OK,
+                            DialogMessage = "Modify slice failed."
+                        });
                     });
                     return;
                 }
@@ -1103,7 +1108,7 @@ namespace WelteTra.Modules.TemplateModule
         public void UpdateTextCommand(bool isFullScreen)
         {
             //恢复html为原始状态
-            TrackFilters filterList = m_vm.ProjectModel._OperationLogs.FirstOrDefault()?._filters;
+            TrackFilters filterList = m_vm.ProjectModel._OperationLogs.FirstOrDefault()?._filters ?? new TrackFilters();
             CommandModel cModel=new CommandModel();
             string temp = isFullScreen ? "_fullscreen" : "";
             List<IAction> actions = new List<IAction>();
@@ -1656,8 +1661,14 @@ namespace WelteTra.Modules.TemplateModule
                     PlayManager.RePlay(playPanel.Width, playPanel.Height, 0, false);
                     isupdate = 1;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    SingletonBase<SolreVioLoger>.Instance.Log(LogType.Error, ex.StackTrace, ex);
+                    SingletonBase<DialogService>.Instance.ShowMessageDialog(new DialogOptions()
+                    {
+                        Buttons = ButtonType.OK,
+                        DialogMessage = "Failed to load template."
+                    });
                 }
 
             }
@@ -1890,8 +1901,14 @@ namespace WelteTra.Modules.TemplateModule
                     PlayManager.RePlay(playPanel.Width, playPanel.Height, 0, false);
                     isupdate = 1;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    SingletonBase<SolreVioLoger>.Instance.Log(LogType.Error, ex.StackTrace, ex);
+                    SingletonBase<DialogService>.Instance.ShowMessageDialog(new DialogOptions()
+                    {
+                        Buttons = ButtonType.OK,
+                        DialogMessage = "Failed to load template."
+                    });
                 }
 
             }
@@ -1938,8 +1955,8 @@ namespace WelteTra.Modules.TemplateModule
             List<AddMultClipContent.SubClip> slist = new List<AddMultClipContent.SubClip>();
             foreach (var item in m_vm.AddMultContent.SubClips)
             {
-                item.Resource = "C:\\Users\\user\\Desktop\\cc\\pics\\12.jpg";
-                item.MltService = "qiamge";
+                item.Resource = defaultPicPath;
+                item.MltService = "freeimage";
                 slist.Add(item);
             }
             AlterMultiClipContent content = new AlterMultiClipContent(m_vm.AddMultContent, 0, slist);

@@ -28,6 +28,7 @@ namespace WelteTra.Modules.TemplateModule
         private static TemplateProjectProcess instance = null;
         private Task task;
         private CancellationTokenSource tokenSource;
+        private object saveLock = new object();
 
         public static TemplateProjectProcess Instance
         {
@@ -64,22 +65,23 @@ namespace WelteTra.Modules.TemplateModule
             }
             if (task == null)
             {
+                CancellationToken token = tokenSource.Token;
                 task = Task.Factory.StartNew(param =>
                 {
                     TemplateEditViewModel vm = param as TemplateEditViewModel;
                     if (vm != null)
-                        RunThread(vm);
-                }, templateEditVM, tokenSource.Token);
+                        RunThread(vm, token);
+                }, templateEditVM, token);
             }
         }
-        private async void RunThread(Object templateData )
+        private async void RunThread(Object templateData, CancellationToken cancellationToken)
         {
             TemplateEditViewModel templateEditVM = templateData as TemplateEditViewModel;
             if (templateEditVM == null) return;
-            // The loop ends once StopThread cancels the source or sets it to null.
-            while (tokenSource != null && !tokenSource.IsCancellationRequested)
+            // The loop ends once StopThread cancels the source it was started with; a later Start
+            // gives its own loop a new source.
+            while (!cancellationToken.IsCancellationRequested)
             {
-                CancellationToken cancellationToken = tokenSource.Token;
                 try
                 {
                     // Waits 20 * 1000 ms = 20 s. Cancellation ends the wait early; the exception
@@ -90,9 +92,21 @@ namespace WelteTra.Modules.TemplateModule
                 {
 
                 }
-                if (tokenSource != null && !tokenSource.IsCancellationRequested)
+                // Stop deletes the backup under the same lock, so a save in progress ends first.
+                lock (saveLock)
                 {
-                    AutoSaveTemplateProject(templateEditVM);
+                    if (!cancellationToken.IsCancellationRequested)
+                    {
+                        try
+                        {
+                            AutoSaveTemplateProject(templateEditVM);
+                        }
+                        catch (Exception ex)
+                        {
+                            // A failed autosave is logged; the next round tries again.
+                            SolreVioLoger.Instance.Log(LogType.Error, ex.StackTrace, ex);
+                        }
+                    }
                 }
             }
         }
@@ -133,17 +147,19 @@ namespace WelteTra.Modules.TemplateModule
 
         public void Stop()
         {
-            // The loop stops before the backup is deleted, so no new backup is written afterwards.
+            // The loop stops and a save in progress ends before the backup is deleted, so no new
+            // backup is written afterwards.
             StopThread();
-            ProjectManagerImpl.Instance.DeleteAutoSaveProject("Template");
+            lock (saveLock)
+            {
+                ProjectManagerImpl.Instance.DeleteAutoSaveProject("Template");
+            }
         }
        
         private void AutoSaveTemplateProject(TemplateEditViewModel templateEditVM)
         {
             if (templateEditVM == null)
                 return;
-            // Only one backup is kept; the previous one is removed before writing the next.
-            ProjectManagerImpl.Instance.DeleteAutoSaveProject("Template");
             ProjectManagementModel model = templateEditVM.ProjectModel.Clone() as ProjectManagementModel;
             string folderPath = Path.Combine(PathUtils.CachePath, "Backup", "Template");
             if (!Directory.Exists(folderPath))
@@ -184,6 +200,9 @@ namespace WelteTra.Modules.TemplateModule
             }
             if (projectManager != null)
             {
+                // Only one backup is kept; the previous one is removed once the next is built,
+                // just before it is written.
+                ProjectManagerImpl.Instance.DeleteAutoSaveProject("Template");
                 SaveProject(projectManager);
                 //保存日志
                 UserOperateDataService.Instance.GeneralOperate("SaveProject",

@@ -116,6 +116,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             // one clip per Track0 sub-clip.
             if (clipVms.Count != clipCount)
             {
+                MovieMakerClient.TemplateContext.Close();
                 ShowDialog("Failed to load template.");
                 return;
             }
@@ -241,8 +242,8 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                     var sub = ReplaceSubClip(item, clipVms[processedCount]);
                     tpEditVm.ImportVideos.Add(sub);
                     clipVms[processedCount].ContentInfo = sub;
-                    clipVms[2].OffsetFrame = 25;
-                    clipVms[3].OffsetFrame = 50;
+                    if (clipVms.Count > 2) clipVms[2].OffsetFrame = 25;
+                    if (clipVms.Count > 3) clipVms[3].OffsetFrame = 50;
                     acts.Add(sub);
                     // Progress is reported, and the slot is marked as a user import, only for
                     // replaceable slots.
@@ -341,7 +342,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 }
                 if (canceled)//如果被取消，退出
                     return;
-                var tpTheme = tpEditVm.ImportVideos[3] as AddMultClipContent;
+                var tpTheme = tpEditVm.ImportVideos.ElementAtOrDefault(3) as AddMultClipContent;
                 // WPF windows must be created on the UI thread, so Invoke blocks the worker until
                 // the window exists.
                 Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -431,20 +432,22 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                     width = width / vv;
                     height = height / vv;
                 }
-                else if (height > width)
+                else
                 {
                     var vv = height / 1080;
                     width = width / vv;
                     height = height / vv;
                 }
 
-                System.Drawing.Image ImgThumbnail = ((Bitmap)System.Drawing.Image.FromFile(filePath)).GetThumbnailImage((int)width, (int)height, null, System.IntPtr.Zero);
+                System.Drawing.Image ImgThumbnail = ((Bitmap)image).GetThumbnailImage((int)width, (int)height, null, System.IntPtr.Zero);
 
 
                 newFile = Path.Combine(PathUtils.CachePath, "UserImgs", string.Format("{0}.png", Guid.NewGuid()));
                 //生成缩略图
                 ImgThumbnail.Save(newFile, ImageFormat.Png);
+                ImgThumbnail.Dispose();
             }
+            image.Dispose();
             return newFile;
         }
 
@@ -687,7 +690,11 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
 
             List<string> files = FileOpration.GetFilesWithoutAudioAndGif(true);
             // The import ends when the user chooses no files.
-            if (files == null || files.Count == 0) return;
+            if (files == null || files.Count == 0)
+            {
+                MovieMakerClient.TemplateContext.Close();
+                return;
+            }
             Console.WriteLine("模板导入开始:" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff"));
             TemplateEditViewModel tpEditVm = new TemplateEditViewModel() { ProjectModel = model };
             var tpsource = model._OperationLogs.FirstOrDefault()._videos;
@@ -702,6 +709,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             // Here every video in the log, not only those on Track0, must have a stage clip.
             if (clipVms.Count != tpsource.Count)
             {
+                MovieMakerClient.TemplateContext.Close();
                 ShowDialog("Failed to load template.");
                 return;
             }
