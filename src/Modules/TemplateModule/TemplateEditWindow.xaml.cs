@@ -138,13 +138,13 @@ namespace WelteTra.Modules.TemplateModule
                 {
                     if (File.Exists(item))
                     {
-                        FileInfo attribute = new FileInfo(item);
+                        FileInfo fileInfo = new FileInfo(item);
                         // File.Delete throws on read-only files, so the flag is cleared first.
                         // Subfolders are emptied recursively before the final recursive delete of
                         // the root.
-                        if (attribute.IsReadOnly)
+                        if (fileInfo.IsReadOnly)
                         {
-                            attribute.IsReadOnly = false;
+                            fileInfo.IsReadOnly = false;
                         }
                         File.Delete(item);
                     }
@@ -337,11 +337,11 @@ namespace WelteTra.Modules.TemplateModule
                                         if (types != "")
                                         {
                                             // 修改背景底框
-                                            string imgPath = "0";
+                                            string replayId = "0";
                                             string mediPath = "file:///";
                                             mediPath += Path.Combine(PlayBgPath3d, clipVm.BoxModel.FontBgImg);
-                                            imgPath = clipVm.BoxModel.UpdateFontReplayId;
-                                            Update3DBGContent content = new Update3DBGContent("Scene_"+imgPath + "_TextBg", mediPath);
+                                            replayId = clipVm.BoxModel.UpdateFontReplayId;
+                                            Update3DBGContent content = new Update3DBGContent("Scene_"+replayId + "_TextBg", mediPath);
                                             string command = CommandBuilder.BuildCommand(MovieCommand.update_3d_content, content);
                                             MovieMakerClient.TemplateContext.SendCommand(command);
                                         }
@@ -810,24 +810,24 @@ namespace WelteTra.Modules.TemplateModule
                 // content. For example, In "0" and Out "74" give 75 frames, so the clip that moves
                 // in gets In "0" and Out "74". Each slot keeps its own length whatever media it
                 // now holds.
-                int la = int.Parse(source.TpContentInfo.Out) - int.Parse(source.TpContentInfo.In) + 1;
-                int lb = int.Parse(dest.TpContentInfo.Out) - int.Parse(dest.TpContentInfo.In) + 1;
+                int sourceLength = int.Parse(source.TpContentInfo.Out) - int.Parse(source.TpContentInfo.In) + 1;
+                int destLength = int.Parse(dest.TpContentInfo.Out) - int.Parse(dest.TpContentInfo.In) + 1;
 
                 string resourceSource = source.ContentInfo.Resource;
-                MaterialModel sourceRawSource = source.ContentInfo.RawModel;
+                MaterialModel sourceRaw = source.ContentInfo.RawModel;
 
                 string resourceDest = dest.ContentInfo.Resource;
-                MaterialModel sourceRawDest = dest.ContentInfo.RawModel;
+                MaterialModel destRaw = dest.ContentInfo.RawModel;
                 source.ContentInfo.Resource = resourceDest;
                 source.ContentInfo.In = "0";
-                source.ContentInfo.Out = (la - 1).ToString();
-                source.ContentInfo.RawModel = sourceRawDest;
+                source.ContentInfo.Out = (sourceLength - 1).ToString();
+                source.ContentInfo.RawModel = destRaw;
                 source.ContentInfo.MltService = source.ContentInfo.RawModel.Category == MediaType.Pictures ? "freeimage" : "avformat";
 
                 dest.ContentInfo.Resource = resourceSource;
                 dest.ContentInfo.In = "0";
-                dest.ContentInfo.Out = (lb - 1).ToString();
-                dest.ContentInfo.RawModel = sourceRawSource;
+                dest.ContentInfo.Out = (destLength - 1).ToString();
+                dest.ContentInfo.RawModel = sourceRaw;
                 dest.ContentInfo.MltService = dest.ContentInfo.RawModel.Category == MediaType.Pictures ? "freeimage" : "avformat";
 
                 // Properties the UI binds to are changed on the dispatcher because this code runs
@@ -897,28 +897,28 @@ namespace WelteTra.Modules.TemplateModule
                 }
                 // Same inclusive slot-length rule as the plain exchange. The sub clip's profile
                 // size and Type are then rewritten to match the media that moved in.
-                int la = int.Parse(source.TpContentInfo.Out) - int.Parse(source.TpContentInfo.In) + 1;
-                int lb = int.Parse(dest.TpContentInfo.Out) - int.Parse(dest.TpContentInfo.In) + 1;
+                int sourceLength = int.Parse(source.TpContentInfo.Out) - int.Parse(source.TpContentInfo.In) + 1;
+                int destLength = int.Parse(dest.TpContentInfo.Out) - int.Parse(dest.TpContentInfo.In) + 1;
                 string resourceSource = source.ContentInfo.Resource;
-                MaterialModel sourceRawSource = source.ContentInfo.RawModel;
+                MaterialModel sourceRaw = source.ContentInfo.RawModel;
 
                 string resourceDest = dest.ContentInfo.Resource;
-                MaterialModel sourceRawDest = dest.ContentInfo.RawModel;
+                MaterialModel destRaw = dest.ContentInfo.RawModel;
                 source.ContentInfo.Resource = resourceDest;
                 source.ContentInfo.In = "0";
-                source.ContentInfo.Out = (la - 1).ToString();
-                source.ContentInfo.RawModel = sourceRawDest;
-                (source.ContentInfo as AddMultClipContent.SubClip).Profile.Width = sourceRawDest.Width;
-                (source.ContentInfo as AddMultClipContent.SubClip).Profile.Height = sourceRawDest.Height;
+                source.ContentInfo.Out = (sourceLength - 1).ToString();
+                source.ContentInfo.RawModel = destRaw;
+                (source.ContentInfo as AddMultClipContent.SubClip).Profile.Width = destRaw.Width;
+                (source.ContentInfo as AddMultClipContent.SubClip).Profile.Height = destRaw.Height;
                 source.ContentInfo.MltService = source.ContentInfo.RawModel.Category == MediaType.Pictures ? "freeimage" : "avformat";
                 (source.ContentInfo as AddMultClipContent.SubClip).Type = source.ContentInfo.RawModel.Category == MediaType.Pictures ? "image" : "video";
 
                 dest.ContentInfo.Resource = resourceSource;
                 dest.ContentInfo.In = "0";
-                dest.ContentInfo.Out = (lb - 1).ToString();
-                dest.ContentInfo.RawModel = sourceRawSource;
-                (dest.ContentInfo as AddMultClipContent.SubClip).Profile.Width = sourceRawSource.Width;
-                (dest.ContentInfo as AddMultClipContent.SubClip).Profile.Height = sourceRawSource.Height;
+                dest.ContentInfo.Out = (destLength - 1).ToString();
+                dest.ContentInfo.RawModel = sourceRaw;
+                (dest.ContentInfo as AddMultClipContent.SubClip).Profile.Width = sourceRaw.Width;
+                (dest.ContentInfo as AddMultClipContent.SubClip).Profile.Height = sourceRaw.Height;
                 dest.ContentInfo.MltService = dest.ContentInfo.RawModel.Category == MediaType.Pictures ? "freeimage" : "avformat";
                 (dest.ContentInfo as AddMultClipContent.SubClip).Type = dest.ContentInfo.RawModel.Category == MediaType.Pictures ? "image" : "video";
 
@@ -1109,8 +1109,7 @@ namespace WelteTra.Modules.TemplateModule
         {
             //恢复html为原始状态
             TrackFilters filterList = m_vm.ProjectModel._OperationLogs.FirstOrDefault()?._filters ?? new TrackFilters();
-            CommandModel cModel=new CommandModel();
-            string temp = isFullScreen ? "_fullscreen" : "";
+            string htmlSuffix = isFullScreen ? "_fullscreen" : "";
             List<IAction> actions = new List<IAction>();
             foreach (AddFilterContent filter in filterList)
             {
@@ -1124,7 +1123,7 @@ namespace WelteTra.Modules.TemplateModule
                     };
                     // Each filter is pointed at its own HTML file in the temp cache. For filter ID
                     // "abc", export uses "abc_fullscreen.HTML" and normal preview uses "abc.HTML".
-                    filter.Property["resource"] = Path.Combine(PathUtils.TempFilesCachPath, filter.ID + temp + ".HTML");
+                    filter.Property["resource"] = Path.Combine(PathUtils.TempFilesCachPath, filter.ID + htmlSuffix + ".HTML");
                     // The remove and the re-add of the same filter ID go into one batch, with the
                     // remove first, so the engine never holds two filters with one ID.
                     IAction delAction = new JsonActionBase(MovieCommand.remove_filter, filterContent);
@@ -1282,24 +1281,24 @@ namespace WelteTra.Modules.TemplateModule
                 e.Handled = true;
                 return;
             }
-            RadioButton listBoxItem = e.OriginalSource as RadioButton;
-            if (listBoxItem == null)
+            RadioButton radioButton = e.OriginalSource as RadioButton;
+            if (radioButton == null)
             {
                 e.Handled = true;
                 return;
             }
-            ClipViewModel clipVm = listBoxItem.DataContext as ClipViewModel;
+            ClipViewModel clipVm = radioButton.DataContext as ClipViewModel;
             if (clipVm == null || !clipVm.CanReplace)
             {
                 e.Handled = true;
                 return;
             }
 
-            Point p = e.GetPosition(listBoxItem);
+            Point p = e.GetPosition(radioButton);
             // A drag starts only once the pointer has left the radio button's own hit area while
             // the left button is still held. While the pointer is over the button, the move is
             // swallowed, so a plain click still just checks the clip.
-            if (listBoxItem.InputHitTest(p) != null)
+            if (radioButton.InputHitTest(p) != null)
             {
                 e.Handled = true;
                 return;
@@ -1316,7 +1315,7 @@ namespace WelteTra.Modules.TemplateModule
             {
                 return;
             }
-            m_adorner = new DragDropAdorner(listBoxItem);
+            m_adorner = new DragDropAdorner(radioButton);
             // The adorner is drawn on the scroll viewer's layer so it can cross stage boundaries;
             // QueryContinueDrag redraws it as the pointer moves.
             mAdornerLayer = AdornerLayer.GetAdornerLayer(scrollViewer);
@@ -1325,7 +1324,7 @@ namespace WelteTra.Modules.TemplateModule
 
             // DoDragDrop blocks until the drop ends. Cleanup and the modified flag run only after
             // it returns.
-            DragDrop.DoDragDrop(listBoxItem, clipVm, DragDropEffects.Move);
+            DragDrop.DoDragDrop(radioButton, clipVm, DragDropEffects.Move);
             DropComplete();
             isupdate = 1;
         }
@@ -1575,15 +1574,15 @@ namespace WelteTra.Modules.TemplateModule
                     string command = null;
                     //主工程的导入
                     command = CommandBuilder.BuildCommand(MovieCommand.add_multi_clip, m_vm.AddMultContent);
-                    bool isTrue = MovieMakerClient.TemplateContext.SendCommand(command);
+                    bool isAdded = MovieMakerClient.TemplateContext.SendCommand(command);
                     Console.WriteLine(">> {0}", command);
-                    if (!isTrue)
+                    if (!isAdded)
                     {
                         Console.WriteLine(">>失败");
                     }
                     //执行音频导入
                     MaterialModel model = FileOpration.GetModelByFileImport(defalutBgmPath, thumb, 0);
-                    AudioClipContent dc = new AudioClipContent();
+                    AudioClipContent audioContent = new AudioClipContent();
                     var actions = new List<IAction>();
                     var clip = new AddClipContent()
                     {
@@ -1626,11 +1625,11 @@ namespace WelteTra.Modules.TemplateModule
                     string multActionOne = CommandBuilder.BuildMultActionCommand(actions);
                     MovieMakerClient.TemplateContext.SendCommand(multActionOne);
 
-                    dc.ClipData = clip;
-                    dc.TranContent = trans;
+                    audioContent.ClipData = clip;
+                    audioContent.TranContent = trans;
                     // m_log gathers the audio and the composite so btnCreatePhotoTpl_Click can
                     // build a template from them.
-                    m_log._Audios.Add(dc);
+                    m_log._Audios.Add(audioContent);
                     //播放线程所创建的分镜内容
                     StageViewModel stageVm1 = new StageViewModel();
                     stageVm1.Name = " Scenario 1";
@@ -1817,9 +1816,9 @@ namespace WelteTra.Modules.TemplateModule
                     string command = null;
                     //主工程的导入
                     command = CommandBuilder.BuildCommand(MovieCommand.add_multi_clip, m_vm.AddMultContent);
-                    bool isTrue = MovieMakerClient.TemplateContext.SendCommand(command);
+                    bool isAdded = MovieMakerClient.TemplateContext.SendCommand(command);
                     Console.WriteLine(">> {0}", command);
-                    if (!isTrue)
+                    if (!isAdded)
                     {
                         Console.WriteLine(">>失败");
                     }
@@ -1827,7 +1826,7 @@ namespace WelteTra.Modules.TemplateModule
                     command = CommandBuilder.BuildCommand(MovieCommand.missing_clips, null);
                     MovieMakerClient.TemplateContext.SendCommand(command);
                     MaterialModel model = FileOpration.GetModelByFileImport(defalutBgmPath, thumb, 0);
-                    AudioClipContent dc = new AudioClipContent();
+                    AudioClipContent audioContent = new AudioClipContent();
                     var actions = new List<IAction>();
                     var clip = new AddClipContent()
                     {
@@ -1870,9 +1869,9 @@ namespace WelteTra.Modules.TemplateModule
                     actions.Add(transAction);
                     command = CommandBuilder.BuildMultActionCommand(actions);
                     MovieMakerClient.TemplateContext.SendCommand(command);
-                    dc.ClipData = clip;
-                    dc.TranContent = trans;
-                    m_log._Audios.Add(dc);
+                    audioContent.ClipData = clip;
+                    audioContent.TranContent = trans;
+                    m_log._Audios.Add(audioContent);
                     //播放线程所创建的分镜内容
                     StageViewModel stageVm1 = new StageViewModel();
                     stageVm1.Name = " Scenario 1";
