@@ -121,7 +121,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 return;
             }
             int clipMin = int.MaxValue;//用来在设置导入视频的默认截取区间
-            int inter = 0;
+            int slotLength = 0;
             var track0 = multi.SubClips.Where(a => a.TrackID == "Track0").ToList();
             for (int i = 0; i < clipCount; i++)
             {
@@ -131,9 +131,9 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                     if (clipVms[i].BoxModel.CanReplace)
                     {
                         // Lengths are inclusive frame counts: In 0 and Out 124 give 125.
-                        inter = int.Parse(track0[i].Out) - int.Parse(track0[i].In) + 1;
-                        if (inter < clipMin)
-                            clipMin = inter;
+                        slotLength = int.Parse(track0[i].Out) - int.Parse(track0[i].In) + 1;
+                        if (slotLength < clipMin)
+                            clipMin = slotLength;
                     }
                 }
             }
@@ -254,9 +254,9 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                         loader.ReportProgress(i, files[i]);
                         lastActFileName = files[i];
                     }
-                    var cht = item.Category == MediaType.Pictures ? "image" : "video";
+                    var visualizationType = item.Category == MediaType.Pictures ? "image" : "video";
 
-                    clipVms[processedCount].InitCutBgImg(sub.ID, item.PreviewPath, cht);
+                    clipVms[processedCount].InitCutBgImg(sub.ID, item.PreviewPath, visualizationType);
 
                     SingletonBase<UserOperateDataService>.Instance.SourceMateriaOperate(OperateCommand.IMPORT, item.DisplayName, item.FileFormat, item.FileSize.ToString(), item.Width + "*" + item.Height, item.FpsLength, "Template import material", item);
                     processedCount++;
@@ -302,7 +302,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                     // of the last sub-clip. With In 100, Out 900 and an end of 600, 800 is more
                     // than 600, so Out becomes 500.
                     int bgEnd = multi.SubClips.LastOrDefault().End;
-                    ContentBase contentBase = ReplaceBgMusicPath2(pModel._OperationLogs.FirstOrDefault()._Audios.FirstOrDefault(), tplData.BgMusic);
+                    ContentBase contentBase = ReplaceBgMusicPathOf3D(pModel._OperationLogs.FirstOrDefault()._Audios.FirstOrDefault(), tplData.BgMusic);
                     if (contentBase != null)
                     {
                         var bstart = int.Parse(contentBase.In);
@@ -342,7 +342,6 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 }
                 if (canceled)//如果被取消，退出
                     return;
-                var tpTheme = tpEditVm.ImportVideos.ElementAtOrDefault(3) as AddMultClipContent;
                 // WPF windows must be created on the UI thread, so Invoke blocks the worker until
                 // the window exists.
                 Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -378,11 +377,11 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             // The template browser is hidden while the editor is open. It is closed when the
             // editor returns true and shown again modally otherwise.
             this.View?.Hide();
-            var re = window.ShowDialog();
+            var result = window.ShowDialog();
 
             // After the editor closes, playback is stopped and the server connection is closed.
-            var evturl = CommandBuilder.BuildCommand(MovieCommand.PLAY_CONTROL, null);
-            MovieMakerClient.TemplateContext.PlayControl(evturl);
+            var playControlCmd = CommandBuilder.BuildCommand(MovieCommand.PLAY_CONTROL, null);
+            MovieMakerClient.TemplateContext.PlayControl(playControlCmd);
             MovieMakerClient.TemplateContext.Close();
             // Drops the references to the large editor object graph before forcing full
             // collections.
@@ -400,7 +399,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             GC.Collect();
             SingletonBase<UserOperateDataService>.Instance.MeterialOperate(UserOperateLogType.Template, tplData.Name, OperateCommand.EXPORT, "End using template-" + tplData.Name);
 
-            if (re.HasValue && re.Value)
+            if (result.HasValue && result.Value)
             {
                 this.View.Close();
             }
@@ -428,15 +427,15 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             {
                 if (width > height)
                 {
-                    var vv = width / 1920;
-                    width = width / vv;
-                    height = height / vv;
+                    var scale = width / 1920;
+                    width = width / scale;
+                    height = height / scale;
                 }
                 else
                 {
-                    var vv = height / 1080;
-                    width = width / vv;
-                    height = height / vv;
+                    var scale = height / 1080;
+                    width = width / scale;
+                    height = height / scale;
                 }
 
                 System.Drawing.Image ImgThumbnail = ((Bitmap)image).GetThumbnailImage((int)width, (int)height, null, System.IntPtr.Zero);
@@ -455,7 +454,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
         /// Points the first audio clip at the chosen music in place. The returned alter clip uses
         /// the clip's own In and a fixed Out. Returns null when the template has no audio clip.
         /// </summary>
-        private ContentBase ReplaceBgMusicPath2(AudioClipContent audioInfo, string bgMusicPath)
+        private ContentBase ReplaceBgMusicPathOf3D(AudioClipContent audioInfo, string bgMusicPath)
         {
             if (audioInfo == null) return null;
             audioInfo.ClipData.Resource = bgMusicPath;
@@ -667,9 +666,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             {
                 try
                 {
-                    var tempP = item.Resource;
-                    tempP = tempP.Replace(".mp4", ".webm");
-                    item.Resource = tempP;
+                    item.Resource = item.Resource.Replace(".mp4", ".webm");
                     item.RawModel.FileName = item.RawModel.FileName.Replace(".mp4", ".webm");
                     item.RawModel.PreviewPath = item.RawModel.PreviewPath.Replace(".mp4", ".webm");
                     item.RawModel.SourceFileAddress = item.RawModel.SourceFileAddress.Replace(".mp4", ".webm");
@@ -716,7 +713,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
 
             Console.WriteLine("模板导入开始2:" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff"));
             int clipMin = int.MaxValue;//用来在设置导入视频的默认截取区间
-            int inter = 0;
+            int slotLength = 0;
             for (int i = 0; i < tpsource.Count; i++)
             {
                 clipVms[i].TpContentInfo = tpsource[i];
@@ -724,9 +721,9 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 {
                     if (clipVms[i].BoxModel.CanReplace)
                     {
-                        inter = int.Parse(tpsource[i].Out) - int.Parse(tpsource[i].In) + 1;
-                        if (inter < clipMin)
-                            clipMin = inter;
+                        slotLength = int.Parse(tpsource[i].Out) - int.Parse(tpsource[i].In) + 1;
+                        if (slotLength < clipMin)
+                            clipMin = slotLength;
                     }
                 }
             }
@@ -880,10 +877,10 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 if (!string.IsNullOrEmpty(data.BgMusic) && File.Exists(data.BgMusic))
                 {
                     // The background music change joins the same batch as the clip ALERTs.
-                    IAction bgMusicL = ReplaceBgMusicPath(model._OperationLogs.FirstOrDefault()._Audios.FirstOrDefault(), data.BgMusic);
-                    if (bgMusicL != null)
+                    IAction bgMusicAction = ReplaceBgMusicPath(model._OperationLogs.FirstOrDefault()._Audios.FirstOrDefault(), data.BgMusic);
+                    if (bgMusicAction != null)
                     {
-                        acts.Add(bgMusicL);
+                        acts.Add(bgMusicAction);
 
 
                         if (model._OperationLogs.FirstOrDefault()._DefaultAudio == null)
@@ -946,7 +943,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 ShowDialog(msg.ToString());
 
             this.View?.Hide();
-            var re = window.ShowDialog();
+            var result = window.ShowDialog();
             // tpsource is the project model's own video list, so this empties that list.
             tpsource.Clear();
             tpsource = null;
@@ -965,7 +962,7 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             SingletonBase<UserOperateDataService>.Instance.MeterialOperate(UserOperateLogType.Template, data.Name, OperateCommand.EXPORT, "End using template-" + data.Name);
 
 
-            if (re.HasValue && re.Value)
+            if (result.HasValue && result.Value)
             {
                 this.View.Close();
             }
@@ -1016,26 +1013,26 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                 File.Copy(clipVm.BoxModel.Html, outputFileName, true);
 
                 String fileName = System.IO.Path.GetFileNameWithoutExtension(clipVm.BoxModel.Html);
-                string temp = clipVm.BoxModel.Html.Replace(fileName, fileName + "_customize");
-                if (!File.Exists(temp))
+                string siblingHtml = clipVm.BoxModel.Html.Replace(fileName, fileName + "_customize");
+                if (!File.Exists(siblingHtml))
                 {
                     return null;
                 }
-                String inputFileName2 = System.IO.Path.GetFileName(temp);
+                String inputFileName2 = System.IO.Path.GetFileName(siblingHtml);
 
                 String outputFileName2 = Path.Combine(PathUtils.TempFilesCachPath, inputFileName2);
-                File.Copy(temp, outputFileName2, true);
+                File.Copy(siblingHtml, outputFileName2, true);
 
-                temp = clipVm.BoxModel.Html.Replace(fileName, fileName + "_fullscreen");
+                siblingHtml = clipVm.BoxModel.Html.Replace(fileName, fileName + "_fullscreen");
 
-                if (!File.Exists(temp))
+                if (!File.Exists(siblingHtml))
                 {
                     return null;
                 }
-                String inputFileName3 = System.IO.Path.GetFileName(temp);
+                String inputFileName3 = System.IO.Path.GetFileName(siblingHtml);
 
                 String outputFileName3 = Path.Combine(PathUtils.TempFilesCachPath, inputFileName3);
-                File.Copy(temp, outputFileName3, true);
+                File.Copy(siblingHtml, outputFileName3, true);
             }
             return clip;
         }
@@ -1046,12 +1043,10 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
         /// </summary>
         private IAction ReplaceBgMusicPath(AudioClipContent audioInfo, string bgMusicPath)
         {
-            IAction ac = null;
-            if (audioInfo == null) return ac;
+            if (audioInfo == null) return null;
             audioInfo.ClipData.Resource = bgMusicPath;
-            AlertClip cl = audioInfo.ClipData.ToAlterClip(audioInfo.ClipData.In, audioInfo.ClipData.Out, audioInfo.ClipData.Index);
-            ac = new JsonActionBase(MovieCommand.ALERT, cl);
-            return ac;
+            AlertClip alertClip = audioInfo.ClipData.ToAlterClip(audioInfo.ClipData.In, audioInfo.ClipData.Out, audioInfo.ClipData.Index);
+            return new JsonActionBase(MovieCommand.ALERT, alertClip);
         }
         /// <summary>
         /// Callable from the import worker. Invoke runs the dialog on the UI thread and waits for
@@ -1114,14 +1109,14 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
             this.TemplateItems.Add(allgroup);
             foreach (IGrouping<string, TemplateModel> item in groups)
             {
-                TpGroup tmp = new TpGroup() { GroupName = item.Key };
+                TpGroup group = new TpGroup() { GroupName = item.Key };
                 var itemLst = item.ToList();
                 if (ElementsService.IsNewConfigPrepared)
                 {
                     itemLst = item.OrderBy(it => it.ElementModel?.IsOldResource ?? true).ToList();
                 }
-                itemLst.ForEach(it => tmp.Items.Add(it));
-                TemplateItems.Add(tmp);
+                itemLst.ForEach(it => group.Items.Add(it));
+                TemplateItems.Add(group);
             }
             this.CurrentSelected = this.TemplateItems.FirstOrDefault();
 
@@ -1160,10 +1155,10 @@ namespace WelteTra.Modules.TemplateModule.ViewModels
                         {
                             TpGroup group = null;
 
-                            var exitGroup = TemplateItems.FirstOrDefault(it => it.GroupName.Equals(item.Key, StringComparison.OrdinalIgnoreCase));
-                            if (exitGroup != null)
+                            var existingGroup = TemplateItems.FirstOrDefault(it => it.GroupName.Equals(item.Key, StringComparison.OrdinalIgnoreCase));
+                            if (existingGroup != null)
                             {
-                                group = exitGroup;
+                                group = existingGroup;
                                 foreach (var template in item)
                                 {
                                     // Templates are matched by name, ignoring case. An existing
