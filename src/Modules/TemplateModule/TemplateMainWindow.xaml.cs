@@ -52,8 +52,8 @@ namespace WelteTra.Modules.TemplateModule
                 };
 
             // Playback is paused before the dialog appears.
-            var vm = SingletonBase<AppContextManager>.Instance.Resolve<IPlay>();
-            vm.Pause();
+            var player = SingletonBase<AppContextManager>.Instance.Resolve<IPlay>();
+            player.Pause();
 
             UseTheScrollViewerScrolling(DetailList);
             // Only shrinks the window to fit the screen the main window is on. It never grows it.

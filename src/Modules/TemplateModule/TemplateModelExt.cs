@@ -13,7 +13,7 @@ namespace WelteTra.Modules.TemplateModule
         /// </summary>
         public static ObservableCollection<StageViewModel> ToStageViewModel(this System.Collections.Generic.List<StageModel> models)
         {
-            ObservableCollection<StageViewModel> rs = new ObservableCollection<StageViewModel>();
+            ObservableCollection<StageViewModel> stageVms = new ObservableCollection<StageViewModel>();
             models.ForEach((stage) =>
             {
                 StageViewModel strageVM = new StageViewModel(stage.Name);
@@ -23,9 +23,9 @@ namespace WelteTra.Modules.TemplateModule
                         strageVM.Clips.Add(clipVM);
 
                     });
-                rs.Add(strageVM);
+                stageVms.Add(strageVM);
             });
-            return rs;
+            return stageVms;
         }
     }
 }
