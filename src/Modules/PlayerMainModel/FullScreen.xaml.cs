@@ -109,8 +109,7 @@ namespace WelteTra.Modules.PlayerMainModel
             //鼠标按下事件，用于对进度条的点击
             pBarPro.AddHandler(Slider.MouseDownEvent, new MouseButtonEventHandler(pBarPro_MouseDown), true);
 
-            var time = sw.ElapsedMilliseconds;
-            f_loger.Log(LogType.Info, string.Format("During main interface initialization,FullScreenForm：{0}", time), null);
+            f_loger.Log(LogType.Info, string.Format("During main interface initialization,FullScreenForm：{0}", sw.ElapsedMilliseconds), null);
         }
 
         private void FullScreenForm_Load(object sender, EventArgs e)
@@ -185,18 +184,18 @@ namespace WelteTra.Modules.PlayerMainModel
             }
         }
 
-        private void ResetDisplay(bool powerSwith)
+        private void ResetDisplay(bool fullScreen)
         {
             if (this.playPanel != null)
             {
                 // Invoke runs on the panel's UI thread and blocks the caller until the player
                 // command is sent.
-                this.playPanel.Invoke(new Action((Action)(() =>
+                this.playPanel.Invoke(new Action(() =>
                 {
                     if (PlayerMainVM.PlayManager != null)
                     {
                         FullScreenInstruction setting = new FullScreenInstruction();
-                        setting.FullScreen = powerSwith;
+                        setting.FullScreen = fullScreen;
                         setting.Profile = "atsc_450p_25";
                         setting.WindowID = (int)this.playPanel.Handle;
                         setting.Width = this.playPanel.Width;
@@ -216,10 +215,10 @@ namespace WelteTra.Modules.PlayerMainModel
                         if (PlayerMainVM.PlayManager.Status == PlayStatus.play)
                         {
                             bool result = PlayerMainVM.PlayManager.Play(PlayerMainVM.PlayManager.CurrentFrameNo);
-                            f_loger.Log(LogType.Info, string.Format("PRE_FULL_SCREEN command {0} set play status result {1}", powerSwith, result), null);
+                            f_loger.Log(LogType.Info, string.Format("PRE_FULL_SCREEN command {0} set play status result {1}", fullScreen, result), null);
                         }
                     }
-                })));
+                }));
             }
         }
 
@@ -253,7 +252,7 @@ namespace WelteTra.Modules.PlayerMainModel
                 ///5.1刷新进度条
                 if (pBarPro.Maximum != e.TotalFrameNo)
                 {
-                    pBarPro.Maximum = (double)e.TotalFrameNo;
+                    pBarPro.Maximum = e.TotalFrameNo;
                 }
 
                 string curTimeStr = e.CurrentTimeStr;
@@ -498,7 +497,7 @@ namespace WelteTra.Modules.PlayerMainModel
         private void sliderVolum_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             //调节音量大小
-            var volume = System.Convert.ToDouble(sliderVolum.Value) / 100;
+            var volume = sliderVolum.Value / 100;
             bool result = PlayerMainVM.PlayManager.SetVolume(volume);
 
             lblVolum.Content = this.sliderVolum.Value;

@@ -246,14 +246,14 @@ namespace WelteTra.Modules.PlayerMainModel
                     PlayManager.OnPlayStatusChanged += PlayManager_OnPlayStatusChanged;
                 });
                 // Entering text edit keeps the tuple for frame syncing. With preview off,
-                // IsNotReady leaves only Play enabled.
+                // SetReady leaves only Play enabled.
                 MessengerHelper.Register<Tuple<OptManager, AddClipContent, string, string>>(this, TimeLineTokenType.AddMuItemInCanvas_Token, t =>
                 {
                     editTextTuple = t;
                     IsHiddenPlayPanel = true;
                     IsEditFont = true;
                     _IsPreviewFont = false;
-                    IsNotReady(isBtnEnable);
+                    SetReady(isBtnEnable);
                 });
                 // The panel is always shown again. Edit state is cleared only on true. The play
                 // command sends false, so edit mode stays on until SaveTextEditAfter arrives.
@@ -264,7 +264,7 @@ namespace WelteTra.Modules.PlayerMainModel
                     {
                         IsEditFont = false;
                         _IsPreviewFont = true;
-                        IsNotReady(isBtnEnable);
+                        SetReady(isBtnEnable);
                     }
                     SingletonBase<SolreVioLoger>.Instance.Log(LogType.Info, string.Format("Play Get CloseEdit:{0}", t));
                 });
@@ -463,7 +463,7 @@ namespace WelteTra.Modules.PlayerMainModel
         /// 准备就绪
         /// </summary>
         /// <param name="ready"></param>
-        private void IsNotReady(bool ready = false)
+        private void SetReady(bool ready = false)
         {
             // While text is edited, only Play is enabled. Stop, full screen and volume keep
             // whatever state they had.
@@ -554,28 +554,28 @@ namespace WelteTra.Modules.PlayerMainModel
                     }
                     // In and Out are strings parsed for each item. A non-numeric value throws and
                     // is logged as a warning below, leaving the tuple as it was.
-                    var filter = addClip.EffectIds.Where(t => t.RawModel._Type == MaterialType.Text && int.Parse(t.In) <= currentPosition && int.Parse(t.Out) >= currentPosition);
-                    if (filter == null || filter.Count() == 0)
+                    var texts = addClip.EffectIds.Where(t => t.RawModel._Type == MaterialType.Text && int.Parse(t.In) <= currentPosition && int.Parse(t.Out) >= currentPosition);
+                    if (texts == null || texts.Count() == 0)
                     {
                         MessengerHelper.Send(TimeLineTokenType.CloseEditTextView_Token, false);
                         InitEditTextData();
                         return;
                     }
                     //获取最上层的文字
-                    var minTrackIndex = filter.Min(t => t.TrackIndex);
+                    var minTrackIndex = texts.Min(t => t.TrackIndex);
                     // Ties on the lowest TrackIndex go to the first effect in list order.
-                    var sameIndex = filter.FirstOrDefault(t => t.TrackIndex == minTrackIndex);
+                    var topText = texts.FirstOrDefault(t => t.TrackIndex == minTrackIndex);
                     // The same text is already loaded, so there is nothing to send.
-                    if (sameIndex == null || sameIndex.ID == editTextTuple.Item3)
+                    if (topText == null || topText.ID == editTextTuple.Item3)
                         return;
                     //按之前的规则读出文件路劲
-                    string pngPath = Path.GetFileNameWithoutExtension(editTextTuple.Item4);
+                    string pngName = Path.GetFileNameWithoutExtension(editTextTuple.Item4);
                     // Swaps the old file name for the new ID, for example dir\abc.png with ID xyz
                     // gives dir\xyz.png. If that file does not exist, the tuple is left unchanged.
-                    string newPngPath = editTextTuple.Item4.Replace(pngPath, sameIndex.ID);
+                    string newPngPath = editTextTuple.Item4.Replace(pngName, topText.ID);
                     if (File.Exists(newPngPath))
                     {
-                        editTextTuple = Tuple.Create<OptManager, AddClipContent, string, string>(editTextTuple.Item1, addClip, sameIndex.ID, newPngPath);
+                        editTextTuple = Tuple.Create<OptManager, AddClipContent, string, string>(editTextTuple.Item1, addClip, topText.ID, newPngPath);
                         if (isPause)
                             System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() =>
                             {
@@ -646,9 +646,9 @@ namespace WelteTra.Modules.PlayerMainModel
                         TotalFrameNo = e.TotalFrameNo;
                     }
                 }
-                string currentSeconds = e.CurrentTimeStr;
+                string currentTime = e.CurrentTimeStr;
                 string totalTimeStamp = e.TotalTimeStr;
-                if (currentSeconds == "" || currentSeconds == "00:00:00.00")
+                if (currentTime == "" || currentTime == "00:00:00.00")
                 {
                     OnEnable = false;
                 }
@@ -664,18 +664,18 @@ namespace WelteTra.Modules.PlayerMainModel
                 _RealTimePro = e.TotalFrameNo == 0 ? 0 : e.CurrentFrameNo;
                 // Controls become usable only once the player reports a nonzero length.
                 isBtnEnable = e.TotalFrameNo != 0 ? true : false;
-                IsNotReady(isBtnEnable);
+                SetReady(isBtnEnable);
 
                 var defultTime = "00:00:00.00";
                 // With a zero total, the current time is forced to zero as well.
-                if (totalTimeStamp == defultTime && currentSeconds != defultTime)
+                if (totalTimeStamp == defultTime && currentTime != defultTime)
                 {
-                    currentSeconds = defultTime;
+                    currentTime = defultTime;
                 }
 
-                if (string.IsNullOrEmpty(currentSeconds))
+                if (string.IsNullOrEmpty(currentTime))
                 {
-                    currentSeconds = defultTime;
+                    currentTime = defultTime;
                 }
 
                 if (string.IsNullOrEmpty(totalTimeStamp))
@@ -683,7 +683,7 @@ namespace WelteTra.Modules.PlayerMainModel
                     totalTimeStamp = defultTime;
                 }
 
-                CurrentTimeStr = currentSeconds;
+                CurrentTimeStr = currentTime;
                 TotalTimeStr = totalTimeStamp;
 
                 OnPropertyChanged("RealTimePro");
@@ -732,7 +732,7 @@ namespace WelteTra.Modules.PlayerMainModel
             {
                 Replay();
             }).Wait(1000);
-            IsNotReady(isBtnEnable);
+            SetReady(isBtnEnable);
             // Goes through the setter, so SetVolume is sent, unless the value is already 100.
             Soundvolume = 100;
             //设置全屏视频
@@ -814,8 +814,8 @@ namespace WelteTra.Modules.PlayerMainModel
                 var jsonTemp = _json.ToString();
                 if (!string.IsNullOrEmpty(jsonTemp))
                 {
-                    var isSuccess = ClientProxy.PlayControl(jsonTemp) ? "success" : "fail";
-                    SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "full screen bound command " + isSuccess);
+                    var result = ClientProxy.PlayControl(jsonTemp) ? "success" : "fail";
+                    SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "full screen bound command " + result);
                 }
             }, json);
         }
