@@ -112,16 +112,15 @@ namespace WelteTra.Modules.PropertyEffectModule
                     RedoUndoManager.UndoStack.Push(new ComboboxIndexChangedCommand(this, value, m_clipContent.AttributeInfo.LUT3D));
                 m_clipContent.AttributeInfo.LUT3D = value;
                 OnPropertyChanged(() => SelectedLUT);
-                var v1 = value;
-                string s1 = "";
+                string lutPath = "";
                 // None skips the lookup and reaches AddLutAdapter with an empty path, which only
                 // removes the current LUT filter.
-                if (v1 != None)
-                    if (!LUTSDic.TryGetValue(v1, out s1))
+                if (value != None)
+                    if (!LUTSDic.TryGetValue(value, out lutPath))
                         return;
 
 
-                AddLutAdapter(s1, v1);
+                AddLutAdapter(lutPath, value);
                 Console.WriteLine(@"Setting effect：" + value);
             }
         }
@@ -693,9 +692,9 @@ namespace WelteTra.Modules.PropertyEffectModule
             List<IAction> actions = new List<IAction>();
             {
                 // 1.Add delete filter action
-                IAction delF = GetDelFilter(m_clipContent.AttributeInfo.FilterFlipH);
+                IAction delFilterH = GetDelFilter(m_clipContent.AttributeInfo.FilterFlipH);
                 m_clipContent.AttributeInfo.FilterFlipH = null;
-                if (delF != null) { actions.Add(delF); }
+                if (delFilterH != null) { actions.Add(delFilterH); }
                 IAction delFilterV = GetDelFilter(m_clipContent.AttributeInfo.FilterFlipV);
                 m_clipContent.AttributeInfo.FilterFlipV = null;
                 if (delFilterV != null) { actions.Add(delFilterV); }

@@ -6,7 +6,7 @@ namespace WelteTra.Modules.PropertyEffectModule.Models
         ///Constructor
         public AngleChangedCommand(PropertyVM vm, int newValue, int oldValue)
         {
-            m_mv = vm;
+            m_vm = vm;
             m_newAngle = newValue;
             m_oldAngle = oldValue;
         }
@@ -16,16 +16,16 @@ namespace WelteTra.Modules.PropertyEffectModule.Models
         {
             // Execute always assigns the same stored angle, so running it again after an undo
             // reapplies that value.
-            m_mv.Angle = m_newAngle;
+            m_vm.Angle = m_newAngle;
         }
 
         ///Undo a Command
         public void Undo()
         {
-            m_mv.Angle = 360 - m_newAngle;
+            m_vm.Angle = 360 - m_newAngle;
         }
 
-        PropertyVM m_mv;
+        PropertyVM m_vm;
         int m_newAngle;
         int m_oldAngle;
     }
