@@ -575,9 +575,7 @@ namespace WelteTra.Modules.PreviewModule
 				TrackID = "Track0"
 			};
 
-			var clipAction = new JsonActionBase(MovieCommand.addClip, clipEntity);
-
-			return clipAction;
+			return new JsonActionBase(MovieCommand.addClip, clipEntity);
 		}
 		#endregion
 
@@ -616,7 +614,7 @@ namespace WelteTra.Modules.PreviewModule
 					outStr = (0).ToString();
 					break;
 				case TransitionType.IncludeInternalB:
-					inStr = ((int)(0)).ToString();
+					inStr = (0).ToString();
 					outStr = (fps * tranTime).ToString();
 					break;
 			}
@@ -633,9 +631,7 @@ namespace WelteTra.Modules.PreviewModule
 				Property = propertyDic,
 				TrackType = TransitionCategory.Video,
 			};
-			var tranAction = new JsonActionBase(MovieCommand.addVideoTransition, tranEntity);
-
-			return tranAction;
+			return new JsonActionBase(MovieCommand.addVideoTransition, tranEntity);
 		}
 
 		#endregion
