@@ -44,9 +44,9 @@ namespace WelteTra.Modules.MusicSetModule
 
             var outVal = int.Parse(audioClipData.ClipData.Out);
             // Out is the clip's last frame, so 249 (250 frames) rounds up to 10 and is shown as "00:00:10".
-            var outTimespan = (int)Math.Ceiling((outVal + 1) / 25.0);
-            TimeSpan timespan1 = new TimeSpan(0, 0, outTimespan);
-            this.pktime.Text = timespan1.ToString();
+            var outSeconds = (int)Math.Ceiling((outVal + 1) / 25.0);
+            TimeSpan outTime = new TimeSpan(0, 0, outSeconds);
+            this.pktime.Text = outTime.ToString();
 
             // 淡入
             var fadeInEffect = audioClipData.Effects.FirstOrDefault(a => a.Title.Equals("volumefadein", StringComparison.OrdinalIgnoreCase));
@@ -132,7 +132,7 @@ namespace WelteTra.Modules.MusicSetModule
         {
             DateTime result;
             // If the text does not parse, nothing is updated and earlier values remain.
-            if (!DateTime.TryParse(this.pktime.Text.ToString(), out result))
+            if (!DateTime.TryParse(this.pktime.Text, out result))
             {
                 return;
             }

@@ -117,13 +117,13 @@ namespace WelteTra.Modules.TransitionSetModule
             var transUtil = new TransitionUpdate();
 
             CommandModel deleteCommand = transUtil.GetDeleteCommand(m_setting);
-            AddTransitionContent _ontent = TransitionUtil.CreateTransitionContent(_pcontent, _ncontent, TransitionMode, m_setting.RawModel, t_settingTime, tran_optManager.OptData);
-            _ontent.ID = this.m_setting.ID;
-            CommandModel addCommand = transUtil.GetAddCommand(_ontent);
+            AddTransitionContent newTransition = TransitionUtil.CreateTransitionContent(_pcontent, _ncontent, TransitionMode, m_setting.RawModel, t_settingTime, tran_optManager.OptData);
+            newTransition.ID = this.m_setting.ID;
+            CommandModel addCommand = transUtil.GetAddCommand(newTransition);
 
 
             tran_optManager.OptData.Logs._transitions.RemoveAll(t => t.ID == _dataContext.ID);
-            tran_optManager.OptData.Logs._transitions.Add(_ontent);
+            tran_optManager.OptData.Logs._transitions.Add(newTransition);
 
             CommandModel commandModel = new CommandModel();
             commandModel.Add(deleteCommand.JsonContentList);
@@ -131,25 +131,25 @@ namespace WelteTra.Modules.TransitionSetModule
             CommandFactory.Instance.AddCommand(commandModel);
 
 
-            m_setting.ID = _ontent.ID;
-            m_setting.In = _ontent.In;
-            m_setting.Out = _ontent.Out;
-            m_setting.Index_A = _ontent.Index_A;
-            m_setting.Index_B = _ontent.Index_B;
-            m_setting.Property = _ontent.Property;
-            m_setting.TransitionType = _ontent.TransitionType;
+            m_setting.ID = newTransition.ID;
+            m_setting.In = newTransition.In;
+            m_setting.Out = newTransition.Out;
+            m_setting.Index_A = newTransition.Index_A;
+            m_setting.Index_B = newTransition.Index_B;
+            m_setting.Property = newTransition.Property;
+            m_setting.TransitionType = newTransition.TransitionType;
             SetState();
-            Messenger.Default.Send(new Tuple<AddTransitionContent, AddTransitionContent>(_dataContext, _ontent), MovieMaker.Models.Model.EnumType.MessageTokenType.TRAN_FinishedStep_2);
-            _dataContext = _ontent;
+            Messenger.Default.Send(new Tuple<AddTransitionContent, AddTransitionContent>(_dataContext, newTransition), MovieMaker.Models.Model.EnumType.MessageTokenType.TRAN_FinishedStep_2);
+            _dataContext = newTransition;
         }
 
         private void SetState()
         {
-            bool duraC = m_setting.Duration != 1.0;
-            bool transC = m_setting.TransitionType != TransitionType.OVERLAP;
-            bool modif = duraC || transC;
+            bool durationChanged = m_setting.Duration != 1.0;
+            bool modeChanged = m_setting.TransitionType != TransitionType.OVERLAP;
+            bool modified = durationChanged || modeChanged;
             this.BtnOK.IsEnabled = true;
-            this.BtnReset.IsEnabled = modif;
+            this.BtnReset.IsEnabled = modified;
         }
 
         public void UpdateDataContext(object dataContext)
