@@ -163,12 +163,12 @@ namespace WelteTra.Modules
             await Task.Factory.StartNew(() =>
             {
                 var maxSameTask    = 3;
-                var xMod           = toDnldItems.Count / maxSameTask;
+                var fullBatches    = toDnldItems.Count / maxSameTask;
                 var remainderCount = toDnldItems.Count % maxSameTask;
                 // Downloads in batches of up to 3, and each batch finishes before the next starts.
-                // Example: 7 items gives xMod 2, remainder 1, loopCount 3, so batches of 3, 3 and
-                // 1.
-                var loopCount      = remainderCount > 0 ? (xMod+1) : xMod;
+                // Example: 7 items gives fullBatches 2, remainder 1, loopCount 3, so batches of 3, 3
+                // and 1.
+                var loopCount      = remainderCount > 0 ? (fullBatches+1) : fullBatches;
                 for (var i=0; i < loopCount; i++)
                 {
                     var innerLoopCount = remainderCount > 0
@@ -228,7 +228,7 @@ namespace WelteTra.Modules
                 return;
             loader = materialLoader;
 
-            var result = await DnldFile(modelProxy);
+            await DnldFile(modelProxy);
         }
 
         /// <summary>
@@ -251,8 +251,8 @@ namespace WelteTra.Modules
                         #region 解压下载的元素
 
                         // Unpacks into CachePath\ElementsDirectory\<RelativePath>.
-                        string destRollName = Path.Combine(Path.Combine(PathUtils.CachePath, "ElementsDirectory"), clientElem.RelativePath);
-                        CompressUtl.DeCompressDirectory(clientElem.ElemStorePath, destRollName);
+                        string extractPath = Path.Combine(Path.Combine(PathUtils.CachePath, "ElementsDirectory"), clientElem.RelativePath);
+                        CompressUtl.DeCompressDirectory(clientElem.ElemStorePath, extractPath);
 
                         //如果DataType是Film,把webm文件从这个地方复制到Templates下对应类型的Resource目录下去
                         if (modelProxy.DataType == MaterialType.Film)
@@ -262,7 +262,7 @@ namespace WelteTra.Modules
                             // "Intro" copies to
                             // ElementsDirectory\Templates\Film\Resource\Intro.webm, overwriting
                             // any existing file.
-                            var dir      = Directory.CreateDirectory(destRollName + "\\Resource");
+                            var dir      = Directory.CreateDirectory(extractPath + "\\Resource");
                             var files    = dir.GetFiles(clientElem.Title + ".webm");
                             if (files.Length > 0)
                             {
@@ -293,7 +293,7 @@ namespace WelteTra.Modules
                         // last.
                         clientElem.IsDownloaded                                            = true;
                         Messenger.Default.Send("", MessageTokenType.FileLoaded);
-                        loader.ReLoadSingleMaterial(modelProxy.RealData, destRollName);
+                        loader.ReLoadSingleMaterial(modelProxy.RealData, extractPath);
                         modelProxy.IsExist                                                 = true;
                         modelProxy.IsDownload                                              = true;
                         modelProxy.DnldProgress                                            = 100;

@@ -81,20 +81,20 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             //查找在当前类别所有的集合内是否存在这个ID的数据，如果有，则为其清空状态
 
             #region 清空选中状态
-            HashSet<string> h = new HashSet<string>(ids);
+            HashSet<string> pendingIds = new HashSet<string>(ids);
 
             // Only the current category is searched. Each ID is marked as added and deselected at
             // most once.
             foreach (var m in CurrentSelected.ItemsInfo)
             {
-                if (h.Count == 0) break;
-                if (h.Contains(m.ID))
+                if (pendingIds.Count == 0) break;
+                if (pendingIds.Contains(m.ID))
                 {
                     if (!m.IsAdded)
                         m.IsAdded = true;
                     if (m.IsSelected)
                         m.IsSelected = false;
-                    h.Remove(m.ID);
+                    pendingIds.Remove(m.ID);
                 }
             }
             #endregion
@@ -108,7 +108,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
         {
             if (ids == null || ids.Count == 0) return;
             //查找在当前类别所有的集合内是否存在这个ID的数据，如果有，则为其清空状态
-            HashSet<string> h = new HashSet<string>(ids);
+            HashSet<string> pendingIds = new HashSet<string>(ids);
 
             foreach (var c in this.Categories)
             {
@@ -116,12 +116,12 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                 {
                     // This break leaves only the inner loop; the remaining categories are still
                     // walked, but each finds nothing.
-                    if (h.Count == 0) break;
-                    if (h.Contains(m.ID))
+                    if (pendingIds.Count == 0) break;
+                    if (pendingIds.Contains(m.ID))
                     {
                         if (m.IsAdded)
                             m.IsAdded = false;
-                        h.Remove(m.ID);
+                        pendingIds.Remove(m.ID);
                     }
                 }
             }
@@ -156,13 +156,13 @@ namespace WelteTra.Modules.MediaModule.ViewModels
         public override void DoDelete(object obj)
         {
             //发删除档案系统通知
-            var gs = CurrentSelected.ItemsInfo.Where(n => n.IsSelected && !n.IsSystem && !n.IsImport).Select(n => n.CategoryName).ToList();
+            var categoryNames = CurrentSelected.ItemsInfo.Where(n => n.IsSelected && !n.IsSystem && !n.IsImport).Select(n => n.CategoryName).ToList();
 
             // Selected items live in "My Album" and in their own category as one shared proxy, so
             // both lists are swept. Repeated names are harmless, because a second sweep of a
             // category finds nothing left selected.
-            gs.Add("My Album");
-            foreach (var cName in gs)
+            categoryNames.Add(MediaType.My_Album);
+            foreach (var cName in categoryNames)
             {
                 var icategory = Categories.FirstOrDefault(a => a.CategoryName.Equals(cName, StringComparison.OrdinalIgnoreCase));
                 if (icategory != null && icategory?.Count != 0)
@@ -199,10 +199,10 @@ namespace WelteTra.Modules.MediaModule.ViewModels
         public override void DoMouseMove(object obj)
         {
             if (obj == null) return;
-            bool cMode = (Keyboard.Modifiers & ModifierKeys.Control) != ModifierKeys.None;
-            bool sMode = (Keyboard.Modifiers & ModifierKeys.Shift) != ModifierKeys.None;
+            bool ctrlHeld = (Keyboard.Modifiers & ModifierKeys.Control) != ModifierKeys.None;
+            bool shiftHeld = (Keyboard.Modifiers & ModifierKeys.Shift) != ModifierKeys.None;
             // Only a plain drag hands items over; a drag with Ctrl or Shift held sends nothing.
-            if (!cMode && !sMode)
+            if (!ctrlHeld && !shiftHeld)
             {
                 //拖动
                 var item = obj as MaterialModelProxy;
@@ -244,9 +244,9 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                 List<MaterialModel> imported = new List<MaterialModel>();
                 window.DoWork(new DoWorkEventHandler((ss, ee) =>
                 {
-                    ThumbManager defaultImplmention = new ThumbManager();
+                    ThumbManager thumbManager = new ThumbManager();
                     BackgroundWorker bWorker = ss as BackgroundWorker;
-                    var all = Categories.FirstOrDefault(a => a.CategoryName.Equals("My Album", StringComparison.OrdinalIgnoreCase));
+                    var myAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals(MediaType.My_Album, StringComparison.OrdinalIgnoreCase));
 
                     for (int i = 0; i < files.Count; i++)
                     {
@@ -255,7 +255,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                         // Files already in "My Album" with the same source path are skipped, which
                         // keeps the no-duplicates rule of AddMaterialModel. This check runs on the
                         // worker thread.
-                        var known = all.ItemsInfo.FirstOrDefault(a => (a as MaterialModelProxy).RealData.SourceFileAddress == files[i]) as MaterialModelProxy;
+                        var known = myAlbumCategory.ItemsInfo.FirstOrDefault(a => (a as MaterialModelProxy).RealData.SourceFileAddress == files[i]) as MaterialModelProxy;
                         bool isAdded = known != null;
                         if (isAdded)
                         {
@@ -264,7 +264,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                         }
                         if (!isAdded)
                         {
-                            MaterialModel modelItem = FileOpration.GetModelByFileImport(files[i], defaultImplmention, 0);
+                            MaterialModel modelItem = FileOpration.GetModelByFileImport(files[i], thumbManager, 0);
                             // Unreadable files are gathered and listed together after the dialog
                             // closes; they report no progress.
                             if (modelItem == null)
@@ -276,7 +276,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                             // The category collections are changed only on the UI thread.
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
-                                AddMaterialModel(modelItem, all);
+                                AddMaterialModel(modelItem, myAlbumCategory);
                                 imported.Insert(0, modelItem);
                             }));
                             //刷新档案系统
@@ -445,7 +445,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             };
             MaterialModelProxy importBox = new MaterialModelProxy(importModel);
             importBox.IsImport = true;
-            var nameList = new List<string>() { "My Album", "Videos", "Music", "Pictures" };
+            var nameList = new List<string>() { MediaType.My_Album, MediaType.Videos, MediaType.Music, MediaType.Pictures };
             nameList.ForEach(a =>
             {
                 MaterialModelCategory category = new MaterialModelCategory() { CategoryName = a };
@@ -453,7 +453,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
                 category.ItemsInfo.Add(importBox);
                 Categories.Add(category);
             });
-            var myAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals("My Album", StringComparison.OrdinalIgnoreCase));
+            var myAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals(MediaType.My_Album, StringComparison.OrdinalIgnoreCase));
             var lst = m_mediaService.LoadData();
             if (lst != null && lst.Count != 0)
             {
@@ -483,7 +483,7 @@ namespace WelteTra.Modules.MediaModule.ViewModels
 
             if (templateConfigsMusicModels != null && templateConfigsMusicModels.Count != 0)
             {
-                var musicCategory = Categories.FirstOrDefault(a => a.CategoryName == "Music");
+                var musicCategory = Categories.FirstOrDefault(a => a.CategoryName == MediaType.Music);
                 if (musicCategory != null)
                 {
                     var orderdConfigsMusicModels = templateConfigsMusicModels.OrderBy(a => a.SortIndex);
@@ -568,14 +568,14 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             if (data == null) return null;
             // The list is built before the flags are cleared. The Where query is lazy, so clearing
             // first would leave it empty.
-            List<MaterialModel> l = data.ToList();
+            List<MaterialModel> selectedModels = data.ToList();
             //查询完成后，清空状态
             foreach (var m in selectedItem)
             {
                 if (m.IsSelected)
                     m.IsSelected = false;
             }
-            return l;
+            return selectedModels;
         }
         #endregion
         #region 通信的函数
@@ -600,9 +600,9 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             //先清空原来缓存的数据
             m_mediaService.Clear();
             //Save My Album cache data.
-            var getMyAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals("My Album", StringComparison.OrdinalIgnoreCase));
-            if (getMyAlbumCategory == null || getMyAlbumCategory.Count == 0) return;
-            foreach (MaterialModelProxy item in getMyAlbumCategory.ItemsInfo)
+            var myAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals(MediaType.My_Album, StringComparison.OrdinalIgnoreCase));
+            if (myAlbumCategory == null || myAlbumCategory.Count == 0) return;
+            foreach (MaterialModelProxy item in myAlbumCategory.ItemsInfo)
             {
                 // The import tile and system items are never saved.
                 if (item.IsImport || item.IsSystem) continue;
@@ -641,18 +641,18 @@ namespace WelteTra.Modules.MediaModule.ViewModels
             MaterialModelProxy importBox = new MaterialModelProxy(importModel);
             importBox.IsImport = true;
 
-            var musicCategory = Categories.FirstOrDefault(a => a.CategoryName == "Music");
+            var musicCategory = Categories.FirstOrDefault(a => a.CategoryName == MediaType.Music);
             musicCategory.ItemsInfo.Clear();
 
             // The album reload below adds each cached item to its own category as well.
-            foreach (var category in Categories.Where(a => a.CategoryName == "Videos" || a.CategoryName == "Pictures"))
+            foreach (var category in Categories.Where(a => a.CategoryName == MediaType.Videos || a.CategoryName == MediaType.Pictures))
             {
                 category.ItemsInfo.Clear();
                 category.ItemsInfo.Add(importBox);
                 category.Count = -1;
             }
 
-            var myAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals("My Album", StringComparison.OrdinalIgnoreCase));
+            var myAlbumCategory = Categories.FirstOrDefault(a => a.CategoryName.Equals(MediaType.My_Album, StringComparison.OrdinalIgnoreCase));
             if (myAlbumCategory != null)
             {
                 myAlbumCategory.ItemsInfo.Clear();
