@@ -44,10 +44,10 @@ namespace WelteTra.Modules.AnimationModule.ViewModels
                     item.IsSelected = false;
                 }
             }
-            MaterialModelProxy temp = obj as MaterialModelProxy;
-            if (temp != null)
+            MaterialModelProxy proxy = obj as MaterialModelProxy;
+            if (proxy != null)
             {
-                temp.IsSelected = true;
+                proxy.IsSelected = true;
             }
         }
 
@@ -85,16 +85,16 @@ namespace WelteTra.Modules.AnimationModule.ViewModels
             {
                 // Categories come in order of first appearance, and items are sorted by
                 // DisplayName within each.
-                foreach (var glist in result.GroupBy(a => a.Category))
+                foreach (var categoryGroup in result.GroupBy(a => a.Category))
                 {
                     MaterialModelCategory category = new MaterialModelCategory();
-                    category.CategoryName = glist.Key;
+                    category.CategoryName = categoryGroup.Key;
 
-                    foreach (var item in from b in glist
+                    foreach (var item in from b in categoryGroup
                                          orderby b.DisplayName
                                          select b)
                     {
-                        MaterialModelProxy proxy = new MaterialModelProxy((item as MaterialModel));
+                        MaterialModelProxy proxy = new MaterialModelProxy(item);
                         category.ItemsInfo.Add(proxy);
                         allProxys.Add(proxy);
                     }

@@ -102,25 +102,25 @@ namespace WelteTra.Modules.EffectModule.ViewModels
                 {
                     // One category per distinct Category value, in order of first appearance. For
                     // example, items in A, B, A give categories A then B.
-                    foreach (var glist in result.GroupBy(a => a.Category))
+                    foreach (var categoryGroup in result.GroupBy(a => a.Category))
                     {
                         MaterialModelCategory category = new MaterialModelCategory();
-                        category.CategoryName = glist.Key;
-                        IOrderedEnumerable<MaterialModel> temp = from b in glist
-                                                                 orderby b.DisplayName
-                                                                 select b;
+                        category.CategoryName = categoryGroup.Key;
+                        IOrderedEnumerable<MaterialModel> ordered = from b in categoryGroup
+                                                                    orderby b.DisplayName
+                                                                    select b;
                         // LINQ OrderBy is stable, so this keeps name order within each group and
                         // puts new resources (false) before old ones. For example, new "Zoom"
                         // comes before old "Blur".
                         if (ElementsService.IsNewConfigPrepared)
                         {
-                            temp = from b in temp
-                                   orderby ((ElementFile)b.ElementModel).IsOldResource
-                                   select b;
+                            ordered = from b in ordered
+                                      orderby ((ElementFile)b.ElementModel).IsOldResource
+                                      select b;
                         }
-                        foreach (var item in temp)
+                        foreach (var item in ordered)
                         {
-                            MaterialModelProxy proxy = new MaterialModelProxy((item as MaterialModel));
+                            MaterialModelProxy proxy = new MaterialModelProxy(item);
                             if (item.DisplayName.Equals(customName, StringComparison.OrdinalIgnoreCase))
                             {
                                 customParent = category;

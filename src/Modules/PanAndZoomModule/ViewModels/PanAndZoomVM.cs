@@ -109,41 +109,41 @@ namespace WelteTra.Modules.PanAndZoomModule.ViewModels
 
                 if (materials != null && materials.Count != 0)
                 {
-                    var cts = from m in materials group m by m.Category;
+                    var categoryGroups = from m in materials group m by m.Category;
 
-                    foreach (var ct in cts)
+                    foreach (var categoryGroup in categoryGroups)
                     {
                         // 素材分类
-                        MaterialModelCategory mmc = new MaterialModelCategory();
-                        mmc.CategoryName = ct.Key;
+                        MaterialModelCategory category = new MaterialModelCategory();
+                        category.CategoryName = categoryGroup.Key;
 
-                        var ret = from m in ct orderby m.DisplayName select m;
+                        var ordered = from m in categoryGroup orderby m.DisplayName select m;
                         // 使用本地数据, 总是将老资源排在最后
                         if (ElementsService.IsNewConfigPrepared)
                         {
                             // OrderBy is stable, so old resources (true) move after new ones
                             // (false) while keeping name order.
-                            ret = from m in ret orderby ((ElementFile)m.ElementModel).IsOldResource select m;
+                            ordered = from m in ordered orderby ((ElementFile)m.ElementModel).IsOldResource select m;
                         }
 
                         // 素材
-                        foreach (MaterialModel material in ret)
+                        foreach (MaterialModel material in ordered)
                         {
-                            MaterialModelProxy mdp = new MaterialModelProxy(material);
+                            MaterialModelProxy proxy = new MaterialModelProxy(material);
 
                             if (material.DisplayName.Equals(firstElementName, StringComparison.OrdinalIgnoreCase))
                             {
-                                firstCategory = mmc;
-                                firstElement = mdp;
+                                firstCategory = category;
+                                firstElement = proxy;
                                 continue;
                             }
 
-                            mmc.ItemsInfo.Add(mdp);
-                            allProxys.Add(mdp);
+                            category.ItemsInfo.Add(proxy);
+                            allProxys.Add(proxy);
                         }
 
                         // 加入该素材的分类列表
-                        AddCategory(mmc);
+                        AddCategory(category);
                     }
 
 
@@ -205,10 +205,10 @@ namespace WelteTra.Modules.PanAndZoomModule.ViewModels
         /// <returns></returns>
         private List<MaterialModel> GetDTOData()
         {
-            var temp = from n in CurrentSelected.ItemsInfo
-                       where n.IsSelected
-                       select n;
-            var data = from t in temp
+            var selected = from n in CurrentSelected.ItemsInfo
+                           where n.IsSelected
+                           select n;
+            var data = from t in selected
                        select (t as MaterialModelProxy).RealData;
 
             // data is never null; a zero count means nothing is selected, and callers then send
