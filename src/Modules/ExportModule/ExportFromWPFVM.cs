@@ -38,7 +38,7 @@ namespace WelteTra.Modules.ExportModule
         /// <summary>
         /// One source per export, replaced each run and shared with the cancel command.
         /// </summary>
-        CancellationTokenSource cancellationToken;
+        CancellationTokenSource cancellationSource;
         int main_CurrentFrameNo;
         /// <summary>
         /// Project duration in whole seconds, the basis of the size estimate.
@@ -257,11 +257,11 @@ namespace WelteTra.Modules.ExportModule
                 // estimate use whole seconds.
                 ExportDuration = PlayManager.TotalTimeStr.Split('.')[0];
                 CurrentTimeStr = PlayManager.CurrentTimeStr.Split('.')[0];
-                string[] ary = ExportDuration.Split(':');
+                string[] timeParts = ExportDuration.Split(':');
                 // The duration must have three colon-separated parts, e.g. "00:03:25" gives 205
                 // seconds. Fewer parts throw into the catch below, which ends construction before
                 // the play handlers are attached and before a platform is chosen.
-                this.seconds = (new TimeSpan(Convert.ToInt32(ary[0]), Convert.ToInt32(ary[1]), Convert.ToInt32(ary[2]))).TotalSeconds;
+                this.seconds = (new TimeSpan(Convert.ToInt32(timeParts[0]), Convert.ToInt32(timeParts[1]), Convert.ToInt32(timeParts[2]))).TotalSeconds;
                 PlayManager.OnPlayProgressChanged += PlayManager_OnPlayProgressChanged;
                 PlayManager.OnPlayStatusChanged += PlayManager_OnPlayStatusChanged;
 
@@ -369,8 +369,8 @@ namespace WelteTra.Modules.ExportModule
                     {
                         IsExporting = false;
                         StopUserTimer();
-                        if (cancellationToken != null)
-                            cancellationToken.Cancel();
+                        if (cancellationSource != null)
+                            cancellationSource.Cancel();
                     }
 
                 }
@@ -447,26 +447,26 @@ namespace WelteTra.Modules.ExportModule
                 var decoders = this.ExportConfig.VideoDecoders.Where(t => t.Name == item.Key || t.DecodeAccelName == item.Key).ToList();
                 if (decoders != null && decoders.Count > 0)
                 {
-                    foreach (var tt in decoders)
+                    foreach (var decoder in decoders)
                     {
                         var resolutions = new List<VideoDecoderResolution>();
-                        foreach (TypeItem ut in item)
+                        foreach (TypeItem typeItem in item)
                         {
                             // Only resolutions that both the decoder supports and the format lists
                             // are kept, once each, in the format's order.
-                            var p = tt.Resolutions.FirstOrDefault(t => t.value == ut.Resolution);
-                            if (p != null && !resolutions.Any(t => t.value == p.value))
+                            var resolution = decoder.Resolutions.FirstOrDefault(t => t.value == typeItem.Resolution);
+                            if (resolution != null && !resolutions.Any(t => t.value == resolution.value))
                             {
-                                resolutions.Add(p);
+                                resolutions.Add(resolution);
                             }
                         }
                         ExportConfigVideoDecoder videoDecoderItem = new ExportConfigVideoDecoder
                         {
-                            DecodeAccelName = tt.DecodeAccelName,
-                            IsHWDecode = tt.IsHWDecode,
-                            Name = tt.Name,
+                            DecodeAccelName = decoder.DecodeAccelName,
+                            IsHWDecode = decoder.IsHWDecode,
+                            Name = decoder.Name,
                             Resolutions = resolutions,
-                            IsDefault = tt.IsDefault
+                            IsDefault = decoder.IsDefault
                         };
 
                         // The first decoder with a given name wins across all groups.
@@ -484,8 +484,8 @@ namespace WelteTra.Modules.ExportModule
             try
             {
                 var vm = new ExportSettingVM(GetDecoder(), PlatFormTypeItem, VideoDecoderItem);
-                SettingsView s = new SettingsView(vm);
-                if (s.ShowDialog().Value == true)
+                SettingsView settingsView = new SettingsView(vm);
+                if (settingsView.ShowDialog().Value == true)
                 {
                     this.VideoDecoderItem = vm.SelectedDecoderBit;
                     // Audio encoder, frame rate and level carry over; resolution and encoder come
@@ -816,8 +816,8 @@ namespace WelteTra.Modules.ExportModule
             {
                 // A token from an earlier run that is still live is cancelled so that run's
                 // polling loop stops.
-                if (cancellationToken != null && !cancellationToken.IsCancellationRequested)
-                    cancellationToken.Cancel();
+                if (cancellationSource != null && !cancellationSource.IsCancellationRequested)
+                    cancellationSource.Cancel();
             }
             catch (Exception)
             {
@@ -853,19 +853,19 @@ namespace WelteTra.Modules.ExportModule
 
                 // "1280x720" gives Width "1280" and Height "720". A value without 'x' leaves
                 // Height empty, and a null resolution throws into the setup catch.
-                var temp = PlatFormTypeItem.Resolution.Split('x');
+                var sizeParts = PlatFormTypeItem.Resolution.Split('x');
                 exportMovieContent.Video = new VideoContent()
                 {
                     Encoder = PlatFormTypeItem.VideoDecoder,
-                    Width = temp[0],
-                    Height = temp.Length < 2 ? "" : temp[1],
+                    Width = sizeParts[0],
+                    Height = sizeParts.Length < 2 ? "" : sizeParts[1],
                     FrameRate = PlatFormTypeItem.FameRate,
                     BitRate = VideoDecoderItem == null ? "" : VideoDecoderItem.BitRate.ToString()
                 };
                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "Export Video Encoder:" + exportMovieContent.Video.Encoder + " Width:" + exportMovieContent.Video.Width
                   + " Height:" + exportMovieContent.Video.Height + "  BitRate:" + exportMovieContent.Video.BitRate);
 
-                cancellationToken = new CancellationTokenSource();
+                cancellationSource = new CancellationTokenSource();
                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "start export.");
 
                 return Task.Factory.StartNew(() =>
@@ -876,7 +876,7 @@ namespace WelteTra.Modules.ExportModule
                     bool exception = false;
                     try
                     {
-                        var matchWorker = cancellationToken.Token;
+                        var token = cancellationSource.Token;
                         exportMovieContent.XmlFile = SaveMLTCache();
                         SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "export save mlt xml file.");
                         if (string.IsNullOrEmpty(exportMovieContent.XmlFile))
@@ -887,30 +887,30 @@ namespace WelteTra.Modules.ExportModule
                             // next ThrowIfCancellationRequested then throws, so every failure and
                             // a user abort end up in the same catch block. That block stops the
                             // service-side export, and the finally block deletes the partial file.
-                            cancellationToken.Cancel();
+                            cancellationSource.Cancel();
                         }
-                        matchWorker.ThrowIfCancellationRequested();
+                        token.ThrowIfCancellationRequested();
                         bool status = false;
                         var task = Task.Run(() =>
                         {
                             status = MovieMakerClient.ExportContext.OpenNew("127.0.0.1", 9100);
-                        }, matchWorker);
+                        }, token);
 
                         // Each service call runs on its own task and is waited on with the token.
                         // An abort from the dialog therefore ends the wait at once with
                         // OperationCanceledException, while the call itself is left to finish in
                         // the background.
-                        task.Wait(matchWorker);
+                        task.Wait(token);
 
                         if (task.IsCompleted)
                         {
                             SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "create export service " + (status ? "success" : "fail") + ".");
-                            matchWorker.ThrowIfCancellationRequested();
+                            token.ThrowIfCancellationRequested();
                             if (!status)
                             {
                                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.Warn, "startup export service fail.");
                                 actionMessage?.Invoke("Export error.");
-                                cancellationToken.Cancel();
+                                cancellationSource.Cancel();
                             }
                         }
                         // A failed log-path or open-movie call is only logged; only a failed
@@ -925,11 +925,11 @@ namespace WelteTra.Modules.ExportModule
                         Task.Run(() =>
                         {
                             isOK = MovieMakerClient.ExportContext.SendCommand(jsonLog);
-                        }, matchWorker).Wait(matchWorker);
+                        }, token).Wait(token);
 
                         SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "set export server log path " + (isOK ? "success" : "fail") + " : " + jsonLog);
 
-                        matchWorker.ThrowIfCancellationRequested();
+                        token.ThrowIfCancellationRequested();
                         var openMovieContent = new OpenMovieContent
                         {
                             Profile = "atsc_450p_25",
@@ -943,24 +943,24 @@ namespace WelteTra.Modules.ExportModule
                         Task.Run(() =>
                         {
                             rs = MovieMakerClient.ExportContext.CreateService(json);
-                        }, matchWorker).Wait(matchWorker);
+                        }, token).Wait(token);
 
                         SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "open movie " + (rs ? "success" : "fail") + " : " + json);
-                        matchWorker.ThrowIfCancellationRequested();
+                        token.ThrowIfCancellationRequested();
                         json = CommandBuilder.BuildCommand(MovieCommand.EXPORT_MOVIE, exportMovieContent);
                         Task.Run(() =>
                         {
                             rs = MovieMakerClient.ExportContext.PlayControl(json);
-                        }, matchWorker).Wait(matchWorker);
+                        }, token).Wait(token);
 
                         SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "export movie " + (rs ? "success" : "fail") + " : " + json);
-                        matchWorker.ThrowIfCancellationRequested();
+                        token.ThrowIfCancellationRequested();
                         if (!rs)
                         {
 
                             SingletonBase<SolreVioLoger>.Instance.Log(LogType.Warn, "export send EXPORT_MOVIE Command fail.");
                             actionMessage?.Invoke("Export Failed.");
-                            cancellationToken.Cancel();
+                            cancellationSource.Cancel();
                         }
                         //check export complete and export progress
                         var notComplete = true;
@@ -971,26 +971,26 @@ namespace WelteTra.Modules.ExportModule
                         Task.Run(() =>
                         {
                             totoal = MovieMakerClient.ExportContext.GetFramePos(json);
-                        }, matchWorker).Wait(matchWorker);
+                        }, token).Wait(token);
                         SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, string.Format("get export total frames {0} : {1}", totoal, json));
-                        matchWorker.ThrowIfCancellationRequested();
+                        token.ThrowIfCancellationRequested();
                         int current = 0;
                         while (notComplete)
                         {
-                            matchWorker.ThrowIfCancellationRequested();
+                            token.ThrowIfCancellationRequested();
                             json = CommandBuilder.BuildCommand(MovieCommand.EXPORT_CURRENTPOS, null);
                             Task.Run(() =>
                             {
                                 current = MovieMakerClient.ExportContext.GetFramePos(json);
-                            }, matchWorker).Wait(matchWorker);
+                            }, token).Wait(token);
                             if (current <= totoal)
                             {
                                 // Whole-percent progress: 450 of 1000 frames gives 45. A zero
                                 // total divides by 1 instead, and anything below 2 is shown as 2
                                 // so the bar visibly starts.
-                                var pp = Math.Floor(((Convert.ToDouble(current) / (totoal == 0 ? 1 : totoal)) * 100));
-                                if (pp < 2) pp = 2;
-                                ExportProgressPercentage = pp;
+                                var percent = Math.Floor(((Convert.ToDouble(current) / (totoal == 0 ? 1 : totoal)) * 100));
+                                if (percent < 2) percent = 2;
+                                ExportProgressPercentage = percent;
                             }
                             else
                             {
@@ -998,7 +998,7 @@ namespace WelteTra.Modules.ExportModule
                                 // only logged.
                                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.Warn, string.Format("export {0}---{1}", current, totoal));
                             }
-                            Task.Delay(1000, matchWorker).Wait(matchWorker);
+                            Task.Delay(1000, token).Wait(token);
                             // The loop ends once a poll reaches the last frame, e.g. 999 of
                             // 1000, or passes it; an empty timeline (0 frames) ends at once.
                             if (current + 1 >= totoal)
@@ -1010,14 +1010,14 @@ namespace WelteTra.Modules.ExportModule
                                 // even if the service never confirms completion within that time.
                                 for (int i = 0; i < 300; i++)
                                 {
-                                    matchWorker.ThrowIfCancellationRequested();
+                                    token.ThrowIfCancellationRequested();
                                     Task.Run(() =>
                                     {
                                         isDone = MovieMakerClient.ExportContext.VerifyExportCompleted(json);
-                                    }, matchWorker).Wait(matchWorker);
+                                    }, token).Wait(token);
                                     if (isDone)
                                         break;
-                                    Task.Delay(1000, matchWorker).Wait(matchWorker);
+                                    Task.Delay(1000, token).Wait(token);
                                 }
 
                                 ExportProgressPercentage = 100;
@@ -1071,7 +1071,7 @@ namespace WelteTra.Modules.ExportModule
                         SingletonBase<SolreVioLoger>.Instance.Log(LogType.Debug, "end export.");
                         IsExportEnabled = true;
                     }
-                }, cancellationToken.Token);
+                }, cancellationSource.Token);
             }
             catch (Exception ex)
             {
