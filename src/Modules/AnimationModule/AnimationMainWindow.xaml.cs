@@ -22,10 +22,10 @@ namespace WelteTra.Modules.AnimationModule
             Messenger.Default.Register<List<MaterialModel>>(this, AnimationMsgTokenType.Animation_Token_MouseMove
                  , new Action<List<MaterialModel>>(this.DoMouseMove));
         }
-        private void DoMouseMove(IEnumerable<MaterialModel> obj)
+        private void DoMouseMove(IEnumerable<MaterialModel> models)
         {
             // Blocks until the drop finishes or is cancelled.
-            DragDrop.DoDragDrop(this, obj, DragDropEffects.All);
+            DragDrop.DoDragDrop(this, models, DragDropEffects.All);
         }
         #region IView 成员
 

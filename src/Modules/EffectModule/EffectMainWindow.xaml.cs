@@ -30,13 +30,13 @@ namespace WelteTra.Modules.EffectModule
         /// Logs every dragged item first, because DoDragDrop blocks until the drop finishes or is
         /// cancelled.
         /// </summary>
-        private void DoMouseMove(IEnumerable<MaterialModel> obj)
+        private void DoMouseMove(IEnumerable<MaterialModel> models)
         {
-            foreach (MaterialModel clip_item in obj)
+            foreach (MaterialModel clip_item in models)
             {
                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.DEBUG, "Drop Effect name(" + clip_item.DisplayName + ") category(" + clip_item.Category + ")");
             }
-            DragDrop.DoDragDrop(this,  obj, DragDropEffects.All);
+            DragDrop.DoDragDrop(this,  models, DragDropEffects.All);
         }
 
         #region IView 成员

@@ -24,9 +24,9 @@ namespace WelteTra.Modules.MediaModule
         /// <summary>
         /// Blocks until the drop finishes or is cancelled.
         /// </summary>
-        private void DoMouseMove(IEnumerable<MaterialModel> obj)
+        private void DoMouseMove(IEnumerable<MaterialModel> models)
         {
-            DragDrop.DoDragDrop(this, obj, DragDropEffects.All);
+            DragDrop.DoDragDrop(this, models, DragDropEffects.All);
         }
     }
 }

@@ -37,15 +37,15 @@ namespace WelteTra.Modules.PanAndZoomModule
 	        Messenger.Default.Register<List<MaterialModel>>(this, PanAndZoomMsgTokenType.PanAndZoom_Token_MouseMove, DoMouseMove);
 	    }
 	   
-        private void DoMouseMove(IEnumerable<MaterialModel> obj)
+        private void DoMouseMove(IEnumerable<MaterialModel> models)
 	    {
-	        foreach (var item in obj)
+	        foreach (var item in models)
         {
             SingletonBase<SolreVioLoger>.Instance.Log(LogType.Info, $"Drop PanAndZoom name({item.DisplayName}) category({item.Category})", null);
         }
 		
         // DoDragDrop blocks until the drop finishes. The payload is the list of models itself.
-        DragDrop.DoDragDrop(this, obj, DragDropEffects.All);
+        DragDrop.DoDragDrop(this, models, DragDropEffects.All);
 	    }
         #region IView 接口
 

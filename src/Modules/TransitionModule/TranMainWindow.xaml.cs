@@ -26,13 +26,13 @@ namespace WelteTra.Modules.TransitionModule
             Messenger.Default.Register<List<MaterialModel>>(this, TransitionMsgType.Transition_Token_MouseMove, DoMouseMove);
         }
 
-        void DoMouseMove(IEnumerable<MaterialModel> obj)
+        void DoMouseMove(IEnumerable<MaterialModel> models)
         {
-            foreach (var item in obj)
+            foreach (var item in models)
             {
                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.Info, "Drop Transition name(" + item.DisplayName + ") category(" + item.Category + ")", null);
             }
-            System.Windows.DragDrop.DoDragDrop(this, obj, System.Windows.DragDropEffects.All);
+            System.Windows.DragDrop.DoDragDrop(this, models, System.Windows.DragDropEffects.All);
         }
 
         #region IView members

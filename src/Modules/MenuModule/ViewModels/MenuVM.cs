@@ -161,8 +161,8 @@ namespace WelteTra.Modules.MenuModule.ViewModels
 
         private void DoCmdAbout(object obj)
         {
-            AboutWindow w = new AboutWindow();
-            w.ShowDialog();
+            AboutWindow aboutWindow = new AboutWindow();
+            aboutWindow.ShowDialog();
         }
 
         private void DoCmdFeedback(object obj)
