@@ -123,7 +123,7 @@ namespace WelteTra
 
             // Only code 1 counts as success. Any other code gives an empty list. A code-1 response
             // whose Data is not a List<AspectRatioModel> gives null.
-            if (responseEntity.Code == 1)
+            if (responseEntity.Code == ResponseEntity.Success)
             {
                 ratioList =responseEntity.Data as List<AspectRatioModel>;
             }
@@ -138,7 +138,7 @@ namespace WelteTra
 
             var responseEntity = Entry.Instance.CallApi(new RequestEntity { Path = "AspectRatio.GetAspectRatioModel", Data = ratioSize });
 
-            if (responseEntity.Code == 1)
+            if (responseEntity.Code == ResponseEntity.Success)
             {
                 ratioModel = responseEntity.Data as AspectRatioModel;
             }
