@@ -93,8 +93,8 @@ namespace WelteTra.AppStart
             ServiceCollectionServiceExtensions.AddSingleton<MovieMaker.Infrastructure.Entities.IDialogService>(serviceCollection, new WelteTra.DialogViews.DialogService());
             IShowModalBox showModalBox = new ShowModalBoxImpl(_Logger);
             ServiceCollectionServiceExtensions.AddSingleton<IShowModalBox>(serviceCollection, showModalBox);
-            var d = new LimitRuleDialogService(showModalBox);
-            ServiceCollectionServiceExtensions.AddSingleton<ILimitRuleDialogService>(serviceCollection, d);
+            var limitRuleDialogService = new LimitRuleDialogService(showModalBox);
+            ServiceCollectionServiceExtensions.AddSingleton<ILimitRuleDialogService>(serviceCollection, limitRuleDialogService);
             // These objects are built through the dispatcher so they are created on the UI thread,
             // even when registration runs on a worker thread.
             Application.Current.Dispatcher.Invoke(() => {
@@ -300,13 +300,13 @@ namespace WelteTra.AppStart
         private void ShowHardware()
         {
             IPCContainer communicationInfo = ApplicationServiceExtensions.GetService<IPCContainer>(Application.Current);
-            ILog _Logger = ApplicationServiceExtensions.GetService<ILog>(Application.Current);
+            ILog logger = ApplicationServiceExtensions.GetService<ILog>(Application.Current);
             IDialogService dialogService = ApplicationServiceExtensions.GetService<IDialogService>(Application.Current);
             if (communicationInfo.DecodeAccelInfo != null && communicationInfo.DecodeAccelInfo.HwList != null && communicationInfo.DecodeAccelInfo.HwList.Count > 0)
             {
                 bool exists = communicationInfo.DecodeAccelInfo.HwList.Exists(t => !t.IsEnable);
 
-                _Logger.Log(MovieMaker.LogFactory.LogType.Debug, $"directx drive {(exists ? "not " : "")}avaiable.");
+                logger.Log(MovieMaker.LogFactory.LogType.Debug, $"directx drive {(exists ? "not " : "")}avaiable.");
 
                 if (exists)
                 {
@@ -317,14 +317,14 @@ namespace WelteTra.AppStart
 
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        var _dialogResult = dialogService.ShowMessageDialog(new DialogOptions()
+                        var dialogResult = dialogService.ShowMessageDialog(new DialogOptions()
                         {
                             DialogTitle = "Error",
                             Buttons = ButtonType.YesNo,
                             DialogMessage = msg
                         });
 
-                        if ((_dialogResult == null || (bool)_dialogResult == false))
+                        if ((dialogResult == null || (bool)dialogResult == false))
                         {
                             ApiClient.StopAllCppProcess();
                             Environment.Exit(0);

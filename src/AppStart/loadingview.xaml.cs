@@ -28,8 +28,8 @@ namespace WelteTra.AppStart
         public LoadingView()
         {
             InitializeComponent();
-            string uriCover = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images\\start.gif");
-            gifImage = new GifImage(uriCover);
+            string gifPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images\\start.gif");
+            gifImage = new GifImage(gifPath);
             gifImage.Complated += GifImage_Complated;
             // Index 0 places the gif beneath the progress bar in z-order.
             this.layout.Children.Insert(0, gifImage);
@@ -69,14 +69,14 @@ namespace WelteTra.AppStart
             await Task.Run(() =>
             {
                 var randomNumber = new Random().Next(0, 10);
-                double v = 0.0;
+                double progressValue = 0.0;
                 while (true)
                 {
-                    v = this.Dispatcher.Invoke(() =>
+                    progressValue = this.Dispatcher.Invoke(() =>
                     {
-                        return v = this.progressBar.Value;
+                        return progressValue = this.progressBar.Value;
                     });
-                    if (gifComplete && v >= randomNumber)
+                    if (gifComplete && progressValue >= randomNumber)
                     {
                         break;
                     }
