@@ -75,10 +75,10 @@ namespace WelteTra.ViewModels
             DataSources.Clear();
             foreach (var item in materialModels)
             {
-                string materialName = GetTypeName(item._Type);
+                string typeName = GetTypeName(item._Type);
                 // Rows are matched by ID in the progress callback, so duplicate IDs would only
                 // ever update the first row.
-                DataSources.Add(new DonwloadMaterialItemVM(item.ID, item.DisplayName, materialName,0));
+                DataSources.Add(new DonwloadMaterialItemVM(item.ID, item.DisplayName, typeName,0));
             }
         }
         private string GetTypeName(MaterialType materialType)

@@ -115,10 +115,10 @@ namespace WelteTra.Views
         {
             // Only a non-empty string result is reported; null, empty or non-string data sends no
             // message.
-            string flag = Entry.Instance.CallApi(new RequestEntity { Path = "AppStart.CheckOnlineResult" }).Data as string;
-            if (!string.IsNullOrEmpty(flag))
+            string newerVersion = Entry.Instance.CallApi(new RequestEntity { Path = "AppStart.CheckOnlineResult" }).Data as string;
+            if (!string.IsNullOrEmpty(newerVersion))
             {
-                m_logger.Log(LogType.Info, $"checking online:{flag}");
+                m_logger.Log(LogType.Info, $"checking online:{newerVersion}");
                 Messenger.Default.Send<object>(this, MessageTokenType.CheckOnlineResult);
             }
         }
@@ -296,8 +296,7 @@ namespace WelteTra.Views
 
                 // Clearing first keeps a single sort key instead of stacking one per click.
                 dataView.SortDescriptions.Clear();
-                SortDescription sd = new SortDescription(sortBy, _SortDirection);
-                dataView.SortDescriptions.Add(sd);
+                dataView.SortDescriptions.Add(new SortDescription(sortBy, _SortDirection));
             }
         }
         /// <summary>
