@@ -13,8 +13,7 @@ namespace WelteTra
             // collapses it to zero. Non-bool values leave the target unchanged.
             if (value is bool)
             {
-                var res = (bool)value;
-                if (res)
+                if ((bool)value)
                 {
                     return new GridLength(382, GridUnitType.Star);
                 }

@@ -241,7 +241,6 @@ namespace WelteTra
             radioButton.GroupName = "MenuButton";
 
             var icon = new System.Windows.Controls.Image();
-            var bitImg = new BitmapImage();
             icon.Stretch = Stretch.Fill;
             icon.Tag = info.MenuCommandInfo.ImageTag;
             radioButton.Content = info.MenuCommandInfo.ModuleName;
@@ -249,8 +248,6 @@ namespace WelteTra
             radioButton.Tag = info.MenuCommandInfo.MenuType.ToString();
             radioButton.Command = info.MenuDelegateCommand;
             radioButton.CommandParameter = info.MenuCommandInfo;
-
-            var name = info.MenuCommandInfo.MenuType;
 
             m_menus[info.MenuCommandInfo.ModuleName] = radioButton;
             MenuPanel.Children.Add(radioButton);

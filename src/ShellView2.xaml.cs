@@ -315,7 +315,6 @@ namespace WelteTra
             var myBtn = new RadioButton { GroupName = "MenuButton", Name = "rdo" + info.MenuCommandInfo.ModuleName };
 
             var im = new Image { Stretch = Stretch.Fill, Tag = info.MenuCommandInfo.ImageTag };
-            new BitmapImage();
             myBtn.Content = im;
 
             // A resource reference, so the style follows later changes to the resource under
