@@ -422,13 +422,13 @@ namespace WelteTra.ViewModels
             };
 
             // The cast assumes the API always returns a bool here; a null Data would throw.
-            bool checkResult = (bool)Entry.Instance.CallApi(requestEntity).Data;
+            bool isTemplateProject = (bool)Entry.Instance.CallApi(requestEntity).Data;
             // Template projects open in place and the window stays, so the recent list is
             // reloaded; other projects are opened by the editor after the window closes.
-            if (checkResult)
+            if (isTemplateProject)
             {
-                TemplateProjectManage openProject = new TemplateProjectManage();
-                openProject.OpenProject(projectFile, autoSave, CurrentWindow);
+                TemplateProjectManage templateProjectManage = new TemplateProjectManage();
+                templateProjectManage.OpenProject(projectFile, autoSave, CurrentWindow);
                 AsynLoadData();
             }
             else
