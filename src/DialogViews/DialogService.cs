@@ -37,14 +37,14 @@ namespace WelteTra.DialogViews
 
         public bool? ShowMessageDialog(Window owner, DialogOptions options)
         {
-            Window owner2 = owner ?? Application.Current.Windows
+            Window dialogOwner = owner ?? Application.Current.Windows
                 .OfType<Window>()
                 .FirstOrDefault(t => t.IsActive) ?? Application.Current.MainWindow;
 
             Mouse.SetCursor(Cursors.Wait);
 
             DialogViewMode dialogViewMode = new DialogViewMode();
-            return dialogViewMode.ShowView(owner2, new MessageView(options.DialogMessage), options);
+            return dialogViewMode.ShowView(dialogOwner, new MessageView(options.DialogMessage), options);
         }
 
         public bool? ShowView(UserControl view, DialogOptions options)
@@ -141,7 +141,7 @@ namespace WelteTra.DialogViews
                 SetDialogOptions(_dialogWindow, options);
 
             var result = _dialogWindow.ShowDialog();
-            return _dialogWindow.IsCancelled ? (bool?) null : result;
+            return _dialogWindow.IsCancelled ? null : result;
         }
 
         public bool? ShowView(Window owner, IErrorInfoDialogView view, DialogOptions options, IDataErrorInfo errorInfo)
@@ -150,10 +150,10 @@ namespace WelteTra.DialogViews
             // The view must also derive from DependencyObject, or View is set to null.
             _dialogWindow.View = view as DependencyObject;
             _dialogWindow.Owner = owner;
-            ((IErrorInfoDialogView) view).ErrorInfoChanged += View_ErrorInfoChanged;
+            view.ErrorInfoChanged += View_ErrorInfoChanged;
             // errorInfo and its Error must be non-null. The handler is subscribed first, so errors
             // that already exist disable Accept before the dialog opens.
-            if (errorInfo.Error.Length > 0) ((IErrorInfoDialogView) view).RaiseErrorInfoChanged(errorInfo);
+            if (errorInfo.Error.Length > 0) view.RaiseErrorInfoChanged(errorInfo);
 
 
             // Closing this dialog first asks for a Yes/No confirmation; see
@@ -165,7 +165,7 @@ namespace WelteTra.DialogViews
 
             // Unlike the UserControl overloads, IsCancelled is not mapped to null here.
             var result = _dialogWindow.ShowDialog();
-            ((IErrorInfoDialogView) view).ErrorInfoChanged -= View_ErrorInfoChanged;
+            view.ErrorInfoChanged -= View_ErrorInfoChanged;
             return result;
         }
 
@@ -178,8 +178,8 @@ namespace WelteTra.DialogViews
             _dialogWindow.ValidateDialog += (sender, e) => e.Cancel = false;
             if (validationAction != null)
                 _dialogWindow.ValidateDialog += (sender, e) => e.Cancel = !validationAction();
-            ((IErrorInfoDialogView) view).ErrorInfoChanged += View_ErrorInfoChanged;
-            if (errorInfo.Error.Length > 0) ((IErrorInfoDialogView) view).RaiseErrorInfoChanged(errorInfo);
+            view.ErrorInfoChanged += View_ErrorInfoChanged;
+            if (errorInfo.Error.Length > 0) view.RaiseErrorInfoChanged(errorInfo);
 
 
             _dialogWindow.CanCloseDialog += DialogWindow_CanCloseDialog;
@@ -188,7 +188,7 @@ namespace WelteTra.DialogViews
                 SetDialogOptions(_dialogWindow, options);
 
             var result = _dialogWindow.ShowDialog();
-            ((IErrorInfoDialogView) view).ErrorInfoChanged -= View_ErrorInfoChanged;
+            view.ErrorInfoChanged -= View_ErrorInfoChanged;
             return result;
         }
 
@@ -225,11 +225,10 @@ namespace WelteTra.DialogViews
             options.DialogMessage = "";
             options.Buttons = ButtonType.YesNo;
             Mouse.SetCursor(Cursors.Wait);
-            var dailog = _dialogWindow;
             MessageView messageView = new MessageView(options.DialogMessage);
             Dialog theDialogWindow = new Dialog();
             theDialogWindow.View = messageView;
-            theDialogWindow.Owner = dailog;
+            theDialogWindow.Owner = _dialogWindow;
             SetDialogOptions(theDialogWindow, options);
             e.Cancel = !theDialogWindow.ShowDialog().Value;
         }
