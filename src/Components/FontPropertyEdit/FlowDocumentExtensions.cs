@@ -76,9 +76,8 @@ namespace WelteTra.Components.FontPropertyEdit
                     var typeface = new Typeface(run.FontFamily, run.FontStyle, run.FontWeight, run.FontStretch);
                     for(int i=0;i<run.Text.Length;i++)
                     {
-                        var text = run.Text[i];
                         var formattedText = new FormattedText(
-                            text.ToString(),
+                            run.Text[i].ToString(),
                             System.Globalization.CultureInfo.InvariantCulture,
                             run.FlowDirection,
                             typeface,

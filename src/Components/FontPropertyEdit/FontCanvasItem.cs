@@ -71,8 +71,8 @@ namespace WelteTra.Components.FontPropertyEdit
         /// One static handler is shared by every instance. Each instance still adds its own
         /// CommandBinding to its own text box.
         /// </summary>
-        private static ExecutedRoutedEventHandler ExecutedRoutedEventHandler = new ExecutedRoutedEventHandler(OnPaste);
-        private CommandBinding CommandBinding = new CommandBinding(ApplicationCommands.Paste, ExecutedRoutedEventHandler);
+        private static ExecutedRoutedEventHandler PasteHandler = new ExecutedRoutedEventHandler(OnPaste);
+        private CommandBinding PasteBinding = new CommandBinding(ApplicationCommands.Paste, PasteHandler);
 
         public FontCanvasItem()
         {
@@ -93,7 +93,7 @@ namespace WelteTra.Components.FontPropertyEdit
             richTextBox.LostFocus += richTextBox_LostFocus;
             this.Content = richTextBox;
 
-            richTextBox.CommandBindings.Add(CommandBinding);
+            richTextBox.CommandBindings.Add(PasteBinding);
         }
         
         /// <summary>
@@ -664,8 +664,8 @@ namespace WelteTra.Components.FontPropertyEdit
             {
                 if (System.Windows.Media.VisualTreeHelper.GetParent(this) is DiagramCanvas diagram)
                 {
-                    htmlTopPercent = (double)((Canvas.GetTop(this) - 1) / diagram.Height)*100;
-                    htmlLeftPercent = (double)((Canvas.GetLeft(this) - 3) / diagram.Width) * 100;
+                    htmlTopPercent = ((Canvas.GetTop(this) - 1) / diagram.Height)*100;
+                    htmlLeftPercent = ((Canvas.GetLeft(this) - 3) / diagram.Width) * 100;
                 }
                 base.OnMoveCompleted();
             }

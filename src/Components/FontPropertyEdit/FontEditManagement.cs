@@ -260,10 +260,10 @@ namespace WelteTra.Components.FontPropertyEdit
         /// <summary>
         /// set  edit lock
         /// </summary>
-        /// <param name="falg"></param>
-        public void SetEditing(bool falg)
+        /// <param name="editing"></param>
+        public void SetEditing(bool editing)
         {
-            this.editFlage = falg;
+            this.editFlage = editing;
         }
 
         /// <summary>
@@ -285,8 +285,8 @@ namespace WelteTra.Components.FontPropertyEdit
             }
             // htmlDocumentPath only goes to the converter. Both output files are always named from
             // this.fileID in the cache folder.
-            XamlToHtmlByDocument socument = new XamlToHtmlByDocument(htmlDocumentPath, items);
-            var htmlContent = socument.ConverterTo(1);
+            XamlToHtmlByDocument converter = new XamlToHtmlByDocument(htmlDocumentPath, items);
+            var htmlContent = converter.ConverterTo(1);
             if (string.IsNullOrEmpty(htmlContent))
             {
                 throw new InvalidOperationException("Converter To smallhtml");
@@ -301,7 +301,7 @@ namespace WelteTra.Components.FontPropertyEdit
                 }
             }
             // The fullscreen copy uses 2.4 where the normal copy uses 1.
-            htmlContent = socument.ConverterTo(2.4);
+            htmlContent = converter.ConverterTo(2.4);
             if (string.IsNullOrEmpty(htmlContent))
             {
                 throw new InvalidOperationException("Converter To fullhtml");
@@ -332,8 +332,8 @@ namespace WelteTra.Components.FontPropertyEdit
                 {
                     return false;
                 }
-                XamlToHtmlConverter socument = new XamlToHtmlConverter();
-                var htmlContent = socument.ConverterTo(items, 1);
+                XamlToHtmlConverter converter = new XamlToHtmlConverter();
+                var htmlContent = converter.ConverterTo(items, 1);
                 if (string.IsNullOrEmpty(htmlContent))
                 {
                     throw new InvalidOperationException("Converter To smallhtml");
@@ -347,7 +347,7 @@ namespace WelteTra.Components.FontPropertyEdit
 
                     }
                 }
-                htmlContent = socument.ConverterTo(items, 2.4);
+                htmlContent = converter.ConverterTo(items, 2.4);
                 if (string.IsNullOrEmpty(htmlContent))
                 {
                     throw new InvalidOperationException("Converter To fullhtml");
@@ -435,7 +435,7 @@ namespace WelteTra.Components.FontPropertyEdit
         /// <returns> Returns the character index of the first character on a given line. </returns>
         public static int GetCharacterIndexFromLineIndex(this string contextStr,int lineIndex)
         {
-            int i = 0;
+            int charIndex = 0;
             if (lineIndex < 0)
             {
                 throw new ArgumentOutOfRangeException("lineIndex");
@@ -450,10 +450,10 @@ namespace WelteTra.Components.FontPropertyEdit
             lineIndex -= 1;
             for (; lineIndex >= 0; lineIndex--)
             {
-                i += texts[lineIndex].Length + Environment.NewLine.Length;
+                charIndex += texts[lineIndex].Length + Environment.NewLine.Length;
             }
 
-            return i;
+            return charIndex;
         }
     }
 }

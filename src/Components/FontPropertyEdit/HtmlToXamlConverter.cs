@@ -405,8 +405,8 @@ namespace WelteTra.Components.FontPropertyEdit
             var typeConverter = System.ComponentModel.TypeDescriptor.GetConverter(property.PropertyType);
             try
             {
-                var vlaue = typeConverter.ConvertFromInvariantString(stringValue);
-                if (vlaue != null)
+                var convertedValue = typeConverter.ConvertFromInvariantString(stringValue);
+                if (convertedValue != null)
                 {
                     xamlElement.SetAttribute(property.Name, stringValue);
                 }

@@ -18,7 +18,7 @@ namespace WelteTra.Components.FontPropertyEdit
             {
                 return null;
             }
-            int OriginalCount = chartOffset;
+            int remaining = chartOffset;
             List<Paragraph> paragraphs = flowDocument.Blocks.OfType<Paragraph>().ToList();
             if (paragraphs != null && paragraphs.Count > 0)
             {
@@ -26,19 +26,19 @@ namespace WelteTra.Components.FontPropertyEdit
                 {
                     throw new ArgumentOutOfRangeException("lineIndex");
                 }
-                TextPointer PointAtStartLine = paragraphs[lineIndex].ContentStart;
-                while (OriginalCount > 0 && PointAtStartLine != null)
+                TextPointer pointer = paragraphs[lineIndex].ContentStart;
+                while (remaining > 0 && pointer != null)
                 {
                     // Only text symbols use up the offset, so element tags inside the paragraph
                     // are stepped over for free. An offset past the paragraph end carries on into
                     // following content, or ends as null at the document end.
-                    if (PointAtStartLine.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
+                    if (pointer.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
                     {
-                        OriginalCount--;
+                        remaining--;
                     }
-                    PointAtStartLine = PointAtStartLine.GetPositionAtOffset(1, LogicalDirection.Forward);
+                    pointer = pointer.GetPositionAtOffset(1, LogicalDirection.Forward);
                 }
-                return PointAtStartLine;
+                return pointer;
             }
             else
             {
