@@ -37,16 +37,16 @@ namespace WelteTra.Utils
         private string GetFileSize(long size)
         {
 
-            double num = 1024.00;
-            if (size < num)
+            double kilo = 1024.00;
+            if (size < kilo)
                 return size.ToString() + " B";
-            if (size < Math.Pow(num, 2))
-                return (size / num).ToString("f2") + " K";
-            if (size < Math.Pow(num, 3))
-                return (size / Math.Pow(num, 2)).ToString("f2") + " M";
-            if (size < Math.Pow(num, 4))
-                return (size / Math.Pow(num, 3)).ToString("f2") + " G";
-            return (size / Math.Pow(num, 4)).ToString("f2") + " T";
+            if (size < Math.Pow(kilo, 2))
+                return (size / kilo).ToString("f2") + " K";
+            if (size < Math.Pow(kilo, 3))
+                return (size / Math.Pow(kilo, 2)).ToString("f2") + " M";
+            if (size < Math.Pow(kilo, 4))
+                return (size / Math.Pow(kilo, 3)).ToString("f2") + " G";
+            return (size / Math.Pow(kilo, 4)).ToString("f2") + " T";
         }
     }
 }

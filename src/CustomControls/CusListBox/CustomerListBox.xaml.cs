@@ -76,18 +76,18 @@ namespace WelteTra.CustomControls.CusListBox
         /// m_isMouseOver is false and no preview opens. The message is sent through
         /// Dispatcher.Invoke, so it goes out on the control's UI thread.
         /// </summary>
-        void PreviewHandler(object sender, object arg2)
+        void PreviewHandler(object sender, object arg)
         {
             if (m_isMouseOver == false)
                 return;
             // Must match the tuple built in border_MouseEnter. Any other argument is ignored.
-            var agrs = arg2 as Tuple<Point, MaterialModel>;
-            if (agrs == null)
+            var preview = arg as Tuple<Point, MaterialModel>;
+            if (preview == null)
                 return;
             this.Dispatcher.Invoke(new Action(() =>
             {
                 if (m_vm != null)
-                    MVVMLight.Messaging.Messenger.Default.Send<Tuple<Point, MaterialModel, Visibility>>(Tuple.Create<Point, MaterialModel, Visibility>(agrs.Item1, agrs.Item2, Visibility.Visible), MovieMaker.Models.Model.EnumType.MessageTokenType.ShowPreviewWindow);
+                    MVVMLight.Messaging.Messenger.Default.Send<Tuple<Point, MaterialModel, Visibility>>(Tuple.Create<Point, MaterialModel, Visibility>(preview.Item1, preview.Item2, Visibility.Visible), MovieMaker.Models.Model.EnumType.MessageTokenType.ShowPreviewWindow);
             }));
         }
         void CustomerListBox_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
