@@ -453,21 +453,21 @@ namespace WelteTra.Components.FontPropertyEdit
         {
             try
             {
-                TextPointer pointEnd = richTextBox.Document.GetTextPointerAtChartOffset(startLineIndex, caretPointAtLine);
+                TextPointer insertPoint = richTextBox.Document.GetTextPointerAtChartOffset(startLineIndex, caretPointAtLine);
                 // A null pointer (negative index or offset) inserts nothing and skips AutoSize.
                 // Recursive calls each run AutoSize too.
-                if (pointEnd != null)
+                if (insertPoint != null)
                 {
                     if (value == Environment.NewLine)
                     {
-                        pointEnd.InsertParagraphBreak();
+                        insertPoint.InsertParagraphBreak();
                     }
                     else if (!string.IsNullOrEmpty(value))
                     {
                         string[] txts = value.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
                         if (txts.Length == 1)
                         {
-                            pointEnd.InsertTextInRun(value);
+                            insertPoint.InsertTextInRun(value);
                         }
                         else
                         {
