@@ -71,8 +71,8 @@ namespace WelteTra.Components.FontPropertyEdit
         /// One static handler is shared by every instance. Each instance still adds its own
         /// CommandBinding to its own text box.
         /// </summary>
-        private static ExecutedRoutedEventHandler ExecutedRoutedEventHandler = new ExecutedRoutedEventHandler(OnPaste);
-        private CommandBinding CommandBinding = new CommandBinding(ApplicationCommands.Paste, ExecutedRoutedEventHandler);
+        private static ExecutedRoutedEventHandler PasteHandler = new ExecutedRoutedEventHandler(OnPaste);
+        private CommandBinding PasteBinding = new CommandBinding(ApplicationCommands.Paste, PasteHandler);
 
         public FontCanvasItem()
         {
@@ -93,7 +93,7 @@ namespace WelteTra.Components.FontPropertyEdit
             richTextBox.LostFocus += richTextBox_LostFocus;
             this.Content = richTextBox;
 
-            richTextBox.CommandBindings.Add(CommandBinding);
+            richTextBox.CommandBindings.Add(PasteBinding);
         }
         
         /// <summary>
@@ -453,21 +453,21 @@ namespace WelteTra.Components.FontPropertyEdit
         {
             try
             {
-                TextPointer pointEnd = richTextBox.Document.GetTextPointerAtChartOffset(startLineIndex, caretPointAtLine);
+                TextPointer insertPoint = richTextBox.Document.GetTextPointerAtChartOffset(startLineIndex, caretPointAtLine);
                 // A null pointer (negative index or offset) inserts nothing and skips AutoSize.
                 // Recursive calls each run AutoSize too.
-                if (pointEnd != null)
+                if (insertPoint != null)
                 {
                     if (value == Environment.NewLine)
                     {
-                        pointEnd.InsertParagraphBreak();
+                        insertPoint.InsertParagraphBreak();
                     }
                     else if (!string.IsNullOrEmpty(value))
                     {
                         string[] txts = value.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
                         if (txts.Length == 1)
                         {
-                            pointEnd.InsertTextInRun(value);
+                            insertPoint.InsertTextInRun(value);
                         }
                         else
                         {
@@ -664,8 +664,8 @@ namespace WelteTra.Components.FontPropertyEdit
             {
                 if (System.Windows.Media.VisualTreeHelper.GetParent(this) is DiagramCanvas diagram)
                 {
-                    htmlTopPercent = (double)((Canvas.GetTop(this) - 1) / diagram.Height)*100;
-                    htmlLeftPercent = (double)((Canvas.GetLeft(this) - 3) / diagram.Width) * 100;
+                    htmlTopPercent = ((Canvas.GetTop(this) - 1) / diagram.Height)*100;
+                    htmlLeftPercent = ((Canvas.GetLeft(this) - 3) / diagram.Width) * 100;
                 }
                 base.OnMoveCompleted();
             }
